@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using ProtoDataModel;
+using SolbeVan.Fenvitia.Helpa.Helpers;
+using UnityEngine;
+
+namespace CydeRio
+{
+	public static class BackendHelper
+	{
+		/// <summary>
+		/// Counts puzzles without a full image as not yet owned; the offer is a bad deal when the
+		/// promo costs more than buying those puzzles singly.
+		/// </summary>
+		public static void AnalyzeSpotlight(PromoItemMessage promoItem, List<PuzzleMessage> puzzles, out bool containsNewPuzzles, out bool badDeal, out bool offerAvailable)
+		{
+			int num = 0;
+			int num2 = 0;
+			foreach (PuzzleMessage puzzle in puzzles)
+			{
+				if (string.IsNullOrEmpty(puzzle.fullImage))
+				{
+					num++;
+					num2 += puzzle.price;
+				}
+			}
+			containsNewPuzzles = num > 0;
+			badDeal = promoItem.price > num2;
+			offerAvailable = containsNewPuzzles && !badDeal;
+			// A price of int.MaxValue forces the offer to be available regardless of contents.
+			if (promoItem.price == int.MaxValue)
+			{
+				offerAvailable = true;
+			}
+		}
+
+		public static Color ParseColor(string colorString, Color defaultColor)
+		{
+			// Only "#RRGGBB" is accepted; shorter forms or an alpha channel fall back to the
+			// default colour.
+			if (colorString != null && colorString.Length == 7 && colorString.StartsWith("#"))
+			{
+				string text = colorString.Substring(1, 2);
+				string text2 = colorString.Substring(3, 2);
+				string text3 = colorString.Substring(5, 2);
+				try
+				{
+					byte red = ConvertHex(text);
+					byte green = ConvertHex(text2);
+					byte blue = ConvertHex(text3);
+					return ColorHelper.CreateColor(red, green, blue, 1f);
+				}
+				catch (System.FormatException)
+				{
+					Debug.LogWarning("could not convert hex colorString " + colorString);
+				}
+			}
+			return defaultColor;
+		}
+
+		private static byte ConvertHex(string colorString)
+		{
+			// Parsed as a 16-bit value then narrowed; two hex digits always fit in a byte, e.g.
+			// "ff" gives 255.
+			short value = System.Convert.ToInt16(colorString, 16);
+			return (byte)value;
+		}
+	}
+}

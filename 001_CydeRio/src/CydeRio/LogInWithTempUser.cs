@@ -1,0 +1,7 @@
+namespace CydeRio
+{
+    /// <summary>
+    /// The bool asks to continue with a temporary account regardless.
+    /// </summary>
+    public delegate void LogInWithTempUser(bool useTempAccountAnyway);
+}

@@ -1,0 +1,12 @@
+namespace CydeRio
+{
+    /// <summary>
+    /// Normal is 0, and both tutorial modes have nonzero values.
+    /// </summary>
+    public enum PuzzleMode
+    {
+        Normal,
+        CoreTutorial,
+        AdvancedCoreTutorial
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// AlreadyJoined is kept separate from both Joined and NotJoined.
+/// </summary>
+public enum JoinResult
+{
+    NotJoined,
+    Joined,
+    AlreadyJoined
+}

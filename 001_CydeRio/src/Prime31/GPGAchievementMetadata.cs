@@ -1,0 +1,23 @@
+namespace Prime31
+{
+	/// <summary>
+	/// Plain data holder for one achievement; type and state are kept as raw ints.
+	/// </summary>
+	public class GPGAchievementMetadata
+	{
+		public string   formattedCompletedSteps;
+		public string   achievementId;
+		public string   achievementDescription;
+		public int      numberOfSteps;
+		public int      type;
+		public double   lastUpdatedTimestamp;
+		public string   formattedNumberOfSteps;
+		public int      state;
+		public double   progress;
+		public string   revealedIconUrl;
+		public string   unlockedIconUrl;
+		public string   name;
+		public int      completedSteps;
+		public long     xpValue;
+	}
+}

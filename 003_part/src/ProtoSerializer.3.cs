@@ -1,0 +1,755 @@
+using System;
+using System.Collections.Generic;
+public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
+{
+    /// <summary>
+    /// Writes a NewsItemMessage as protobuf fields 1 to 10. Field numbers are the wire contract
+    /// with the other side, so renumbering or reusing one breaks messages that were already
+    /// encoded.
+    /// </summary>
+    private static void Write(global::ProtoDataModel.NewsItemMessage obj, global::ProtoBuf.ProtoWriter writer)
+    {
+        // Only the exact type is accepted. A derived instance would carry members this writer
+        // cannot encode, so it throws rather than silently dropping them.
+        if (!ReferenceEquals(obj.GetType(), typeof(global::ProtoDataModel.NewsItemMessage))) ThrowUnexpectedSubtype(typeof(global::ProtoDataModel.NewsItemMessage), obj.GetType());
+        { // startDate
+            string val = obj.startDate;
+            // A null string writes nothing at all. On reading, the property then keeps whatever
+            // value the new instance already has, not an explicit null.
+            if (val != null) {
+                global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, writer);
+                global::ProtoBuf.ProtoWriter.WriteString(val, writer);
+            }
+        }
+        // Repeated fields are written unpacked, as one header and value per element. An empty list
+        // writes no bytes, so the reader cannot tell an empty list from a null one.
+        if(obj.restrictedToLanguages != null) { // restrictedToLanguages
+            List<string> list = obj.restrictedToLanguages;
+            { // restrictedToLanguages
+                // Element order is kept on the wire, and the reader appends in the same order.
+                // Duplicate entries are written as they are.
+                foreach(string val in list) {
+                    global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.String, writer);
+                    global::ProtoBuf.ProtoWriter.WriteString(val, writer);
+                }
+            }
+        }
+        if(obj.restrictedToCountries != null) { // restrictedToCountries
+            List<string> list = obj.restrictedToCountries;
+            { // restrictedToCountries
+                foreach(string val in list) {
+                    global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, writer);
+                    global::ProtoBuf.ProtoWriter.WriteString(val, writer);
+                }
+            }
+        }
+        if(obj.titles != null) { // titles
+            List<global::ProtoDataModel.KeyValueMessage> list = obj.titles;
+            { // titles
+                foreach(global::ProtoDataModel.KeyValueMessage val in list) {
+                    global::ProtoBuf.ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.String, writer);
+                    // WireType.String marks the nested message as length-delimited. StartSubItem
+                    // and EndSubItem must be paired around the nested Write so that the length
+                    // prefix covers exactly its bytes.
+                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(val, writer);
+                    Write(val, writer);
+                    global::ProtoBuf.ProtoWriter.EndSubItem(token, writer);
+                }
+            }
+        }
+        if(obj.subtitles != null) { // subtitles
+            List<global::ProtoDataModel.KeyValueMessage> list = obj.subtitles;
+            { // subtitles
+                foreach(global::ProtoDataModel.KeyValueMessage val in list) {
+                    global::ProtoBuf.ProtoWriter.WriteFieldHeader(5, global::ProtoBuf.WireType.String, writer);
+                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(val, writer);
+                    Write(val, writer);
+                    global::ProtoBuf.ProtoWriter.EndSubItem(token, writer);
+                }
+            }
+        }
+        if(obj.newsImage != null) { // newsImage
+            string val = obj.newsImage;
+            if (val != null) {
+                global::ProtoBuf.ProtoWriter.WriteFieldHeader(6, global::ProtoBuf.WireType.String, writer);
+                global::ProtoBuf.ProtoWriter.WriteString(val, writer);
+            }
+        }
+        if(obj.headerParagraphs != null) { // headerParagraphs
+            List<global::ProtoDataModel.NewsItemParagraph> list = obj.headerParagraphs;
+            { // headerParagraphs
+                foreach(global::ProtoDataModel.NewsItemParagraph val in list) {
+                    global::ProtoBuf.ProtoWriter.WriteFieldHeader(7, global::ProtoBuf.WireType.String, writer);
+                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(val, writer);
+                    Write(val, writer);
+                    global::ProtoBuf.ProtoWriter.EndSubItem(token, writer);
+                }
+            }
+        }
+        if(obj.bodyParagraphs != null) { // bodyParagraphs
+            List<global::ProtoDataModel.NewsItemParagraph> list = obj.bodyParagraphs;
+            { // bodyParagraphs
+                foreach(global::ProtoDataModel.NewsItemParagraph val in list) {
+                    global::ProtoBuf.ProtoWriter.WriteFieldHeader(8, global::ProtoBuf.WireType.String, writer);
+                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(val, writer);
+                    Write(val, writer);
+                    global::ProtoBuf.ProtoWriter.EndSubItem(token, writer);
+                }
+            }
+        }
+        { // backgroundColor
+            string val = obj.backgroundColor;
+            if (val != null) {
+                global::ProtoBuf.ProtoWriter.WriteFieldHeader(9, global::ProtoBuf.WireType.String, writer);
+                global::ProtoBuf.ProtoWriter.WriteString(val, writer);
+            }
+        }
+        { // textColor
+            string val = obj.textColor;
+            if (val != null) {
+                global::ProtoBuf.ProtoWriter.WriteFieldHeader(10, global::ProtoBuf.WireType.String, writer);
+                global::ProtoBuf.ProtoWriter.WriteString(val, writer);
+            }
+        }
+    }
+    /// <summary>
+    /// Reads fields until the reader reports the end of the current message or sub-item. Passing an
+    /// existing obj fills that instance; passing null creates one when needed. Unlike Write, this
+    /// does not check for subtypes.
+    /// </summary>
+    private static global::ProtoDataModel.NewsItemMessage Read(global::ProtoDataModel.NewsItemMessage obj, global::ProtoBuf.ProtoReader reader)
+    {
+        int field;
+        // Fields may arrive in any order and may repeat. For a repeated single string the last
+        // value wins; a repeated list field keeps appending.
+        while ((field = reader.ReadFieldHeader()) > 0) switch(field) {
+            case 1: // startDate
+            {
+                // The instance is created lazily on the first field seen. Every case repeats this
+                // so that whichever field comes first can create it.
+                if (obj == null) { // startDate
+                    var tmp = new global::ProtoDataModel.NewsItemMessage();
+                    // The new instance is registered with the reader before its fields are filled,
+                    // as the library requires for objects it creates.
+                    global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); // startDate
+                    obj = tmp;
+                }
+                var tmp5 = obj; // startDate
+                string val = reader.ReadString();
+                // A null guard, so that a missing value never clears a field that was already set.
+                if (val != null) tmp5.startDate = val;
+                break;
+            }
+            case 2: // restrictedToLanguages
+            {
+                if (obj == null) { // restrictedToLanguages
+                    var tmp6 = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(tmp6, reader); // restrictedToLanguages
+                    obj = tmp6;
+                }
+                var tmp11 = obj; // restrictedToLanguages
+                // The loop appends to an existing list rather than replacing it. Reading into an
+                // object that already holds items merges with them; it does not overwrite them.
+                List<string> oldVal = tmp11.restrictedToLanguages, newVal = oldVal;
+                if(newVal == null) newVal = new List<string>();
+                int num;
+                // The first element's header was already consumed by ReadFieldHeader, hence
+                // do/while. TryReadFieldHeader consumes the next header only when it has the same
+                // field number. That keeps runs of one field in this loop and leaves any other
+                // header for the outer switch.
+                do {
+                    newVal.Add(reader.ReadString());
+                } while (reader.TryReadFieldHeader(num = reader.FieldNumber));
+                // The property is assigned only when a new list was created. When the list already
+                // existed it was filled in place. If the same field reappears after another field,
+                // this case runs again and appends to that same list.
+                if(!ReferenceEquals(oldVal, newVal)) tmp11.restrictedToLanguages = newVal;
+                break;
+            }
+            case 3: // restrictedToCountries
+            {
+                if (obj == null) { // restrictedToCountries
+                    var tmp12 = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(tmp12, reader); // restrictedToCountries
+                    obj = tmp12;
+                }
+                var tmp17 = obj; // restrictedToCountries
+                List<string> oldVal = tmp17.restrictedToCountries, newVal = oldVal;
+                if(newVal == null) newVal = new List<string>();
+                int num;
+                do {
+                    newVal.Add(reader.ReadString());
+                } while (reader.TryReadFieldHeader(num = reader.FieldNumber));
+                if(!ReferenceEquals(oldVal, newVal)) tmp17.restrictedToCountries = newVal;
+                break;
+            }
+            case 4: // titles
+            {
+                if (obj == null) { // titles
+                    var tmp18 = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(tmp18, reader); // titles
+                    obj = tmp18;
+                }
+                var tmp24 = obj; // titles
+                List<global::ProtoDataModel.KeyValueMessage> oldVal = tmp24.titles, newVal = oldVal;
+                if(newVal == null) newVal = new List<global::ProtoDataModel.KeyValueMessage>();
+                int num;
+                do {
+                    var tmp25 = newVal;
+                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+                    // default is passed so that each nested message becomes a fresh instance,
+                    // created by its own Read, and no previous element is reused.
+                    var tmp30 = Read(default(global::ProtoDataModel.KeyValueMessage), reader);
+                    global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+                    tmp25.Add(tmp30);
+                } while (reader.TryReadFieldHeader(num = reader.FieldNumber));
+                if(!ReferenceEquals(oldVal, newVal)) tmp24.titles = newVal;
+                break;
+            }
+            case 5: // subtitles
+            {
+                if (obj == null) { // subtitles
+                    var tmp31 = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(tmp31, reader); // subtitles
+                    obj = tmp31;
+                }
+                var tmp36 = obj; // subtitles
+                List<global::ProtoDataModel.KeyValueMessage> oldVal = tmp36.subtitles, newVal = oldVal;
+                if(newVal == null) newVal = new List<global::ProtoDataModel.KeyValueMessage>();
+                int num;
+                do {
+                    var tmp37 = newVal;
+                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+                    var tmp42 = Read(default(global::ProtoDataModel.KeyValueMessage), reader);
+                    global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+                    tmp37.Add(tmp42);
+                } while (reader.TryReadFieldHeader(num = reader.FieldNumber));
+                if(!ReferenceEquals(oldVal, newVal)) tmp36.subtitles = newVal;
+                break;
+            }
+            case 6: // newsImage
+            {
+                if (obj == null) { // newsImage
+                    var tmp43 = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(tmp43, reader); // newsImage
+                    obj = tmp43;
+                }
+                var tmp47 = obj; // newsImage
+                string val = reader.ReadString();
+                if (val != null) tmp47.newsImage = val;
+                break;
+            }
+            case 7: // headerParagraphs
+            {
+                if (obj == null) { // headerParagraphs
+                    var tmp48 = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(tmp48, reader); // headerParagraphs
+                    obj = tmp48;
+                }
+                var tmp53 = obj; // headerParagraphs
+                List<global::ProtoDataModel.NewsItemParagraph> oldVal = tmp53.headerParagraphs, newVal = oldVal;
+                if(newVal == null) newVal = new List<global::ProtoDataModel.NewsItemParagraph>();
+                int num;
+                do {
+                    var tmp54 = newVal;
+                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+                    var tmp59 = Read(default(global::ProtoDataModel.NewsItemParagraph), reader);
+                    global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+                    tmp54.Add(tmp59);
+                } while (reader.TryReadFieldHeader(num = reader.FieldNumber));
+                if(!ReferenceEquals(oldVal, newVal)) tmp53.headerParagraphs = newVal;
+                break;
+            }
+            case 8: // bodyParagraphs
+            {
+                if (obj == null) { // bodyParagraphs
+                    var tmp60 = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(tmp60, reader); // bodyParagraphs
+                    obj = tmp60;
+                }
+                var tmp65 = obj; // bodyParagraphs
+                List<global::ProtoDataModel.NewsItemParagraph> oldVal = tmp65.bodyParagraphs, newVal = oldVal;
+                if(newVal == null) newVal = new List<global::ProtoDataModel.NewsItemParagraph>();
+                int num;
+                do {
+                    var tmp66 = newVal;
+                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+                    var tmp71 = Read(default(global::ProtoDataModel.NewsItemParagraph), reader);
+                    global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+                    tmp66.Add(tmp71);
+                } while (reader.TryReadFieldHeader(num = reader.FieldNumber));
+                if(!ReferenceEquals(oldVal, newVal)) tmp65.bodyParagraphs = newVal;
+                break;
+            }
+            case 9: // backgroundColor
+            {
+                if (obj == null) { // backgroundColor
+                    var tmp72 = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(tmp72, reader); // backgroundColor
+                    obj = tmp72;
+                }
+                var tmp76 = obj; // backgroundColor
+                string val = reader.ReadString();
+                if (val != null) tmp76.backgroundColor = val;
+                break;
+            }
+            case 10: // textColor
+            {
+                if (obj == null) { // textColor
+                    var tmp77 = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(tmp77, reader); // textColor
+                    obj = tmp77;
+                }
+                var tmp81 = obj; // textColor
+                string val = reader.ReadString();
+                if (val != null) tmp81.textColor = val;
+                break;
+            }
+            // Unknown field numbers are skipped so that data from a sender with extra fields still
+            // loads. Those fields are lost if the object is written again.
+            default:
+                if(obj == null) { // (nil)
+                    var tmp82 = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(tmp82, reader); // (nil)
+                    obj = tmp82;
+                }
+                reader.SkipField();
+                break;
+        }
+        // A zero-length message reads no fields, so an empty instance is still created here. This
+        // method therefore never returns null.
+        if(obj == null) { // (nil)
+            var tmp83 = new global::ProtoDataModel.NewsItemMessage();
+            global::ProtoBuf.ProtoReader.NoteObject(tmp83, reader); // (nil)
+            obj = tmp83;
+        }
+        return obj;
+    }
+    /// <summary>
+    /// Writes a NewsItemParagraph as fields 1 to 4. The same null, empty-list and ordering rules
+    /// apply as for NewsItemMessage.
+    /// </summary>
+    private static void Write(global::ProtoDataModel.NewsItemParagraph obj, global::ProtoBuf.ProtoWriter writer)
+    {
+        if (!ReferenceEquals(obj.GetType(), typeof(global::ProtoDataModel.NewsItemParagraph))) ThrowUnexpectedSubtype(typeof(global::ProtoDataModel.NewsItemParagraph), obj.GetType());
+        // Each pool entry is its own length-delimited sub-message with field number 1. Null or
+        // empty pools produce no bytes.
+        if(obj.textPool != null) { // textPool
+            List<global::ProtoDataModel.RestrictedItemMessage> list = obj.textPool;
+            { // textPool
+                foreach(global::ProtoDataModel.RestrictedItemMessage val in list) {
+                    global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, writer);
+                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(val, writer);
+                    Write(val, writer);
+                    global::ProtoBuf.ProtoWriter.EndSubItem(token, writer);
+                }
+            }
+        }
+        { // type
+            string val = obj.type;
+            if (val != null) {
+                global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.String, writer);
+                global::ProtoBuf.ProtoWriter.WriteString(val, writer);
+            }
+        }
+        if(obj.styles != null) { // styles
+            List<string> list = obj.styles;
+            { // styles
+                foreach(string val in list) {
+                    global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, writer);
+                    global::ProtoBuf.ProtoWriter.WriteString(val, writer);
+                }
+            }
+        }
+        if(obj.linkPool != null) { // linkPool
+            List<global::ProtoDataModel.RestrictedItemMessage> list = obj.linkPool;
+            { // linkPool
+                foreach(global::ProtoDataModel.RestrictedItemMessage val in list) {
+                    global::ProtoBuf.ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.String, writer);
+                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(val, writer);
+                    Write(val, writer);
+                    global::ProtoBuf.ProtoWriter.EndSubItem(token, writer);
+                }
+            }
+        }
+    }
+    /// <summary>
+    /// Reads a NewsItemParagraph. The rules match the NewsItemMessage reader: lazy creation, lists
+    /// appended in place, unknown fields skipped, and never a null result.
+    /// </summary>
+    private static global::ProtoDataModel.NewsItemParagraph Read(global::ProtoDataModel.NewsItemParagraph obj, global::ProtoBuf.ProtoReader reader)
+    {
+        int field;
+        while ((field = reader.ReadFieldHeader()) > 0) switch(field) {
+            case 1: // textPool
+            {
+                if (obj == null) { // textPool
+                    var tmp = new global::ProtoDataModel.NewsItemParagraph();
+                    global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); // textPool
+                    obj = tmp;
+                }
+                var tmp5 = obj; // textPool
+                // As above, items are appended to an existing textPool, and a new list is assigned
+                // only when there was none.
+                List<global::ProtoDataModel.RestrictedItemMessage> oldVal = tmp5.textPool, newVal = oldVal;
+                if(newVal == null) newVal = new List<global::ProtoDataModel.RestrictedItemMessage>();
+                int num;
+                do {
+                    var tmp6 = newVal;
+                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+                    var tmp11 = Read(default(global::ProtoDataModel.RestrictedItemMessage), reader);
+                    global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+                    tmp6.Add(tmp11);
+                } while (reader.TryReadFieldHeader(num = reader.FieldNumber));
+                if(!ReferenceEquals(oldVal, newVal)) tmp5.textPool = newVal;
+                break;
+            }
+            case 2: // type
+            {
+                if (obj == null) { // type
+                    var tmp12 = new global::ProtoDataModel.NewsItemParagraph();
+                    global::ProtoBuf.ProtoReader.NoteObject(tmp12, reader); // type
+                    obj = tmp12;
+                }
+                var tmp16 = obj; // type
+                string val = reader.ReadString();
+                if (val != null) tmp16.type = val;
+                break;
+            }
+            case 3: // styles
+            {
+                if (obj == null) { // styles
+                    var tmp17 = new global::ProtoDataModel.NewsItemParagraph();
+                    global::ProtoBuf.ProtoReader.NoteObject(tmp17, reader); // styles
+                    obj = tmp17;
+                }
+                var tmp22 = obj; // styles
+                List<string> oldVal = tmp22.styles, newVal = oldVal;
+                if(newVal == null) newVal = new List<string>();
+                int num;
+                do {
+                    newVal.Add(reader.ReadString());
+                } while (reader.TryReadFieldHeader(num = reader.FieldNumber));
+                if(!ReferenceEquals(oldVal, newVal)) tmp22.styles = newVal;
+                break;
+            }
+            case 4: // linkPool
+            {
+                if (obj == null) { // linkPool
+                    var tmp23 = new global::ProtoDataModel.NewsItemParagraph();
+                    global::ProtoBuf.ProtoReader.NoteObject(tmp23, reader); // linkPool
+                    obj = tmp23;
+                }
+                var tmp28 = obj; // linkPool
+                List<global::ProtoDataModel.RestrictedItemMessage> oldVal = tmp28.linkPool, newVal = oldVal;
+                if(newVal == null) newVal = new List<global::ProtoDataModel.RestrictedItemMessage>();
+                int num;
+                do {
+                    var tmp29 = newVal;
+                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+                    var tmp34 = Read(default(global::ProtoDataModel.RestrictedItemMessage), reader);
+                    global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+                    tmp29.Add(tmp34);
+                } while (reader.TryReadFieldHeader(num = reader.FieldNumber));
+                if(!ReferenceEquals(oldVal, newVal)) tmp28.linkPool = newVal;
+                break;
+            }
+            default:
+                if(obj == null) { // (nil)
+                    var tmp35 = new global::ProtoDataModel.NewsItemParagraph();
+                    global::ProtoBuf.ProtoReader.NoteObject(tmp35, reader); // (nil)
+                    obj = tmp35;
+                }
+                reader.SkipField();
+                break;
+        }
+        if(obj == null) { // (nil)
+            var tmp36 = new global::ProtoDataModel.NewsItemParagraph();
+            global::ProtoBuf.ProtoReader.NoteObject(tmp36, reader); // (nil)
+            obj = tmp36;
+        }
+        return obj;
+    }
+    /// <summary>
+    /// Enum members are mapped to wire numbers explicitly, so the numbers in this switch are the
+    /// contract, not the C# enum's own values. Reordering the C# members has no effect on the wire;
+    /// changing a number here does.
+    /// </summary>
+    private static void Write(global::ProtoDataModel.StoreType obj, global::ProtoBuf.ProtoWriter writer)
+    {
+        // The value is wrapped as field 1 with varint encoding. Read takes only the value, so the
+        // caller must already have consumed this header.
+        global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Varint, writer);
+        switch(obj) {
+            case global::ProtoDataModel.StoreType.StoreTypeUnkown:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer);
+                break;
+            case global::ProtoDataModel.StoreType.StoreTypeGoogle:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer);
+                break;
+            case global::ProtoDataModel.StoreType.StoreTypeApple:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)2, writer);
+                break;
+            // A value outside the listed members, for example an integer cast to the enum, throws
+            // instead of being written as a raw number.
+            default:
+                global::ProtoBuf.ProtoWriter.ThrowEnumException(writer, obj);
+                break;
+        }
+    }
+    /// <summary>
+    /// Reads only the varint value. The field header must already have been read by the caller.
+    /// </summary>
+    private static global::ProtoDataModel.StoreType Read(global::ProtoDataModel.StoreType obj, global::ProtoBuf.ProtoReader reader)
+    {
+        // A negative or out-of-range number is not clamped to a default member.
+        int value = reader.ReadInt32();
+        switch(value) {
+            case (int)0: obj = global::ProtoDataModel.StoreType.StoreTypeUnkown; break;
+            case (int)1: obj = global::ProtoDataModel.StoreType.StoreTypeGoogle; break;
+            case (int)2: obj = global::ProtoDataModel.StoreType.StoreTypeApple; break;
+            // An unknown number throws. If the other side adds a new StoreType value, this reader
+            // fails on it until that value is added here too.
+            default:
+                reader.ThrowEnumException(typeof(global::ProtoDataModel.StoreType), value);
+                break;
+        }
+        return obj;
+    }
+    /// <summary>
+    /// Tag has two wire values: 0 for TagHeader and 1 for TagBody. Any other value throws when
+    /// writing.
+    /// </summary>
+    private static void Write(global::ProtoDataModel.Tag obj, global::ProtoBuf.ProtoWriter writer)
+    {
+        global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Varint, writer);
+        switch(obj) {
+            case global::ProtoDataModel.Tag.TagHeader:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer);
+                break;
+            case global::ProtoDataModel.Tag.TagBody:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer);
+                break;
+            default:
+                global::ProtoBuf.ProtoWriter.ThrowEnumException(writer, obj);
+                break;
+        }
+    }
+    /// <summary>
+    /// Any number other than 0 or 1 throws rather than mapping to a default member.
+    /// </summary>
+    private static global::ProtoDataModel.Tag Read(global::ProtoDataModel.Tag obj, global::ProtoBuf.ProtoReader reader)
+    {
+        int value = reader.ReadInt32();
+        switch(value) {
+            case (int)0: obj = global::ProtoDataModel.Tag.TagHeader; break;
+            case (int)1: obj = global::ProtoDataModel.Tag.TagBody; break;
+            default:
+                reader.ThrowEnumException(typeof(global::ProtoDataModel.Tag), value);
+                break;
+        }
+        return obj;
+    }
+    /// <summary>
+    /// ErrorType wire numbers run from 0 to 11 without gaps. A new code has to be added to both
+    /// this switch and the one in Read, with the same number.
+    /// </summary>
+    private static void Write(global::ProtoDataModel.ErrorType obj, global::ProtoBuf.ProtoWriter writer)
+    {
+        global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Varint, writer);
+        // Because 0 is the default varint value, ResponseErrorTypeUnknown is what a zero on the
+        // wire means.
+        switch(obj) {
+            case global::ProtoDataModel.ErrorType.ResponseErrorTypeUnknown:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer);
+                break;
+            case global::ProtoDataModel.ErrorType.ResponseErrorTypeMissingRouteParametersInURI:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer);
+                break;
+            case global::ProtoDataModel.ErrorType.ResponseErrorTypeMissingGETParams:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)2, writer);
+                break;
+            case global::ProtoDataModel.ErrorType.ResponseErrorTypeMismatchedParams:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)3, writer);
+                break;
+            case global::ProtoDataModel.ErrorType.ResponseErrorTypeDatabaseError:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)4, writer);
+                break;
+            case global::ProtoDataModel.ErrorType.ResponseErrorTypeValidationError:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)5, writer);
+                break;
+            case global::ProtoDataModel.ErrorType.ResponseErrorTypeExternalAPIError:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)6, writer);
+                break;
+            case global::ProtoDataModel.ErrorType.ResponseErrorTypeInternalError:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)7, writer);
+                break;
+            case global::ProtoDataModel.ErrorType.ResponseErrorTypeInvalidRoute:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)8, writer);
+                break;
+            case global::ProtoDataModel.ErrorType.ResponseErrorTypeReceiptAlreadyUsed:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)9, writer);
+                break;
+            case global::ProtoDataModel.ErrorType.ResponseErrorTypeResourceNotFound:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)10, writer);
+                break;
+            case global::ProtoDataModel.ErrorType.ResponseErrorTypeDuplicateEntryError:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)11, writer);
+                break;
+            default:
+                global::ProtoBuf.ProtoWriter.ThrowEnumException(writer, obj);
+                break;
+        }
+    }
+    /// <summary>
+    /// A code above 11 from a newer server throws here; it does not fall back to
+    /// ResponseErrorTypeUnknown.
+    /// </summary>
+    private static global::ProtoDataModel.ErrorType Read(global::ProtoDataModel.ErrorType obj, global::ProtoBuf.ProtoReader reader)
+    {
+        int value = reader.ReadInt32();
+        switch(value) {
+            case (int)0: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeUnknown; break;
+            case (int)1: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeMissingRouteParametersInURI; break;
+            case (int)2: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeMissingGETParams; break;
+            case (int)3: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeMismatchedParams; break;
+            case (int)4: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeDatabaseError; break;
+            case (int)5: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeValidationError; break;
+            case (int)6: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeExternalAPIError; break;
+            case (int)7: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeInternalError; break;
+            case (int)8: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeInvalidRoute; break;
+            case (int)9: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeReceiptAlreadyUsed; break;
+            case (int)10: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeResourceNotFound; break;
+            case (int)11: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeDuplicateEntryError; break;
+            default:
+                reader.ThrowEnumException(typeof(global::ProtoDataModel.ErrorType), value);
+                break;
+        }
+        return obj;
+    }
+    /// <summary>
+    /// AuthIdType wire numbers run from 0 to 3. Write and Read must keep the same mapping.
+    /// </summary>
+    private static void Write(global::ProtoDataModel.AuthIdType obj, global::ProtoBuf.ProtoWriter writer)
+    {
+        global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Varint, writer);
+        switch(obj) {
+            case global::ProtoDataModel.AuthIdType.AuthIdTypeOfflinePremium:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer);
+                break;
+            case global::ProtoDataModel.AuthIdType.AuthIdTypeOfflineStreaming:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer);
+                break;
+            case global::ProtoDataModel.AuthIdType.AuthIdTypeDevice:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)2, writer);
+                break;
+            case global::ProtoDataModel.AuthIdType.AuthIdTypeDistribution:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)3, writer);
+                break;
+            default:
+                global::ProtoBuf.ProtoWriter.ThrowEnumException(writer, obj);
+                break;
+        }
+    }
+    /// <summary>
+    /// Numbers 0 to 3 map one-to-one to the members listed; anything else throws.
+    /// </summary>
+    private static global::ProtoDataModel.AuthIdType Read(global::ProtoDataModel.AuthIdType obj, global::ProtoBuf.ProtoReader reader)
+    {
+        int value = reader.ReadInt32();
+        switch(value) {
+            case (int)0: obj = global::ProtoDataModel.AuthIdType.AuthIdTypeOfflinePremium; break;
+            case (int)1: obj = global::ProtoDataModel.AuthIdType.AuthIdTypeOfflineStreaming; break;
+            case (int)2: obj = global::ProtoDataModel.AuthIdType.AuthIdTypeDevice; break;
+            case (int)3: obj = global::ProtoDataModel.AuthIdType.AuthIdTypeDistribution; break;
+            default:
+                reader.ThrowEnumException(typeof(global::ProtoDataModel.AuthIdType), value);
+                break;
+        }
+        return obj;
+    }
+    /// <summary>
+    /// StoreProductContentType has two wire values: 0 for StoreProductContentTypeTitle and 1 for
+    /// StoreProductContentTypeDescription.
+    /// </summary>
+    private static void Write(global::ProtoDataModel.StoreProductContentType obj, global::ProtoBuf.ProtoWriter writer)
+    {
+        global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Varint, writer);
+        switch(obj) {
+            case global::ProtoDataModel.StoreProductContentType.StoreProductContentTypeTitle:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer);
+                break;
+            case global::ProtoDataModel.StoreProductContentType.StoreProductContentTypeDescription:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer);
+                break;
+            default:
+                global::ProtoBuf.ProtoWriter.ThrowEnumException(writer, obj);
+                break;
+        }
+    }
+    private static global::ProtoDataModel.StoreProductContentType Read(global::ProtoDataModel.StoreProductContentType obj, global::ProtoBuf.ProtoReader reader)
+    {
+        int value = reader.ReadInt32();
+        switch(value) {
+            case (int)0: obj = global::ProtoDataModel.StoreProductContentType.StoreProductContentTypeTitle; break;
+            case (int)1: obj = global::ProtoDataModel.StoreProductContentType.StoreProductContentTypeDescription; break;
+            default:
+                reader.ThrowEnumException(typeof(global::ProtoDataModel.StoreProductContentType), value);
+                break;
+        }
+        return obj;
+    }
+    /// <summary>
+    /// StoreProductDescriptionType wire numbers follow the member order listed, from Small as 0 to
+    /// Full as 3. Inserting a member in the middle would change the meaning of numbers already
+    /// stored.
+    /// </summary>
+    private static void Write(global::ProtoDataModel.StoreProductDescriptionType obj, global::ProtoBuf.ProtoWriter writer)
+    {
+        global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Varint, writer);
+        switch(obj) {
+            case global::ProtoDataModel.StoreProductDescriptionType.StoreProductDescriptionSmall:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer);
+                break;
+            case global::ProtoDataModel.StoreProductDescriptionType.StoreProductDescriptionMedium:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer);
+                break;
+            case global::ProtoDataModel.StoreProductDescriptionType.StoreProductDescriptionLarge:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)2, writer);
+                break;
+            case global::ProtoDataModel.StoreProductDescriptionType.StoreProductDescriptionFull:
+                global::ProtoBuf.ProtoWriter.WriteInt32((int)3, writer);
+                break;
+            default:
+                global::ProtoBuf.ProtoWriter.ThrowEnumException(writer, obj);
+                break;
+        }
+    }
+    /// <summary>
+    /// Numbers outside 0 to 3 throw rather than mapping to the nearest size.
+    /// </summary>
+    private static global::ProtoDataModel.StoreProductDescriptionType Read(global::ProtoDataModel.StoreProductDescriptionType obj, global::ProtoBuf.ProtoReader reader)
+    {
+        int value = reader.ReadInt32();
+        switch(value) {
+            case (int)0: obj = global::ProtoDataModel.StoreProductDescriptionType.StoreProductDescriptionSmall; break;
+            case (int)1: obj = global::ProtoDataModel.StoreProductDescriptionType.StoreProductDescriptionMedium; break;
+            case (int)2: obj = global::ProtoDataModel.StoreProductDescriptionType.StoreProductDescriptionLarge; break;
+            case (int)3: obj = global::ProtoDataModel.StoreProductDescriptionType.StoreProductDescriptionFull; break;
+            default:
+                reader.ThrowEnumException(typeof(global::ProtoDataModel.StoreProductDescriptionType), value);
+                break;
+        }
+        return obj;
+    }
+    /// <summary>
+    /// Maps a type to the key this serializer uses to dispatch to the matching Read and Write pair.
+    /// </summary>
+    protected override int GetKeyImpl(System.Type type)
+    {
+		int key;
+		if(knownTypes.TryGetValue(type, out key)) return key;
+        // -1 tells the base model that this serializer does not handle the type.
+        return -1;
+    }
+}

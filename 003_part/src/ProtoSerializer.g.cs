@@ -1,0 +1,546 @@
+using ProtoBuf;
+using ProtoBuf.Meta;
+using ProtoBuf.Serializers;
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
+{
+    private static global::ProtoDataModel.StoreProductIdsMessage Read(global::ProtoDataModel.StoreProductIdsMessage value, global::ProtoBuf.ProtoReader source)
+    {
+        global::ProtoDataModel.StoreType _storeType = default(global::ProtoDataModel.StoreType);
+        int num;
+        while ((num = source.ReadFieldHeader()) > 0)
+        {
+            switch (num)
+            {
+                default:
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.StoreProductIdsMessage(), source);
+                    source.SkipField();
+                    break;
+                case 1: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.StoreProductIdsMessage(), source);
+                    global::ProtoDataModel.StoreProductIdsMessage __this = value;
+                    var tmp = __this.productIds;
+                    var oldVal = tmp;
+                    if (tmp == null)
+                    {
+                        tmp = new global::System.Collections.Generic.List<global::System.String>();
+                    }
+                    var fieldNumber = source.FieldNumber;
+                    do
+                    {
+                        tmp.Add(source.ReadString());
+                    } while (source.TryReadFieldHeader(fieldNumber));
+                    if ((object)oldVal != (object)tmp) __this.productIds = tmp;
+                    break;
+                }
+                case 2: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.StoreProductIdsMessage(), source);
+                    global::ProtoDataModel.StoreProductIdsMessage __this = value;
+                    int enumVal = source.ReadInt32();
+                    switch (enumVal)
+                    {
+                        case ((int)0):
+                            _storeType = ((global::ProtoDataModel.StoreType)0);
+                            break;
+                        case ((int)1):
+                            _storeType = ((global::ProtoDataModel.StoreType)1);
+                            break;
+                        case ((int)2):
+                            _storeType = ((global::ProtoDataModel.StoreType)2);
+                            break;
+                        default:
+                            source.ThrowEnumException(typeof(global::ProtoDataModel.StoreType), enumVal);
+                            break;
+                    }
+                    __this.storeType = _storeType;
+                    break;
+                }
+            }
+        }
+        if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.StoreProductIdsMessage(), source);
+        return value;
+    }
+    private static void Write(global::ProtoDataModel.PurchasedPuzzlesMessage value, global::ProtoBuf.ProtoWriter dest)
+    {
+        if (value.GetType()!=typeof(global::ProtoDataModel.PurchasedPuzzlesMessage)) TypeModel.ThrowUnexpectedSubtype(typeof(global::ProtoDataModel.PurchasedPuzzlesMessage), value.GetType());
+        var tmpItems = value.puzzles;
+        if (tmpItems != null)
+            foreach (var tmpItem in tmpItems)
+            {
+                ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(tmpItem, dest);
+                Write(tmpItem, dest);
+                ProtoBuf.ProtoWriter.EndSubItem(token, dest);
+            }
+        int tmp = value.newCoinsBalance;
+        ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, dest);
+        ProtoBuf.ProtoWriter.WriteInt32(tmp, dest);
+    }
+    private static global::ProtoDataModel.PurchasedPuzzlesMessage Read(global::ProtoDataModel.PurchasedPuzzlesMessage value, global::ProtoBuf.ProtoReader source)
+    {
+        int num;
+        while ((num = source.ReadFieldHeader()) > 0)
+        {
+            switch (num)
+            {
+                default:
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PurchasedPuzzlesMessage(), source);
+                    source.SkipField();
+                    break;
+                case 1: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PurchasedPuzzlesMessage(), source);
+                    global::ProtoDataModel.PurchasedPuzzlesMessage __this = value;
+                    var tmp = __this.puzzles;
+                    var oldVal = tmp;
+                    if (tmp == null)
+                    {
+                        tmp = new global::System.Collections.Generic.List<global::ProtoDataModel.PuzzleMessage>();
+                    }
+                    var fieldNumber = source.FieldNumber;
+                    do
+                    {
+                        var obj = tmp;
+                        ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(source);
+                        var tmpItem = Read(default(global::ProtoDataModel.PuzzleMessage), source);
+                        ProtoBuf.ProtoReader.EndSubItem(token, source);
+                        obj.Add(tmpItem);
+                    } while (source.TryReadFieldHeader(fieldNumber));
+                    if ((object)oldVal != (object)tmp) __this.puzzles = tmp;
+                    break;
+                }
+                case 2: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PurchasedPuzzlesMessage(), source);
+                    global::ProtoDataModel.PurchasedPuzzlesMessage __this = value;
+                    __this.newCoinsBalance = source.ReadInt32();
+                    break;
+                }
+            }
+        }
+        if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PurchasedPuzzlesMessage(), source);
+        return value;
+    }
+    private static void Write(global::ProtoDataModel.PromoItemMessage value, global::ProtoBuf.ProtoWriter dest)
+    {
+        if (value.GetType()!=typeof(global::ProtoDataModel.PromoItemMessage)) TypeModel.ThrowUnexpectedSubtype(typeof(global::ProtoDataModel.PromoItemMessage), value.GetType());
+        var tmpItem = value.id;
+        if (tmpItem != null)
+        {
+            ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
+            ProtoBuf.ProtoWriter.WriteString(tmpItem, dest);
+        }
+        int tmpItem0 = value.price;
+        ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, dest);
+        ProtoBuf.ProtoWriter.WriteInt32(tmpItem0, dest);
+        var tmpItems = value.descriptions;
+        if (tmpItems != null)
+            foreach (var tmpItem1 in tmpItems)
+            {
+                ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.String, dest);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(tmpItem1, dest);
+                Write(tmpItem1, dest);
+                ProtoBuf.ProtoWriter.EndSubItem(token, dest);
+            }
+        var tmpItem2 = value.promoImage;
+        if (tmpItem2 != null)
+        {
+            ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.String, dest);
+            ProtoBuf.ProtoWriter.WriteString(tmpItem2, dest);
+        }
+        var tmpItems0 = value.puzzles;
+        if (tmpItems0 != null)
+            foreach (var tmpItem3 in tmpItems0)
+            {
+                ProtoBuf.ProtoWriter.WriteFieldHeader(5, ProtoBuf.WireType.String, dest);
+                ProtoBuf.ProtoWriter.WriteString(tmpItem3, dest);
+            }
+        int tmpItem4 = value.accumulatedPrice;
+        ProtoBuf.ProtoWriter.WriteFieldHeader(6, ProtoBuf.WireType.Variant, dest);
+        ProtoBuf.ProtoWriter.WriteInt32(tmpItem4, dest);
+        int tmpItem5 = value.savings;
+        ProtoBuf.ProtoWriter.WriteFieldHeader(7, ProtoBuf.WireType.Variant, dest);
+        ProtoBuf.ProtoWriter.WriteInt32(tmpItem5, dest);
+        int tmpItem6 = value.discount;
+        ProtoBuf.ProtoWriter.WriteFieldHeader(8, ProtoBuf.WireType.Variant, dest);
+        ProtoBuf.ProtoWriter.WriteInt32(tmpItem6, dest);
+        var tmpItem7 = value.startDate;
+        if (tmpItem7 != null)
+        {
+            ProtoBuf.ProtoWriter.WriteFieldHeader(9, ProtoBuf.WireType.String, dest);
+            ProtoBuf.ProtoWriter.WriteString(tmpItem7, dest);
+        }
+        var tmpItems1 = value.subdescriptions;
+        if (tmpItems1 != null)
+            foreach (var tmpItem8 in tmpItems1)
+            {
+                ProtoBuf.ProtoWriter.WriteFieldHeader(10, ProtoBuf.WireType.String, dest);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(tmpItem8, dest);
+                Write(tmpItem8, dest);
+                ProtoBuf.ProtoWriter.EndSubItem(token, dest);
+            }
+    }
+    private static global::ProtoDataModel.PromoItemMessage Read(global::ProtoDataModel.PromoItemMessage value, global::ProtoBuf.ProtoReader source)
+    {
+        int num;
+        while ((num = source.ReadFieldHeader()) > 0)
+        {
+            switch (num)
+            {
+                default:
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
+                    source.SkipField();
+                    break;
+                case 1: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
+                    global::ProtoDataModel.PromoItemMessage __this = value;
+                    var tmpItem = source.ReadString();
+                    if (tmpItem != null)
+                        __this.id = tmpItem;
+                    break;
+                }
+                case 2: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
+                    global::ProtoDataModel.PromoItemMessage __this = value;
+                    __this.price = source.ReadInt32();
+                    break;
+                }
+                case 3: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
+                    global::ProtoDataModel.PromoItemMessage __this = value;
+                    var tmp = __this.descriptions;
+                    var oldVal = tmp;
+                    if (tmp == null)
+                    {
+                        tmp = new global::System.Collections.Generic.List<global::ProtoDataModel.KeyValueMessage>();
+                    }
+                    var fieldNumber = source.FieldNumber;
+                    do
+                    {
+                        var obj = tmp;
+                        ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(source);
+                        var tmpItem = Read(default(global::ProtoDataModel.KeyValueMessage), source);
+                        ProtoBuf.ProtoReader.EndSubItem(token, source);
+                        obj.Add(tmpItem);
+                    } while (source.TryReadFieldHeader(fieldNumber));
+                    if ((object)oldVal != (object)tmp) __this.descriptions = tmp;
+                    break;
+                }
+                case 4: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
+                    global::ProtoDataModel.PromoItemMessage __this = value;
+                    var tmpItem0 = source.ReadString();
+                    if (tmpItem0 != null)
+                        __this.promoImage = tmpItem0;
+                    break;
+                }
+                case 5: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
+                    global::ProtoDataModel.PromoItemMessage __this = value;
+                    var tmp = __this.puzzles;
+                    var oldVal = tmp;
+                    if (tmp == null)
+                    {
+                        tmp = new global::System.Collections.Generic.List<global::System.String>();
+                    }
+                    var fieldNumber = source.FieldNumber;
+                    do
+                    {
+                        tmp.Add(source.ReadString());
+                    } while (source.TryReadFieldHeader(fieldNumber));
+                    if ((object)oldVal != (object)tmp) __this.puzzles = tmp;
+                    break;
+                }
+                case 6: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
+                    global::ProtoDataModel.PromoItemMessage __this = value;
+                    __this.accumulatedPrice = source.ReadInt32();
+                    break;
+                }
+                case 7: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
+                    global::ProtoDataModel.PromoItemMessage __this = value;
+                    __this.savings = source.ReadInt32();
+                    break;
+                }
+                case 8: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
+                    global::ProtoDataModel.PromoItemMessage __this = value;
+                    __this.discount = source.ReadInt32();
+                    break;
+                }
+                case 9: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
+                    global::ProtoDataModel.PromoItemMessage __this = value;
+                    var tmpItem1 = source.ReadString();
+                    if (tmpItem1 != null)
+                        __this.startDate = tmpItem1;
+                    break;
+                }
+                case 10: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
+                    global::ProtoDataModel.PromoItemMessage __this = value;
+                    var tmp = __this.subdescriptions;
+                    var oldVal = tmp;
+                    if (tmp == null)
+                    {
+                        tmp = new global::System.Collections.Generic.List<global::ProtoDataModel.KeyValueMessage>();
+                    }
+                    var fieldNumber = source.FieldNumber;
+                    do
+                    {
+                        var obj = tmp;
+                        ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(source);
+                        var tmpItem = Read(default(global::ProtoDataModel.KeyValueMessage), source);
+                        ProtoBuf.ProtoReader.EndSubItem(token, source);
+                        obj.Add(tmpItem);
+                    } while (source.TryReadFieldHeader(fieldNumber));
+                    if ((object)oldVal != (object)tmp) __this.subdescriptions = tmp;
+                    break;
+                }
+            }
+        }
+        if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
+        return value;
+    }
+    private static void Write(global::ProtoDataModel.CategoryMessage value, global::ProtoBuf.ProtoWriter dest)
+    {
+        if (value.GetType()!=typeof(global::ProtoDataModel.CategoryMessage)) TypeModel.ThrowUnexpectedSubtype(typeof(global::ProtoDataModel.CategoryMessage), value.GetType());
+        var tmpItem = value.id;
+        if (tmpItem != null)
+        {
+            ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
+            ProtoBuf.ProtoWriter.WriteString(tmpItem, dest);
+        }
+        var tmpItems = value.names;
+        if (tmpItems != null)
+            foreach (var tmpItem0 in tmpItems)
+            {
+                ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, dest);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(tmpItem0, dest);
+                Write(tmpItem0, dest);
+                ProtoBuf.ProtoWriter.EndSubItem(token, dest);
+            }
+    }
+    private static global::ProtoDataModel.CategoryMessage Read(global::ProtoDataModel.CategoryMessage value, global::ProtoBuf.ProtoReader source)
+    {
+        int num;
+        while ((num = source.ReadFieldHeader()) > 0)
+        {
+            switch (num)
+            {
+                default:
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.CategoryMessage(), source);
+                    source.SkipField();
+                    break;
+                case 1: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.CategoryMessage(), source);
+                    global::ProtoDataModel.CategoryMessage __this = value;
+                    var tmpItem = source.ReadString();
+                    if (tmpItem != null)
+                        __this.id = tmpItem;
+                    break;
+                }
+                case 2: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.CategoryMessage(), source);
+                    global::ProtoDataModel.CategoryMessage __this = value;
+                    var tmp = __this.names;
+                    var oldVal = tmp;
+                    if (tmp == null)
+                    {
+                        tmp = new global::System.Collections.Generic.List<global::ProtoDataModel.KeyValueMessage>();
+                    }
+                    var fieldNumber = source.FieldNumber;
+                    do
+                    {
+                        var obj = tmp;
+                        ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(source);
+                        var tmpItem = Read(default(global::ProtoDataModel.KeyValueMessage), source);
+                        ProtoBuf.ProtoReader.EndSubItem(token, source);
+                        obj.Add(tmpItem);
+                    } while (source.TryReadFieldHeader(fieldNumber));
+                    if ((object)oldVal != (object)tmp) __this.names = tmp;
+                    break;
+                }
+            }
+        }
+        if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.CategoryMessage(), source);
+        return value;
+    }
+    private static void Write(global::ProtoDataModel.KeyValueMessage value, global::ProtoBuf.ProtoWriter dest)
+    {
+        if (value.GetType()!=typeof(global::ProtoDataModel.KeyValueMessage)) TypeModel.ThrowUnexpectedSubtype(typeof(global::ProtoDataModel.KeyValueMessage), value.GetType());
+        var tmpItem = value.key;
+        if (tmpItem != null)
+        {
+            ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
+            ProtoBuf.ProtoWriter.WriteString(tmpItem, dest);
+        }
+        var tmp = value.value;
+        if (tmp != null)
+        {
+            ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, dest);
+            ProtoBuf.ProtoWriter.WriteString(tmp, dest);
+        }
+    }
+    private static global::ProtoDataModel.KeyValueMessage Read(global::ProtoDataModel.KeyValueMessage value, global::ProtoBuf.ProtoReader source)
+    {
+        int num;
+        while ((num = source.ReadFieldHeader()) > 0)
+        {
+            switch (num)
+            {
+                default:
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.KeyValueMessage(), source);
+                    source.SkipField();
+                    break;
+                case 1: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.KeyValueMessage(), source);
+                    global::ProtoDataModel.KeyValueMessage __this = value;
+                    var tmpItem = source.ReadString();
+                    if (tmpItem != null)
+                        __this.key = tmpItem;
+                    break;
+                }
+                case 2: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.KeyValueMessage(), source);
+                    global::ProtoDataModel.KeyValueMessage __this = value;
+                    var tmp = source.ReadString();
+                    if (tmp != null)
+                        __this.value = tmp;
+                    break;
+                }
+            }
+        }
+        if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.KeyValueMessage(), source);
+        return value;
+    }
+    private static void Write(global::ProtoDataModel.WrappedKeyValueMessage value, global::ProtoBuf.ProtoWriter dest)
+    {
+        if (value.GetType()!=typeof(global::ProtoDataModel.WrappedKeyValueMessage)) TypeModel.ThrowUnexpectedSubtype(typeof(global::ProtoDataModel.WrappedKeyValueMessage), value.GetType());
+        var tmpItem = value.key;
+        if (tmpItem != null)
+        {
+            ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
+            ProtoBuf.ProtoWriter.WriteString(tmpItem, dest);
+        }
+        var tmpItems = value.value;
+        if (tmpItems != null)
+            foreach (var tmpItem0 in tmpItems)
+            {
+                ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, dest);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(tmpItem0, dest);
+                Write(tmpItem0, dest);
+                ProtoBuf.ProtoWriter.EndSubItem(token, dest);
+            }
+    }
+    private static global::ProtoDataModel.WrappedKeyValueMessage Read(global::ProtoDataModel.WrappedKeyValueMessage value, global::ProtoBuf.ProtoReader source)
+    {
+        int num;
+        while ((num = source.ReadFieldHeader()) > 0)
+        {
+            switch (num)
+            {
+                default:
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.WrappedKeyValueMessage(), source);
+                    source.SkipField();
+                    break;
+                case 1: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.WrappedKeyValueMessage(), source);
+                    global::ProtoDataModel.WrappedKeyValueMessage __this = value;
+                    var tmpItem = source.ReadString();
+                    if (tmpItem != null)
+                        __this.key = tmpItem;
+                    break;
+                }
+                case 2: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.WrappedKeyValueMessage(), source);
+                    global::ProtoDataModel.WrappedKeyValueMessage __this = value;
+                    var tmp = __this.value;
+                    var oldVal = tmp;
+                    if (tmp == null)
+                    {
+                        tmp = new global::System.Collections.Generic.List<global::ProtoDataModel.KeyValueMessage>();
+                    }
+                    var fieldNumber = source.FieldNumber;
+                    do
+                    {
+                        var obj = tmp;
+                        ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(source);
+                        var tmpItem = Read(default(global::ProtoDataModel.KeyValueMessage), source);
+                        ProtoBuf.ProtoReader.EndSubItem(token, source);
+                        obj.Add(tmpItem);
+                    } while (source.TryReadFieldHeader(fieldNumber));
+                    if ((object)oldVal != (object)tmp) __this.value = tmp;
+                    break;
+                }
+            }
+        }
+        if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.WrappedKeyValueMessage(), source);
+        return value;
+    }
+    private static void Write(global::ProtoDataModel.StoreProductContentMessage value, global::ProtoBuf.ProtoWriter dest)
+    {
+        if (value.GetType()!=typeof(global::ProtoDataModel.StoreProductContentMessage)) TypeModel.ThrowUnexpectedSubtype(typeof(global::ProtoDataModel.StoreProductContentMessage), value.GetType());
+        var tmp = value.type;
+        ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
+        switch (tmp)
+        {
+            case ((global::ProtoDataModel.StoreProductContentType)0):
+                ProtoBuf.ProtoWriter.WriteInt32(0, dest);
+                break;
+            case ((global::ProtoDataModel.StoreProductContentType)1):
+                ProtoBuf.ProtoWriter.WriteInt32(1, dest);
+                break;
+            default:
+                ProtoBuf.ProtoWriter.ThrowEnumException(dest, tmp);
+                break;
+        }
+        int tmp0 = value.quantity;
+        ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, dest);
+        ProtoBuf.ProtoWriter.WriteInt32(tmp0, dest);
+    }
+    private static global::ProtoDataModel.StoreProductContentMessage Read(global::ProtoDataModel.StoreProductContentMessage value, global::ProtoBuf.ProtoReader source)
+    {
+        global::ProtoDataModel.StoreProductContentType _type = default(global::ProtoDataModel.StoreProductContentType);
+        int num;
+        while ((num = source.ReadFieldHeader()) > 0)
+        {
+            switch (num)
+            {
+                default:
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.StoreProductContentMessage(), source);
+                    source.SkipField();
+                    break;
+                case 1: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.StoreProductContentMessage(), source);
+                    global::ProtoDataModel.StoreProductContentMessage __this = value;
+                    int enumVal = source.ReadInt32();
+                    switch (enumVal)
+                    {
+                        case ((int)0):
+                            _type = ((global::ProtoDataModel.StoreProductContentType)0);
+                            break;
+                        case ((int)1):
+                            _type = ((global::ProtoDataModel.StoreProductContentType)1);
+                            break;
+                        default:
+                            source.ThrowEnumException(typeof(global::ProtoDataModel.StoreProductContentType), enumVal);
+                            break;
+                    }
+                    __this.type = _type;
+                    break;
+                }
+                case 2: {
+                    if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.StoreProductContentMessage(), source);
+                    global::ProtoDataModel.StoreProductContentMessage __this = value;
+                    __this.quantity = source.ReadInt32();
+                    break;
+                }
+            }
+        }
+        if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.StoreProductContentMessage(), source);
+        return value;
+    }
+}

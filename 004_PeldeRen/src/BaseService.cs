@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.Net.Security;
+using System.Runtime.Remoting;
+using System.Security.Authentication;
+using ProtoBuf;
+using ProtoDataModel;
+
+namespace PeldeRen
+{
+
+    /// <summary>
+    /// Base class for all services providing access the service layer of the web server.
+    /// </summary>
+    public abstract class BaseService
+    {
+
+        #region Fields
+
+        protected Serializer serializer;
+        protected Transport transport;
+
+        protected ClientDeviceType clientDevice;
+        protected ClientVersion clientVersion;
+
+        #endregion
+
+        #region Constructors
+
+        protected BaseService()
+        {
+        }
+
+        #endregion
+
+        #region Error Handling
+
+        /// <summary>
+        /// Precondition: responseStream is seekable. The failed parse moved its position, so it is
+        /// rewound before being read as an ErrorMessage.
+        /// </summary>
+        protected void handleError(Stream responseStream)
+        {
+
+            responseStream.Position = 0;
+            ErrorMessage message = serializer.deserializeFromStream<ErrorMessage>(responseStream);
+
+            // We got an exception, let's handle it appropriately
+            switch (message.type)
+            {
+                case ErrorType.AUTHENTICATION: throw new AuthenticationException(message.message);
+                case ErrorType.NOTENOUGHFUNDS: throw new InsufficientFundsException(message.message);
+                case ErrorType.RECEIPTINVALID: throw new ReceiptNotValidException(message.message);
+                case ErrorType.SERVER: throw new ServerException(message.message);
+                case ErrorType.RECEIPTALREADYREDEEMED: throw new ReceiptAlreadyRedeemedException(message.message);
+                case ErrorType.OFFEREXPIRED: throw new OfferExpiredException(message.message);
+                case ErrorType.ENTITYALREADYOWNED: throw new EntityAlreadyOwnedException(message.message);
+                case ErrorType.ENTITYNOTFOUND: throw new EntityNotFoundException(message.message);
+                case ErrorType.UPDATEREQUIRED: throw new UpdateRequiredException(message.message);
+                case ErrorType.USERBANNED: throw createUserBlockedException(message);
+                case ErrorType.USERSUSPENDED: throw createUserBlockedException(message);
+                // An unmapped error type returns without throwing, so the calling service method
+                // returns null.
+                default: break;
+            }
+        }
+
+        /// <summary>
+        /// Accepts a server certificate only when validation reported no SSL policy errors.
+        /// </summary>
+        protected bool
+    AcceptAllCertificates(object sender, System.Security.Cryptography.X509Certificates.X509Certificate certification, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
+        {
+            return sslPolicyErrors == SslPolicyErrors.None;
+        } 
+
+        /// <summary>
+        /// Builds the detailed exception only when "reason", "authIdType" and "authId" are all
+        /// present; otherwise only the message is kept.
+        /// </summary>
+        private UserBlockedException createUserBlockedException(ErrorMessage message)
+        {
+            UserBlockedReason r = UserBlockedReason.BAD_LANGUAGE;
+            AuthIdType a = AuthIdType.APPID_INTEGRATION;
+            String s = "";
+
+            bool haveReason = false;
+            bool haveA = false;
+            bool haveS = false;
+
+            // Keys are compared case-sensitively; if a key repeats, its last value wins.
+            foreach (KeyValueMessage pair in message.data)
+            {
+                if (pair.key.Equals("reason"))
+                {
+                    // Parsing ignores letter case but throws ArgumentException for a name that is
+                    // not a member of the enum.
+                    r = (UserBlockedReason)Enum.Parse(typeof(UserBlockedReason), pair.value, true);
+                    haveReason = true;
+                }
+                else if (pair.key.Equals("authIdType"))
+                {
+                    a = (AuthIdType)Enum.Parse(typeof(AuthIdType), pair.value, true);
+                    haveA = true;
+                }
+                else if (pair.key.Equals("authId"))
+                {
+                    s = pair.value;
+                    haveS = true;
+                }
+            }
+
+            if (haveReason && haveA && haveS)
+            {
+                return new UserBlockedException(message.message, r, a, s);
+            }
+
+            // You know it was wrong somehow, but we have not enough data to give you our top class exception.
+            return new UserBlockedException(message.message);
+        }
+
+        #endregion
+    }
+
+}
