@@ -17,8 +17,8 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
         if (obj.GetType() != typeof(ErrorMessage))
             ThrowUnexpectedSubtype(typeof(ErrorMessage), obj.GetType());
 
-        // The type field is written even for Generic (0), so the reader always sees it; omitting
-        // it would still read back as Generic because the reader starts from the enum's default.
+        // The type field is written even for RECEIPT_INVALID (0), so the reader always sees it; omitting
+        // it would still read back as RECEIPT_INVALID because the reader starts from the enum's default.
         ProtoWriter.WriteFieldHeader(1, WireType.Variant, dest);
         ErrorType type = obj.type;
         // The wire numbers are fixed here rather than taken from the enum's values, so reordering
@@ -26,40 +26,40 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
         // here and in Read.
         switch (type)
         {
-            case ErrorType.Generic:
+            case ErrorType.RECEIPT_INVALID:
                 ProtoWriter.WriteInt32(0, dest);
                 break;
-            case ErrorType.PlayerNotRegistered:
+            case ErrorType.INSUFFICIENT_FUNDS:
                 ProtoWriter.WriteInt32(1, dest);
                 break;
-            case ErrorType.InvalidAccessToken:
+            case ErrorType.NOT_AUTHORIZED:
                 ProtoWriter.WriteInt32(2, dest);
                 break;
-            case ErrorType.DatabaseConnectionError:
+            case ErrorType.INTERNAL_SERVER_ERROR:
                 ProtoWriter.WriteInt32(3, dest);
                 break;
-            case ErrorType.DatabaseTransactionError:
+            case ErrorType.RECEIPT_ALREADY_REDEEMED:
                 ProtoWriter.WriteInt32(4, dest);
                 break;
-            case ErrorType.DatabaseExecutionError:
+            case ErrorType.OFFER_EXPIRED:
                 ProtoWriter.WriteInt32(5, dest);
                 break;
-            case ErrorType.PlayerBanned:
+            case ErrorType.ENTITY_ALREADY_OWNED:
                 ProtoWriter.WriteInt32(6, dest);
                 break;
-            case ErrorType.ValuesMismatch:
+            case ErrorType.ENTITY_NOT_FOUND:
                 ProtoWriter.WriteInt32(7, dest);
                 break;
-            case ErrorType.MissingParameters:
+            case ErrorType.UPDATE_REQUIRED:
                 ProtoWriter.WriteInt32(8, dest);
                 break;
-            case ErrorType.InvalidParameters:
+            case ErrorType.USER_MOVED:
                 ProtoWriter.WriteInt32(9, dest);
                 break;
-            case ErrorType.InvalidSocialNetwork:
+            case ErrorType.USER_DEACTIVATED:
                 ProtoWriter.WriteInt32(10, dest);
                 break;
-            case ErrorType.InvalidRoute:
+            case ErrorType.EXTERNAL_SERVICE_UNAVAILABLE:
                 ProtoWriter.WriteInt32(11, dest);
                 break;
             default:
@@ -193,40 +193,40 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                 switch (value)
                 {
                     case 0:
-                        errorType = ErrorType.Generic;
+                        errorType = ErrorType.RECEIPT_INVALID;
                         break;
                     case 1:
-                        errorType = ErrorType.PlayerNotRegistered;
+                        errorType = ErrorType.INSUFFICIENT_FUNDS;
                         break;
                     case 2:
-                        errorType = ErrorType.InvalidAccessToken;
+                        errorType = ErrorType.NOT_AUTHORIZED;
                         break;
                     case 3:
-                        errorType = ErrorType.DatabaseConnectionError;
+                        errorType = ErrorType.INTERNAL_SERVER_ERROR;
                         break;
                     case 4:
-                        errorType = ErrorType.DatabaseTransactionError;
+                        errorType = ErrorType.RECEIPT_ALREADY_REDEEMED;
                         break;
                     case 5:
-                        errorType = ErrorType.DatabaseExecutionError;
+                        errorType = ErrorType.OFFER_EXPIRED;
                         break;
                     case 6:
-                        errorType = ErrorType.PlayerBanned;
+                        errorType = ErrorType.ENTITY_ALREADY_OWNED;
                         break;
                     case 7:
-                        errorType = ErrorType.ValuesMismatch;
+                        errorType = ErrorType.ENTITY_NOT_FOUND;
                         break;
                     case 8:
-                        errorType = ErrorType.MissingParameters;
+                        errorType = ErrorType.UPDATE_REQUIRED;
                         break;
                     case 9:
-                        errorType = ErrorType.InvalidParameters;
+                        errorType = ErrorType.USER_MOVED;
                         break;
                     case 10:
-                        errorType = ErrorType.InvalidSocialNetwork;
+                        errorType = ErrorType.USER_DEACTIVATED;
                         break;
                     case 11:
-                        errorType = ErrorType.InvalidRoute;
+                        errorType = ErrorType.EXTERNAL_SERVICE_UNAVAILABLE;
                         break;
                     default:
                         source.ThrowEnumException(typeof (ErrorType), value);
@@ -650,7 +650,7 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
             ProtoWriter.WriteFieldHeader(2, WireType.String, dest);
             ProtoWriter.WriteString(obj.accessToken, dest);
         }
-        // The auth type is always written, so a reader can tell DeviceUniqueId (0) from a field
+        // The auth type is always written, so a reader can tell TEMP (0) from a field
         // that was never sent only by this presence.
         ProtoWriter.WriteFieldHeader(3, WireType.Variant, dest);
         AuthIdType authIdType = obj.authIdType;
@@ -658,16 +658,16 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
         // AuthIdType member needs a case here and in Read.
         switch (authIdType)
         {
-            case AuthIdType.DeviceUniqueId:
+            case AuthIdType.TEMP:
                 ProtoWriter.WriteInt32(0, dest);
                 break;
-            case AuthIdType.GameCenter:
+            case AuthIdType.GAMECENTER:
                 ProtoWriter.WriteInt32(1, dest);
                 break;
-            case AuthIdType.GooglePlay:
+            case AuthIdType.GOOGLE:
                 ProtoWriter.WriteInt32(2, dest);
                 break;
-            case AuthIdType.Facebook:
+            case AuthIdType.AMAZON:
                 ProtoWriter.WriteInt32(3, dest);
                 break;
             default:
@@ -719,16 +719,16 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                         switch (value)
                         {
                             case 0:
-                                authIdType = AuthIdType.DeviceUniqueId;
+                                authIdType = AuthIdType.TEMP;
                                 break;
                             case 1:
-                                authIdType = AuthIdType.GameCenter;
+                                authIdType = AuthIdType.GAMECENTER;
                                 break;
                             case 2:
-                                authIdType = AuthIdType.GooglePlay;
+                                authIdType = AuthIdType.GOOGLE;
                                 break;
                             case 3:
-                                authIdType = AuthIdType.Facebook;
+                                authIdType = AuthIdType.AMAZON;
                                 break;
                             default:
                                 source.ThrowEnumException(typeof (AuthIdType), value);
@@ -796,20 +796,20 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
             }
         }
         // The store type follows the ids; field order on the wire does not matter to a protobuf
-        // reader, but it is always present, even for AppStore (0).
+        // reader, but it is always present, even for APPSTORE (0).
         ProtoWriter.WriteFieldHeader(2, WireType.Variant, dest);
         StoreType storeType = obj.storeType;
-        // AppStore, GooglePlay and Amazon are fixed to 0, 1 and 2 on the wire; a new StoreType
+        // APPSTORE, PLAYSTORE and AMAZONSTORE are fixed to 0, 1 and 2 on the wire; a new StoreType
         // member needs its own case here.
         switch (storeType)
         {
-            case StoreType.AppStore:
+            case StoreType.APPSTORE:
                 ProtoWriter.WriteInt32(0, dest);
                 break;
-            case StoreType.GooglePlay:
+            case StoreType.PLAYSTORE:
                 ProtoWriter.WriteInt32(1, dest);
                 break;
-            case StoreType.Amazon:
+            case StoreType.AMAZONSTORE:
                 ProtoWriter.WriteInt32(2, dest);
                 break;
             default:

@@ -479,15 +479,15 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
     {
         // The value is wrapped as field 1 with varint encoding. Read takes only the value, so the
         // caller must already have consumed this header.
-        global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Varint, writer);
+        global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, writer);
         switch(obj) {
-            case global::ProtoDataModel.StoreType.StoreTypeUnkown:
+            case global::ProtoDataModel.StoreType.APPSTORE:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer);
                 break;
-            case global::ProtoDataModel.StoreType.StoreTypeGoogle:
+            case global::ProtoDataModel.StoreType.PLAYSTORE:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer);
                 break;
-            case global::ProtoDataModel.StoreType.StoreTypeApple:
+            case global::ProtoDataModel.StoreType.AMAZONSTORE:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)2, writer);
                 break;
             // A value outside the listed members, for example an integer cast to the enum, throws
@@ -505,9 +505,9 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
         // A negative or out-of-range number is not clamped to a default member.
         int value = reader.ReadInt32();
         switch(value) {
-            case (int)0: obj = global::ProtoDataModel.StoreType.StoreTypeUnkown; break;
-            case (int)1: obj = global::ProtoDataModel.StoreType.StoreTypeGoogle; break;
-            case (int)2: obj = global::ProtoDataModel.StoreType.StoreTypeApple; break;
+            case (int)0: obj = global::ProtoDataModel.StoreType.APPSTORE; break;
+            case (int)1: obj = global::ProtoDataModel.StoreType.PLAYSTORE; break;
+            case (int)2: obj = global::ProtoDataModel.StoreType.AMAZONSTORE; break;
             // An unknown number throws. If the other side adds a new StoreType value, this reader
             // fails on it until that value is added here too.
             default:
@@ -517,17 +517,17 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
         return obj;
     }
     /// <summary>
-    /// Tag has two wire values: 0 for TagHeader and 1 for TagBody. Any other value throws when
+    /// Tag has two wire values: 0 for NEW and 1 for SALE. Any other value throws when
     /// writing.
     /// </summary>
     private static void Write(global::ProtoDataModel.Tag obj, global::ProtoBuf.ProtoWriter writer)
     {
-        global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Varint, writer);
+        global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, writer);
         switch(obj) {
-            case global::ProtoDataModel.Tag.TagHeader:
+            case global::ProtoDataModel.Tag.NEW:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer);
                 break;
-            case global::ProtoDataModel.Tag.TagBody:
+            case global::ProtoDataModel.Tag.SALE:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer);
                 break;
             default:
@@ -542,8 +542,8 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
     {
         int value = reader.ReadInt32();
         switch(value) {
-            case (int)0: obj = global::ProtoDataModel.Tag.TagHeader; break;
-            case (int)1: obj = global::ProtoDataModel.Tag.TagBody; break;
+            case (int)0: obj = global::ProtoDataModel.Tag.NEW; break;
+            case (int)1: obj = global::ProtoDataModel.Tag.SALE; break;
             default:
                 reader.ThrowEnumException(typeof(global::ProtoDataModel.Tag), value);
                 break;
@@ -556,44 +556,44 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
     /// </summary>
     private static void Write(global::ProtoDataModel.ErrorType obj, global::ProtoBuf.ProtoWriter writer)
     {
-        global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Varint, writer);
-        // Because 0 is the default varint value, ResponseErrorTypeUnknown is what a zero on the
+        global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, writer);
+        // Because 0 is the default varint value, RECEIPT_INVALID is what a zero on the
         // wire means.
         switch(obj) {
-            case global::ProtoDataModel.ErrorType.ResponseErrorTypeUnknown:
+            case global::ProtoDataModel.ErrorType.RECEIPT_INVALID:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer);
                 break;
-            case global::ProtoDataModel.ErrorType.ResponseErrorTypeMissingRouteParametersInURI:
+            case global::ProtoDataModel.ErrorType.INSUFFICIENT_FUNDS:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer);
                 break;
-            case global::ProtoDataModel.ErrorType.ResponseErrorTypeMissingGETParams:
+            case global::ProtoDataModel.ErrorType.NOT_AUTHORIZED:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)2, writer);
                 break;
-            case global::ProtoDataModel.ErrorType.ResponseErrorTypeMismatchedParams:
+            case global::ProtoDataModel.ErrorType.INTERNAL_SERVER_ERROR:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)3, writer);
                 break;
-            case global::ProtoDataModel.ErrorType.ResponseErrorTypeDatabaseError:
+            case global::ProtoDataModel.ErrorType.RECEIPT_ALREADY_REDEEMED:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)4, writer);
                 break;
-            case global::ProtoDataModel.ErrorType.ResponseErrorTypeValidationError:
+            case global::ProtoDataModel.ErrorType.OFFER_EXPIRED:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)5, writer);
                 break;
-            case global::ProtoDataModel.ErrorType.ResponseErrorTypeExternalAPIError:
+            case global::ProtoDataModel.ErrorType.ENTITY_ALREADY_OWNED:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)6, writer);
                 break;
-            case global::ProtoDataModel.ErrorType.ResponseErrorTypeInternalError:
+            case global::ProtoDataModel.ErrorType.ENTITY_NOT_FOUND:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)7, writer);
                 break;
-            case global::ProtoDataModel.ErrorType.ResponseErrorTypeInvalidRoute:
+            case global::ProtoDataModel.ErrorType.UPDATE_REQUIRED:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)8, writer);
                 break;
-            case global::ProtoDataModel.ErrorType.ResponseErrorTypeReceiptAlreadyUsed:
+            case global::ProtoDataModel.ErrorType.USER_MOVED:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)9, writer);
                 break;
-            case global::ProtoDataModel.ErrorType.ResponseErrorTypeResourceNotFound:
+            case global::ProtoDataModel.ErrorType.USER_DEACTIVATED:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)10, writer);
                 break;
-            case global::ProtoDataModel.ErrorType.ResponseErrorTypeDuplicateEntryError:
+            case global::ProtoDataModel.ErrorType.EXTERNAL_SERVICE_UNAVAILABLE:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)11, writer);
                 break;
             default:
@@ -603,24 +603,24 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
     }
     /// <summary>
     /// A code above 11 from a newer server throws here; it does not fall back to
-    /// ResponseErrorTypeUnknown.
+    /// RECEIPT_INVALID.
     /// </summary>
     private static global::ProtoDataModel.ErrorType Read(global::ProtoDataModel.ErrorType obj, global::ProtoBuf.ProtoReader reader)
     {
         int value = reader.ReadInt32();
         switch(value) {
-            case (int)0: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeUnknown; break;
-            case (int)1: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeMissingRouteParametersInURI; break;
-            case (int)2: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeMissingGETParams; break;
-            case (int)3: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeMismatchedParams; break;
-            case (int)4: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeDatabaseError; break;
-            case (int)5: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeValidationError; break;
-            case (int)6: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeExternalAPIError; break;
-            case (int)7: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeInternalError; break;
-            case (int)8: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeInvalidRoute; break;
-            case (int)9: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeReceiptAlreadyUsed; break;
-            case (int)10: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeResourceNotFound; break;
-            case (int)11: obj = global::ProtoDataModel.ErrorType.ResponseErrorTypeDuplicateEntryError; break;
+            case (int)0: obj = global::ProtoDataModel.ErrorType.RECEIPT_INVALID; break;
+            case (int)1: obj = global::ProtoDataModel.ErrorType.INSUFFICIENT_FUNDS; break;
+            case (int)2: obj = global::ProtoDataModel.ErrorType.NOT_AUTHORIZED; break;
+            case (int)3: obj = global::ProtoDataModel.ErrorType.INTERNAL_SERVER_ERROR; break;
+            case (int)4: obj = global::ProtoDataModel.ErrorType.RECEIPT_ALREADY_REDEEMED; break;
+            case (int)5: obj = global::ProtoDataModel.ErrorType.OFFER_EXPIRED; break;
+            case (int)6: obj = global::ProtoDataModel.ErrorType.ENTITY_ALREADY_OWNED; break;
+            case (int)7: obj = global::ProtoDataModel.ErrorType.ENTITY_NOT_FOUND; break;
+            case (int)8: obj = global::ProtoDataModel.ErrorType.UPDATE_REQUIRED; break;
+            case (int)9: obj = global::ProtoDataModel.ErrorType.USER_MOVED; break;
+            case (int)10: obj = global::ProtoDataModel.ErrorType.USER_DEACTIVATED; break;
+            case (int)11: obj = global::ProtoDataModel.ErrorType.EXTERNAL_SERVICE_UNAVAILABLE; break;
             default:
                 reader.ThrowEnumException(typeof(global::ProtoDataModel.ErrorType), value);
                 break;
@@ -632,18 +632,18 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
     /// </summary>
     private static void Write(global::ProtoDataModel.AuthIdType obj, global::ProtoBuf.ProtoWriter writer)
     {
-        global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Varint, writer);
+        global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, writer);
         switch(obj) {
-            case global::ProtoDataModel.AuthIdType.AuthIdTypeOfflinePremium:
+            case global::ProtoDataModel.AuthIdType.TEMP:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer);
                 break;
-            case global::ProtoDataModel.AuthIdType.AuthIdTypeOfflineStreaming:
+            case global::ProtoDataModel.AuthIdType.GAMECENTER:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer);
                 break;
-            case global::ProtoDataModel.AuthIdType.AuthIdTypeDevice:
+            case global::ProtoDataModel.AuthIdType.GOOGLE:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)2, writer);
                 break;
-            case global::ProtoDataModel.AuthIdType.AuthIdTypeDistribution:
+            case global::ProtoDataModel.AuthIdType.AMAZON:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)3, writer);
                 break;
             default:
@@ -658,10 +658,10 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
     {
         int value = reader.ReadInt32();
         switch(value) {
-            case (int)0: obj = global::ProtoDataModel.AuthIdType.AuthIdTypeOfflinePremium; break;
-            case (int)1: obj = global::ProtoDataModel.AuthIdType.AuthIdTypeOfflineStreaming; break;
-            case (int)2: obj = global::ProtoDataModel.AuthIdType.AuthIdTypeDevice; break;
-            case (int)3: obj = global::ProtoDataModel.AuthIdType.AuthIdTypeDistribution; break;
+            case (int)0: obj = global::ProtoDataModel.AuthIdType.TEMP; break;
+            case (int)1: obj = global::ProtoDataModel.AuthIdType.GAMECENTER; break;
+            case (int)2: obj = global::ProtoDataModel.AuthIdType.GOOGLE; break;
+            case (int)3: obj = global::ProtoDataModel.AuthIdType.AMAZON; break;
             default:
                 reader.ThrowEnumException(typeof(global::ProtoDataModel.AuthIdType), value);
                 break;
@@ -669,17 +669,17 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
         return obj;
     }
     /// <summary>
-    /// StoreProductContentType has two wire values: 0 for StoreProductContentTypeTitle and 1 for
-    /// StoreProductContentTypeDescription.
+    /// StoreProductContentType has two wire values: 0 for COINS and 1 for
+    /// SILVER_COINS.
     /// </summary>
     private static void Write(global::ProtoDataModel.StoreProductContentType obj, global::ProtoBuf.ProtoWriter writer)
     {
-        global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Varint, writer);
+        global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, writer);
         switch(obj) {
-            case global::ProtoDataModel.StoreProductContentType.StoreProductContentTypeTitle:
+            case global::ProtoDataModel.StoreProductContentType.COINS:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer);
                 break;
-            case global::ProtoDataModel.StoreProductContentType.StoreProductContentTypeDescription:
+            case global::ProtoDataModel.StoreProductContentType.SILVER_COINS:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer);
                 break;
             default:
@@ -691,8 +691,8 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
     {
         int value = reader.ReadInt32();
         switch(value) {
-            case (int)0: obj = global::ProtoDataModel.StoreProductContentType.StoreProductContentTypeTitle; break;
-            case (int)1: obj = global::ProtoDataModel.StoreProductContentType.StoreProductContentTypeDescription; break;
+            case (int)0: obj = global::ProtoDataModel.StoreProductContentType.COINS; break;
+            case (int)1: obj = global::ProtoDataModel.StoreProductContentType.SILVER_COINS; break;
             default:
                 reader.ThrowEnumException(typeof(global::ProtoDataModel.StoreProductContentType), value);
                 break;
@@ -700,24 +700,24 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
         return obj;
     }
     /// <summary>
-    /// StoreProductDescriptionType wire numbers follow the member order listed, from Small as 0 to
-    /// Full as 3. Inserting a member in the middle would change the meaning of numbers already
+    /// StoreProductDescriptionType wire numbers follow the member order listed, from TOP_MESSAGE as 0 to
+    /// REWARD_TOTAL as 3. Inserting a member in the middle would change the meaning of numbers already
     /// stored.
     /// </summary>
     private static void Write(global::ProtoDataModel.StoreProductDescriptionType obj, global::ProtoBuf.ProtoWriter writer)
     {
-        global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Varint, writer);
+        global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, writer);
         switch(obj) {
-            case global::ProtoDataModel.StoreProductDescriptionType.StoreProductDescriptionSmall:
+            case global::ProtoDataModel.StoreProductDescriptionType.TOP_MESSAGE:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer);
                 break;
-            case global::ProtoDataModel.StoreProductDescriptionType.StoreProductDescriptionMedium:
+            case global::ProtoDataModel.StoreProductDescriptionType.REWARD_BASE:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer);
                 break;
-            case global::ProtoDataModel.StoreProductDescriptionType.StoreProductDescriptionLarge:
+            case global::ProtoDataModel.StoreProductDescriptionType.REWARD_BONUS:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)2, writer);
                 break;
-            case global::ProtoDataModel.StoreProductDescriptionType.StoreProductDescriptionFull:
+            case global::ProtoDataModel.StoreProductDescriptionType.REWARD_TOTAL:
                 global::ProtoBuf.ProtoWriter.WriteInt32((int)3, writer);
                 break;
             default:
@@ -732,10 +732,10 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
     {
         int value = reader.ReadInt32();
         switch(value) {
-            case (int)0: obj = global::ProtoDataModel.StoreProductDescriptionType.StoreProductDescriptionSmall; break;
-            case (int)1: obj = global::ProtoDataModel.StoreProductDescriptionType.StoreProductDescriptionMedium; break;
-            case (int)2: obj = global::ProtoDataModel.StoreProductDescriptionType.StoreProductDescriptionLarge; break;
-            case (int)3: obj = global::ProtoDataModel.StoreProductDescriptionType.StoreProductDescriptionFull; break;
+            case (int)0: obj = global::ProtoDataModel.StoreProductDescriptionType.TOP_MESSAGE; break;
+            case (int)1: obj = global::ProtoDataModel.StoreProductDescriptionType.REWARD_BASE; break;
+            case (int)2: obj = global::ProtoDataModel.StoreProductDescriptionType.REWARD_BONUS; break;
+            case (int)3: obj = global::ProtoDataModel.StoreProductDescriptionType.REWARD_TOTAL; break;
             default:
                 reader.ThrowEnumException(typeof(global::ProtoDataModel.StoreProductDescriptionType), value);
                 break;

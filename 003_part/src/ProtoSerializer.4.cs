@@ -9,7 +9,7 @@ public sealed partial class ProtoSerializer : TypeModel
     /// Writes value using the conversion chosen by key. Each key must name the same type here and
     /// in Deserialize, or data written under one key is read back as another type.
     /// </summary>
-    protected internal override void Serialize(int key, object value, ProtoWriter dest)
+    protected override void Serialize(int key, object value, ProtoWriter dest)
     { 
     // A key outside 0 to 39 matches no case, so nothing is written and no error is raised.
     switch(key){
@@ -62,7 +62,7 @@ public sealed partial class ProtoSerializer : TypeModel
     /// Reads one value of the type chosen by key. A non-null value is passed on to the matching
     /// Read overload.
     /// </summary>
-    protected internal override object Deserialize(int key, object value, ProtoReader source)
+    protected override object Deserialize(int key, object value, ProtoReader source)
     { 
     // Keys 1 to 33 cast to reference types, so a null value passes through the cast unchanged.
     switch(key){

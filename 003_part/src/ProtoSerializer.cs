@@ -228,7 +228,7 @@ public sealed partial class ProtoSerializer : TypeModel
 			ProtoWriter.WriteFieldHeader(2, WireType.String, writer);
 			ProtoWriter.WriteString(message.signature, writer);
 		}
-		// The store type is written on every call, even for GooglePlay (0), so the receiver always
+		// The store type is written on every call, even for APPSTORE (0), so the receiver always
 		// sees field 3; unlike the strings it has no null or default check.
 		ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer);
 		// Enum values are mapped explicitly to wire numbers 0, 1 and 2, so reordering StoreType
@@ -236,13 +236,13 @@ public sealed partial class ProtoSerializer : TypeModel
 		// added.
 		switch (message.type)
 		{
-		case StoreType.GooglePlay:
+		case StoreType.APPSTORE:
 			ProtoWriter.WriteInt32(0, writer);
 			break;
-		case StoreType.AppStore:
+		case StoreType.PLAYSTORE:
 			ProtoWriter.WriteInt32(1, writer);
 			break;
-		case StoreType.Amazon:
+		case StoreType.AMAZONSTORE:
 			ProtoWriter.WriteInt32(2, writer);
 			break;
 		default:
@@ -355,7 +355,7 @@ public sealed partial class ProtoSerializer : TypeModel
 						}
 						ReceiptMessage target = message;
 						int raw = reader.ReadInt32();
-						// Raw value 0 maps to GooglePlay, 1 to AppStore and 2 to Amazon, mirroring
+						// Raw value 0 maps to APPSTORE, 1 to PLAYSTORE and 2 to AMAZONSTORE, mirroring
 						// the write mapping; any other value throws rather than storing an
 						// undefined enum.
 						if (raw != 0)
@@ -368,17 +368,17 @@ public sealed partial class ProtoSerializer : TypeModel
 								}
 								else
 								{
-									type = StoreType.Amazon;
+									type = StoreType.AMAZONSTORE;
 								}
 							}
 							else
 							{
-								type = StoreType.AppStore;
+								type = StoreType.PLAYSTORE;
 							}
 						}
 						else
 						{
-							type = StoreType.GooglePlay;
+							type = StoreType.APPSTORE;
 						}
 						target.type = type;
 					}
@@ -609,14 +609,14 @@ public sealed partial class ProtoSerializer : TypeModel
 			foreach (Tag tag in message.tags)
 			{
 				ProtoWriter.WriteFieldHeader(12, WireType.Variant, writer);
-				// Same explicit mapping as StoreType: New is 0 and Hot is 1 on the wire; any other
+				// Same explicit mapping as StoreType: NEW is 0 and SALE is 1 on the wire; any other
 				// Tag value throws instead of writing an unknown number.
 				switch (tag)
 				{
-				case Tag.New:
+				case Tag.NEW:
 					ProtoWriter.WriteInt32(0, writer);
 					break;
-				case Tag.Hot:
+				case Tag.SALE:
 					ProtoWriter.WriteInt32(1, writer);
 					break;
 				default:
@@ -873,12 +873,12 @@ public sealed partial class ProtoSerializer : TypeModel
 							}
 							else
 							{
-								tag = Tag.Hot;
+								tag = Tag.SALE;
 							}
 						}
 						else
 						{
-							tag = Tag.New;
+							tag = Tag.NEW;
 						}
 						current.Add(tag);
 					}
@@ -901,12 +901,12 @@ public sealed partial class ProtoSerializer : TypeModel
 							}
 							else
 							{
-								tag = Tag.Hot;
+								tag = Tag.SALE;
 							}
 						}
 						else
 						{
-							tag = Tag.New;
+							tag = Tag.NEW;
 						}
 						current.Add(tag);
 					}

@@ -48,17 +48,17 @@ namespace PeldeRen
             // We got an exception, let's handle it appropriately
             switch (message.type)
             {
-                case ErrorType.AUTHENTICATION: throw new AuthenticationException(message.message);
-                case ErrorType.NOTENOUGHFUNDS: throw new InsufficientFundsException(message.message);
-                case ErrorType.RECEIPTINVALID: throw new ReceiptNotValidException(message.message);
-                case ErrorType.SERVER: throw new ServerException(message.message);
-                case ErrorType.RECEIPTALREADYREDEEMED: throw new ReceiptAlreadyRedeemedException(message.message);
-                case ErrorType.OFFEREXPIRED: throw new OfferExpiredException(message.message);
-                case ErrorType.ENTITYALREADYOWNED: throw new EntityAlreadyOwnedException(message.message);
-                case ErrorType.ENTITYNOTFOUND: throw new EntityNotFoundException(message.message);
-                case ErrorType.UPDATEREQUIRED: throw new UpdateRequiredException(message.message);
-                case ErrorType.USERBANNED: throw createUserBlockedException(message);
-                case ErrorType.USERSUSPENDED: throw createUserBlockedException(message);
+                case ErrorType.NOT_AUTHORIZED: throw new AuthenticationException(message.message);
+                case ErrorType.INSUFFICIENT_FUNDS: throw new InsufficientFundsException(message.message);
+                case ErrorType.RECEIPT_INVALID: throw new ReceiptNotValidException(message.message);
+                case ErrorType.INTERNAL_SERVER_ERROR: throw new ServerException(message.message);
+                case ErrorType.RECEIPT_ALREADY_REDEEMED: throw new ReceiptAlreadyRedeemedException(message.message);
+                case ErrorType.OFFER_EXPIRED: throw new OfferExpiredException(message.message);
+                case ErrorType.ENTITY_ALREADY_OWNED: throw new EntityAlreadyOwnedException(message.message);
+                case ErrorType.ENTITY_NOT_FOUND: throw new EntityNotFoundException(message.message);
+                case ErrorType.UPDATE_REQUIRED: throw new UpdateRequiredException(message.message);
+                case ErrorType.USER_DEACTIVATED: throw createUserBlockedException(message);
+                case ErrorType.USER_MOVED: throw createUserBlockedException(message);
                 // An unmapped error type returns without throwing, so the calling service method
                 // returns null.
                 default: break;
@@ -80,8 +80,8 @@ namespace PeldeRen
         /// </summary>
         private UserBlockedException createUserBlockedException(ErrorMessage message)
         {
-            UserBlockedReason r = UserBlockedReason.BAD_LANGUAGE;
-            AuthIdType a = AuthIdType.APPID_INTEGRATION;
+            UserBlockedReason r = UserBlockedReason.DEACTIVATED;
+            AuthIdType a = AuthIdType.TEMP;
             String s = "";
 
             bool haveReason = false;

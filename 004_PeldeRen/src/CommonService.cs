@@ -14,9 +14,9 @@ namespace PeldeRen
         #region Constructors
 
         /// <summary>
-        /// Defaults to localhost:8081 over HTTPS, as an ANDROID client of VERSION_1.
+        /// Defaults to localhost:8081 over HTTPS, as an ANDROID_SMALL client of V1_0.
         /// </summary>
-        public CommonService() : this("localhost", 8081, ClientDeviceType.ANDROID, ClientVersion.VERSION_1)
+        public CommonService() : this("localhost", 8081, ClientDeviceType.ANDROID_SMALL, ClientVersion.V1_0)
         {
         }
 

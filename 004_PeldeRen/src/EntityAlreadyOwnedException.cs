@@ -11,7 +11,7 @@ namespace PeldeRen
         public EntityAlreadyOwnedException() { }
 
         /// <summary>
-        /// handleError uses this constructor for ErrorType.ENTITYALREADYOWNED, passing the server's
+        /// handleError uses this constructor for ErrorType.ENTITY_ALREADY_OWNED, passing the server's
         /// message.
         /// </summary>
         public EntityAlreadyOwnedException(string message)

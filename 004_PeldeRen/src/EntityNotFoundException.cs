@@ -11,7 +11,7 @@ namespace PeldeRen
         public EntityNotFoundException() { }
 
         /// <summary>
-        /// handleError uses this constructor for ErrorType.ENTITYNOTFOUND, passing the server's
+        /// handleError uses this constructor for ErrorType.ENTITY_NOT_FOUND, passing the server's
         /// message.
         /// </summary>
         public EntityNotFoundException(string message)

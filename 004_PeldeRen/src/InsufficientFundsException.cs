@@ -12,7 +12,7 @@ namespace PeldeRen
         public InsufficientFundsException() { }
 
         /// <summary>
-        /// handleError uses this constructor for ErrorType.NOTENOUGHFUNDS, passing the server's
+        /// handleError uses this constructor for ErrorType.INSUFFICIENT_FUNDS, passing the server's
         /// message text.
         /// </summary>
         public InsufficientFundsException(string message)

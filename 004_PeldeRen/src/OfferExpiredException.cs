@@ -11,7 +11,7 @@ namespace PeldeRen
         public OfferExpiredException() { }
 
         /// <summary>
-        /// handleError uses this constructor for ErrorType.OFFEREXPIRED, passing the server's
+        /// handleError uses this constructor for ErrorType.OFFER_EXPIRED, passing the server's
         /// message.
         /// </summary>
         public OfferExpiredException(string message)

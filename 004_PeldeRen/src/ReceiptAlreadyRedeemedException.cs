@@ -11,7 +11,7 @@ namespace PeldeRen
         public ReceiptAlreadyRedeemedException() { }
 
         /// <summary>
-        /// handleError uses this constructor for ErrorType.RECEIPTALREADYREDEEMED, passing the
+        /// handleError uses this constructor for ErrorType.RECEIPT_ALREADY_REDEEMED, passing the
         /// server's message text.
         /// </summary>
         public ReceiptAlreadyRedeemedException(string message)

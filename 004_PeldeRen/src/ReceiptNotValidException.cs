@@ -9,7 +9,7 @@ namespace PeldeRen
     public class ReceiptNotValidException : ApplicationException
     {
         /// <summary>
-        /// handleError throws this, with the server's message, for ErrorType.RECEIPTINVALID.
+        /// handleError throws this, with the server's message, for ErrorType.RECEIPT_INVALID.
         /// </summary>
         public ReceiptNotValidException() { }
 

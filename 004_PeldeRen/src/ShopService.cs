@@ -16,9 +16,9 @@ namespace PeldeRen
         #region Constructors
 
         /// <summary>
-        /// Defaults to localhost:8081 over HTTPS, as an ANDROID client of VERSION_1.
+        /// Defaults to localhost:8081 over HTTPS, as an ANDROID_SMALL client of V1_0.
         /// </summary>
-        public ShopService() : this("localhost", 8081, ClientDeviceType.ANDROID, ClientVersion.VERSION_1)
+        public ShopService() : this("localhost", 8081, ClientDeviceType.ANDROID_SMALL, ClientVersion.V1_0)
         {
         }
 
@@ -72,7 +72,7 @@ namespace PeldeRen
             }
             catch(ProtoException)
             {
-                // Server errors such as NOTENOUGHFUNDS or ENTITYALREADYOWNED surface here as
+                // Server errors such as INSUFFICIENT_FUNDS or ENTITY_ALREADY_OWNED surface here as
                 // InsufficientFundsException or EntityAlreadyOwnedException.
                 handleError(responseStream);
             }
@@ -110,7 +110,7 @@ namespace PeldeRen
             }
             catch(ProtoException)
             {
-                // Server errors such as NOTENOUGHFUNDS or OFFEREXPIRED surface here as the
+                // Server errors such as INSUFFICIENT_FUNDS or OFFER_EXPIRED surface here as the
                 // matching exceptions.
                 handleError(responseStream);
             }
@@ -154,7 +154,7 @@ namespace PeldeRen
             }
             catch(ProtoException)
             {
-                // RECEIPTINVALID and RECEIPTALREADYREDEEMED come back through here as
+                // RECEIPT_INVALID and RECEIPT_ALREADY_REDEEMED come back through here as
                 // ReceiptNotValidException and ReceiptAlreadyRedeemedException.
                 handleError(responseStream);
             }
@@ -180,8 +180,8 @@ namespace PeldeRen
             Dictionary<String, String> parameters = new Dictionary<String, String>();
             parameters.Add("clientVersion", "" + clientVersion);
 
-            // GET, so for VERSION_1 the URL ends
-            // "/services/secure/getNewGoogleDeveloperPayload?clientVersion=VERSION_1".
+            // GET, so for V1_0 the URL ends
+            // "/services/secure/getNewGoogleDeveloperPayload?clientVersion=V1_0".
             Stream responseStream = transport.sendRequest("services/secure/getNewGoogleDeveloperPayload", "GET", parameters, credentials);
             DeveloperPayloadMessage developerPayloadMessage = null;
 
@@ -216,8 +216,8 @@ namespace PeldeRen
             parameters.Add("language", language);
             parameters.Add("country", country);
 
-            // Example query for ANDROID, VERSION_1, "en", "DE":
-            // "?device=ANDROID&clientVersion=VERSION_1&language=en&country=DE", in the
+            // Example query for ANDROID_SMALL, V1_0, "en", "DE":
+            // "?device=ANDROID_SMALL&clientVersion=V1_0&language=en&country=DE", in the
             // dictionary's enumeration order.
             Stream responseStream = transport.sendRequest("services/secure/getCombinedInfo", "GET", parameters, credentials);
             CombinedInfoMessage combinedInfo = null;

@@ -13,7 +13,7 @@ namespace PeldeRen
         public UpdateRequiredException() { }
 
         /// <summary>
-        /// handleError uses this constructor for ErrorType.UPDATEREQUIRED, passing the server's
+        /// handleError uses this constructor for ErrorType.UPDATE_REQUIRED, passing the server's
         /// message text.
         /// </summary>
         public UpdateRequiredException(string message)

@@ -75,7 +75,7 @@ namespace PeldeRen
 			// headers like any other credentials.
 			get
 			{
-				return new UserCredentials(ProtoDataModel.AuthIdType.APPID_INTEGRATION, "anonymous", "anonymous");
+				return new UserCredentials(ProtoDataModel.AuthIdType.TEMP, "anonymous", "anonymous");
 			}
 		}
 		

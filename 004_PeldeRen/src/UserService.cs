@@ -16,9 +16,9 @@ namespace PeldeRen
         #region Constructors
 
         /// <summary>
-        /// Defaults to localhost:8081 over HTTPS, as an ANDROID client of VERSION_1.
+        /// Defaults to localhost:8081 over HTTPS, as an ANDROID_SMALL client of V1_0.
         /// </summary>
-        public UserService() : this("localhost", 8081, ClientDeviceType.ANDROID, ClientVersion.VERSION_1)
+        public UserService() : this("localhost", 8081, ClientDeviceType.ANDROID_SMALL, ClientVersion.V1_0)
         {
         }
 
@@ -56,7 +56,7 @@ namespace PeldeRen
         {
 
             Dictionary<String, String> parameters = new Dictionary<String, String>();
-            // Enums are sent as their member names, e.g. "VERSION_1"; a null authId is sent as
+            // Enums are sent as their member names, e.g. "V1_0"; a null authId is sent as
             // "authId=".
             parameters.Add("clientVersion", "" + clientVersion);
             parameters.Add("authId", authId);
