@@ -88,7 +88,9 @@ namespace PeldeRen
             bool haveA = false;
             bool haveS = false;
 
-            // Keys are compared case-sensitively; if a key repeats, its last value wins.
+            // Keys are compared case-sensitively; if a key repeats, its last value wins. data is
+            // optional and null when the error carried none.
+            if (message.data != null)
             foreach (KeyValueMessage pair in message.data)
             {
                 if (pair.key.Equals("reason"))
