@@ -1,0 +1,87 @@
+// Part of the Unity engine stand-in: the host's side (the player's part), used only by example/ and the tests.
+//
+// Host API:
+//   EngineHost.RegisterScene(string name, Action builder)  SceneManager.LoadScene(name) runs the builder at the end of
+//       the frame, after destroying the objects not kept by DontDestroyOnLoad; then every serialized field the builder left
+//       unset (public or [SerializeField] fields of the new scripts) gets what a scene file would give it: a blank object
+//       of the field's type named after the field (components on a new child object), empty arrays and lists, "" for
+//       strings; only then Awake/OnEnable run, Start in the next frame.
+//   EngineHost.LoadScene(string name)       loads a scene at once (the same steps).
+//   EngineHost.AssetProvider                Func<string path, Type type, Object>: asked by Resources.Load for what is not
+//       a file under the resources folder (PUZZLE_RESOURCES_DIR, default the nearest 001_CydeRio/Resources upward).
+//   EngineHost.CreatePrefab(string name)    a game object kept outside the scene (never active, never found, kept across
+//       scene loads) to build prefabs on; Object.Instantiate copies it into the scene.
+//   EngineHost.RunFrame() / RunFrames(int n) / RunSeconds(float seconds)
+//       run frames of FrameDelta simulated seconds (default 1/60): fixed updates, Start, Update, invokes, coroutines,
+//       LateUpdate, end-of-frame coroutines, destruction, pending scene load. Nothing depends on the wall clock.
+//   EngineHost.SetMouse(Vector3 position, bool pressed), SetTouches(params Touch[]), PressKey(KeyCode)
+//       input state for the following frames (a pressed key holds for one frame).
+//   EngineHost.LogOutput                    TextWriter that Debug.Log* write to (null: quiet); Application.logMessageReceived
+//       is raised for every message either way, exceptions thrown by scripts included.
+//   EngineHost.QuitRequested                set by Application.Quit.
+//   EngineHost.Reset()                      destroys every object, forgets the scene, invokes, coroutines, time, input,
+//       the random seed and the PlayerPrefs cache (the file stays).
+// Settings: PUZZLE_DATA_DIR (persistentDataPath and temporaryCachePath below it), PUZZLE_RESOURCES_DIR, PUZZLE_APP_VERSION.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class EngineHost
+	{
+		public static float FrameDelta = 1f / 60;
+		public static Func<string, Type, Object> AssetProvider;
+		public static TextWriter LogOutput;
+		public static bool QuitRequested { get; internal set; }
+
+		public static void RegisterScene(string name, Action builder) { SceneManagement.SceneManager.s_builders[name] = builder; }
+
+		public static void LoadScene(string name)
+		{
+			SceneManagement.SceneManager.LoadScene(name);
+			SceneManagement.SceneManager.LoadPending();
+		}
+
+		public static GameObject CreatePrefab(string name) => new GameObject(name) { m_asset = true, m_dontDestroy = true };
+
+		public static void RunFrame()
+		{
+			Engine.Frame(FrameDelta);
+			Input.s_keysDown.Clear();
+		}
+
+		public static void RunFrames(int n)
+		{
+			for (int i = 0; i < n; i++) RunFrame();
+		}
+
+		public static void RunSeconds(float seconds)
+		{
+			float end = Time.unscaledTime + seconds - FrameDelta / 2;
+			while (Time.unscaledTime < end) RunFrame();
+		}
+
+		public static void SetMouse(Vector3 position, bool pressed)
+		{
+			Input.mousePosition = position;
+			Input.s_buttons[0] = pressed;
+		}
+
+		public static void SetTouches(params Touch[] touches) { Input.s_touches = touches; }
+
+		public static void PressKey(KeyCode key) { Input.s_keysDown.Add(key); }
+
+		public static void Reset()
+		{
+			Engine.Reset();
+			SceneManagement.SceneManager.s_active = SceneManagement.SceneManager.s_pending = null;
+			Time.Reset();
+			Random.Reset();
+			PlayerPrefs.ClearCache();
+			Input.s_touches = new Touch[0];
+			Array.Clear(Input.s_buttons, 0, 3);
+			Input.s_keysDown.Clear();
+			QuitRequested = false;
+		}
+	}
+}
