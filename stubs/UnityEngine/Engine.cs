@@ -123,8 +123,8 @@ namespace UnityEngine
 			switch (obj)
 			{
 				case GameObject go:
-					go.transform.SetParent(null, false);
 					DestroyTree(go);
+					go.transform.m_parent?.m_children.Remove(go.transform);
 					break;
 				case Transform _:
 					Debug.LogError("Destroying the transform component is not permitted; destroy the game object instead.");
@@ -223,7 +223,7 @@ namespace UnityEngine
 		internal static void Send(GameObject[] targets, string name, object value, SendMessageOptions options)
 		{
 			bool received = false;
-			foreach (var go in targets)
+			foreach (var go in targets.Where(go => go.activeInHierarchy))
 				foreach (var c in go.m_components.ToArray())
 				{
 					if (!(c is MonoBehaviour b) || b.m_destroyed) continue;

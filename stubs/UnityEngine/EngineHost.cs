@@ -16,6 +16,9 @@
 //       LateUpdate, end-of-frame coroutines, destruction, pending scene load. Nothing depends on the wall clock.
 //   EngineHost.SetMouse(Vector3 position, bool pressed), SetTouches(params Touch[]), PressKey(KeyCode)
 //       input state for the following frames (a pressed key holds for one frame).
+//   EngineHost.Click(GameObject target)     a tap: OnPointerDown, OnPointerUp, OnPointerClick, each on the nearest enabled
+//       handler from the target upwards (a Button's onClick runs if it is interactable); false if nothing took the click.
+//       EventTrigger entries fire the same way, or directly: trigger.OnPointerDown(new PointerEventData(null)).
 //   EngineHost.LogOutput                    TextWriter that Debug.Log* write to (null: quiet); Application.logMessageReceived
 //       is raised for every message either way, exceptions thrown by scripts included.
 //   EngineHost.QuitRequested                set by Application.Quit.
@@ -24,6 +27,7 @@
 // Settings: PUZZLE_DATA_DIR (persistentDataPath and temporaryCachePath below it), PUZZLE_RESOURCES_DIR, PUZZLE_APP_VERSION.
 using System;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -70,6 +74,28 @@ namespace UnityEngine
 		public static void SetTouches(params Touch[] touches) { Input.s_touches = touches; }
 
 		public static void PressKey(KeyCode key) { Input.s_keysDown.Add(key); }
+
+		// A tap on the object: pointer down, up and click, each to the nearest object upwards that handles it.
+		public static bool Click(GameObject target)
+		{
+			if (target == null || !target.activeInHierarchy) return false;
+			var data = new EventSystems.PointerEventData(EventSystems.EventSystem.current);
+			Handler<EventSystems.IPointerDownHandler>(target)?.OnPointerDown(data);
+			Handler<EventSystems.IPointerUpHandler>(target)?.OnPointerUp(data);
+			var click = Handler<EventSystems.IPointerClickHandler>(target);
+			click?.OnPointerClick(data);
+			return click != null;
+		}
+
+		static T Handler<T>(GameObject go) where T : class
+		{
+			for (var t = go.transform; t != null; t = t.parent)
+			{
+				var h = t.gameObject.GetComponents<T>().FirstOrDefault(c => ((Behaviour)(object)c).isActiveAndEnabled);
+				if (h != null) return h;
+			}
+			return null;
+		}
 
 		public static void Reset()
 		{

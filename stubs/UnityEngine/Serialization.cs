@@ -145,7 +145,8 @@ namespace UnityEngine
 				foreach (var added in go.m_components.ToArray()) FillUnset(added, depth + 1);
 				return c;
 			}
-			var asset = t == typeof(ScriptableObject) || t.IsSubclassOf(typeof(ScriptableObject)) ? ScriptableObject.CreateInstance(t) : (Object)Activator.CreateInstance(t, true);
+			if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return null;
+			var asset = typeof(ScriptableObject).IsAssignableFrom(t) ? ScriptableObject.CreateInstance(t) : (Object)Activator.CreateInstance(t, true);
 			asset.name = name;
 			return asset;
 		}
