@@ -67,5 +67,8 @@ namespace UnityEngine
 
 		public Ray ScreenPointToRay(Vector3 s) => ViewportPointToRay(ScreenToViewportPoint(s));
 
+		// Nothing is drawn.
+		public void Render() { }
+
 	}
 }
