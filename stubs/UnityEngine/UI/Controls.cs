@@ -4,6 +4,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
+	[RequireComponent(typeof(RectTransform))]
 	public class Selectable : UIBehaviour
 	{
 		public enum Transition { None, ColorTint, SpriteSwap, Animation }
@@ -47,6 +48,7 @@ namespace UnityEngine.UI
 	}
 
 	// Content follows drags, then glides on with its velocity, slowing by the deceleration rate.
+	[RequireComponent(typeof(RectTransform))]
 	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
 		[Serializable]
