@@ -34,40 +34,40 @@ namespace CydeRio
     /// </summary>
     public static void Initialize()
     {
-      ClientVersion dataProtocolVersion = ClientVersion.V8;
+      ClientVersion dataProtocolVersion = ClientVersion.V1_7;
       ClientDeviceType deviceType = DetermineDeviceType();
       if (HardwareHelper.IsGooglePlay)
       {
-        _storeType = StoreType.GooglePlaySdk;
-        _preferredAuthIdType = AuthIdType.GooglePlayGameServiceId;
-        _pushServiceType = PushServiceType.PushServiceTypeFirebaseCloudMessaging;
+        _storeType = StoreType.PLAYSTORE;
+        _preferredAuthIdType = AuthIdType.GOOGLE;
+        _pushServiceType = PushServiceType.GCM;
       }
       else if (HardwareHelper.IsAmazon)
       {
-        _storeType = StoreType.AmazonApp;
-        _preferredAuthIdType = AuthIdType.AmazonGameCircleId;
-        _pushServiceType = PushServiceType.PushServiceTypeAwsSns;
+        _storeType = StoreType.AMAZONSTORE;
+        _preferredAuthIdType = AuthIdType.AMAZON;
+        _pushServiceType = PushServiceType.ADM;
       }
       else
       {
-        _storeType = StoreType.AppleAppStore;
-        _preferredAuthIdType = AuthIdType.GameCenterId;
-        _pushServiceType = PushServiceType.PushServiceTypeApns;
+        _storeType = StoreType.APPSTORE;
+        _preferredAuthIdType = AuthIdType.GAMECENTER;
+        _pushServiceType = PushServiceType.APNS;
       }
       _language = InternationalizationManager.GetSystemLanguage();
       _country = PuzzleNativeBindings.GetCountry();
 
-      // All three services talk to the same backend host on port 443 and use the same device type
+      // All three services talk to the same backend host and port and use the same device type
       // and protocol version, so the server sees the same client for every call.
-      _userService = new UserService(ConfigurationManager.BackendServerURL, 443, deviceType, dataProtocolVersion);
-      _shopService = new ShopService(ConfigurationManager.BackendServerURL, 443, deviceType, dataProtocolVersion);
-      _pushService = new PushService(ConfigurationManager.BackendServerURL, 443, deviceType, dataProtocolVersion);
+      _userService = new UserService(ConfigurationManager.BackendServerURL, ConfigurationManager.BackendServerPort, deviceType, dataProtocolVersion);
+      _shopService = new ShopService(ConfigurationManager.BackendServerURL, ConfigurationManager.BackendServerPort, deviceType, dataProtocolVersion);
+      _pushService = new PushService(ConfigurationManager.BackendServerURL, ConfigurationManager.BackendServerPort, deviceType, dataProtocolVersion);
     }
 
     /// <summary>
     /// Maps the platform, phone or tablet, and pixel height to a device class. Handheld iOS devices
     /// reuse the Android tablet classes from 720 pixels up. For example, an iOS phone 1136 pixels
-    /// high gets AndroidTabletHighResolution.
+    /// high gets ANDROID_LARGE.
     /// </summary>
     public static ClientDeviceType DetermineDeviceType()
     {
@@ -79,18 +79,18 @@ namespace CydeRio
         if (isHandheld)
         {
           if (screenHeight < 720)
-            return ClientDeviceType.IPhone3G;
+            return ClientDeviceType.IPHONE;
           else if (screenHeight < 1080)
-            return ClientDeviceType.AndroidTablet;
+            return ClientDeviceType.ANDROID_MEDIUM;
           else
-            return ClientDeviceType.AndroidTabletHighResolution;
+            return ClientDeviceType.ANDROID_LARGE;
         }
         else
         {
           if (screenHeight < 1400)
-            return ClientDeviceType.IPad1;
+            return ClientDeviceType.IPAD;
           else
-            return ClientDeviceType.IPad2;
+            return ClientDeviceType.IPAD_RETINA;
         }
       }
       else
@@ -98,20 +98,20 @@ namespace CydeRio
         if (isHandheld)
         {
           if (screenHeight < 720)
-            return ClientDeviceType.Android;
+            return ClientDeviceType.ANDROID_SMALL;
           else if (screenHeight < 1080)
-            return ClientDeviceType.AndroidTablet;
+            return ClientDeviceType.ANDROID_MEDIUM;
           else
-            return ClientDeviceType.AndroidTabletHighResolution;
+            return ClientDeviceType.ANDROID_LARGE;
         }
         else
         {
           if (screenHeight < 960)
-            return ClientDeviceType.Android;
+            return ClientDeviceType.ANDROID_SMALL;
           else if (screenHeight < 1200)
-            return ClientDeviceType.AndroidTablet;
+            return ClientDeviceType.ANDROID_MEDIUM;
           else
-            return ClientDeviceType.AndroidTabletHighResolution;
+            return ClientDeviceType.ANDROID_LARGE;
         }
       }
     }
@@ -132,7 +132,7 @@ namespace CydeRio
       }
       else if (PersistenceManager.Instance.HasTempUserCredentials)
       {
-        return new UserCredentials(AuthIdType.AnonymousId,
+        return new UserCredentials(AuthIdType.TEMP,
                                    PersistenceManager.Instance.TempAuthID, PersistenceManager.Instance.TempAccessToken);
       }
       else
@@ -154,7 +154,7 @@ namespace CydeRio
       bool shouldRegisterCurrentUser = false;
       if (user != null)
       {
-        if (user.AuthIdType == AuthIdType.AnonymousId && isLoggedInToGameNetwork)
+        if (user.AuthIdType == AuthIdType.TEMP && isLoggedInToGameNetwork)
         {
           shouldRegisterCurrentUser = true; // user was using the temp account
         }
@@ -201,7 +201,7 @@ namespace CydeRio
         {
           if (!string.IsNullOrEmpty(currentUserID))
           {
-            if (user != null && user.AuthIdType == AuthIdType.AnonymousId)
+            if (user != null && user.AuthIdType == AuthIdType.TEMP)
             {
               message.Message = _userService.connectTempUserToAuthenticationProvider(user, currentUserID, _preferredAuthIdType);
             }
@@ -222,7 +222,7 @@ namespace CydeRio
             RegistrationResponseMessage responseMessage = message.Message;
             Debug.Log("CommunicationManager.RegisterUser() received User with authIdType=" + responseMessage.authIdType +
                        " authId=" + responseMessage.authId);
-            if (responseMessage.authIdType == AuthIdType.AnonymousId)
+            if (responseMessage.authIdType == AuthIdType.TEMP)
             {
               PersistenceManager.Instance.TempAuthID = responseMessage.authId;
               PersistenceManager.Instance.TempAccessToken = responseMessage.accessToken;

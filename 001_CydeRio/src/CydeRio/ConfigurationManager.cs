@@ -6,15 +6,33 @@ namespace CydeRio
   public static class ConfigurationManager
   {
     /// <summary>
-    /// Host only; the port is added where the services are created.
+    /// Host only; the port is added where the services are created. The environment variable
+    /// PUZZLE_BACKEND_HOST, when set, names another host.
     /// </summary>
     public static string BackendServerURL
     {
       get
       {
+        string host = System.Environment.GetEnvironmentVariable("PUZZLE_BACKEND_HOST");
+        if (!string.IsNullOrEmpty(host))
+          return host;
         return ChooseString("dev.puzzle-backend.example",
                             "int.puzzle-backend.example",
                             "puzzle-backend.example");
+      }
+    }
+
+    /// <summary>
+    /// 443, or the environment variable PUZZLE_BACKEND_PORT when set.
+    /// </summary>
+    public static int BackendServerPort
+    {
+      get
+      {
+        int port;
+        if (int.TryParse(System.Environment.GetEnvironmentVariable("PUZZLE_BACKEND_PORT"), out port))
+          return port;
+        return 443;
       }
     }
 

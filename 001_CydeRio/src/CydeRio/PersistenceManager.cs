@@ -757,9 +757,9 @@ namespace  CydeRio
         get
         {
             UserInfoMessage user = null;
-            // Stored server data is used only when DataSource is Server. Otherwise the bundled
+            // Stored server data is used only when DataSource is OnlineData. Otherwise the bundled
             // offline user info is always returned.
-            if (DataSource == DataSource.Server)
+            if (DataSource == DataSource.OnlineData)
             {
                 user = LoadObject<UserInfoMessage>(PersistenceObjectLastUserMessage);
             }
@@ -795,7 +795,7 @@ namespace  CydeRio
         {
             ShopInfoMessage shopInfo = null;
             
-            if (DataSource == DataSource.Server)
+            if (DataSource == DataSource.OnlineData)
             {
                 shopInfo = LoadObject<ShopInfoMessage>(PersistenceObjectLastShopInfoMessage);
                 if (shopInfo != null)

@@ -19,17 +19,63 @@ namespace CydeRio
     /// inactive ones have a count of zero and are kept for reuse until evicted oldest-first once
     /// the total passes limit.
     /// </summary>
-    public class TexturePool
+    public class TexturePoolManager
     {
+        public static TexturePoolManager Instance = new TexturePoolManager();
+
+        /// <summary>
+        /// When set, GetTexture also loads textures from the disk cache at once.
+        /// </summary>
+        public static bool LoadResourcesInstantaneously;
+
         public long textureByteCounter;
         public Dictionary<string, TextureInfo> ActivePool = new Dictionary<string, TextureInfo>();
         public Dictionary<string, TextureInfo> InactivePool = new Dictionary<string, TextureInfo>();
 
         public int limit = 100;
 
-        public TexturePool()
+        public TexturePoolManager()
         {
 
+        }
+
+        public int ActivePoolSize
+        {
+            get { return ActivePool.Count; }
+        }
+
+        public int InactivePoolSize
+        {
+            get { return InactivePool.Count; }
+        }
+
+        /// <summary>
+        /// Loads the texture from the disk cache or the network, registers it and hands it to the
+        /// view; a view that has moved on to another image gives its use back.
+        /// </summary>
+        public void LoadTexture(AbstractImageView view, PuzzleContainer puzzleContainer)
+        {
+            ImageCacheType imageCacheType = puzzleContainer.GuessImageCacheType();
+            Texture2D cached = ImageManager.Instance.LoadTextureFromCache(puzzleContainer, imageCacheType);
+            if (cached != null)
+            {
+                OnTextureLoaded(view, puzzleContainer, cached);
+                return;
+            }
+            view.StartCoroutine(ImageManager.Instance.DownloadImage(puzzleContainer, imageCacheType, percent => { },
+                (error, container, texture) => OnTextureLoaded(view, container, texture)));
+        }
+
+        private void OnTextureLoaded(AbstractImageView view, PuzzleContainer puzzleContainer, Texture2D texture)
+        {
+            if (texture != null)
+            {
+                RegisterTexture(puzzleContainer, texture, view);
+            }
+            if (!view.ShowTexture(puzzleContainer, texture) && texture != null)
+            {
+                DeactivateTexture(puzzleContainer);
+            }
         }
 
         public void Purge()

@@ -23,4 +23,20 @@ namespace SolbeVan.Fenvitia.InAppPurchasia
         CanceledByUser,
         PurchasingNotSupported
     }
+
+    /// <summary>
+    /// A store: InAppPurchaseManager forwards to the one it created.
+    /// </summary>
+    public interface IPurchasia
+    {
+        event OnInAppPurchaseSuccessful InAppPurchaseSuccessful;
+        event OnInAppPurchaseFailed InAppPurchaseFailed;
+
+        void Initialize(string publicKey);
+        void RequestProductInfos(string[] productIds);
+        void PurchaseProduct(string productId, string developerPayload);
+        void ConsumeProduct(string productId, string receipt);
+        string GetProductPrice(string productId);
+        string GetLastPurchaseCurrency();
+    }
 }
