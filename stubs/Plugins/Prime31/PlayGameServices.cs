@@ -28,6 +28,7 @@ namespace Prime31
 			}
 			else
 			{
+				s_player = null;
 				GPGManager.RaiseAuthenticationFailed("no previous sign-in on this device");
 			}
 		}
