@@ -10,7 +10,7 @@
 //   EngineHost.AssetProvider                Func<string path, Type type, Object>: asked by Resources.Load for what is not
 //       a file under the resources folder (PUZZLE_RESOURCES_DIR, default the nearest 001_CydeRio/Resources upward).
 //   EngineHost.CreatePrefab(string name)    a game object kept outside the scene (never active, never found, kept across
-//       scene loads) to build prefabs on; Object.Instantiate copies it into the scene.
+//       scene loads) to build prefabs on; Object.Instantiate copies it into the scene. Prefabs are not filled with blanks.
 //   EngineHost.RunFrame() / RunFrames(int n) / RunSeconds(float seconds)
 //       run frames of FrameDelta simulated seconds (default 1/60): fixed updates, Start, Update, invokes, coroutines,
 //       LateUpdate, end-of-frame coroutines, destruction, pending scene load. Nothing depends on the wall clock.

@@ -38,7 +38,8 @@ namespace UnityEngine.SceneManagement
 			try
 			{
 				builder();
-				foreach (var go in created.ToArray())
+				// Prefabs (EngineHost.CreatePrefab) keep what their builder set, as prefab assets do.
+				foreach (var go in created.Where(g => !g.transform.root.gameObject.m_asset).ToArray())
 					foreach (var c in go.m_components.ToArray()) Cloner.FillUnset(c, 0);
 			}
 			finally
