@@ -1,0 +1,53 @@
+// The Unity player's part: loads the boot scene, runs frames at the pace of the clock, prints the game's log
+// and takes typed commands: click PATH, wait SECONDS, quit.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+
+static class Program
+{
+    static void Main()
+    {
+        EngineHost.LogOutput = Console.Out;
+        Scenes.Register();
+        var commands = new BlockingCollection<string>();
+        new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null) commands.Add(line.Trim());
+            commands.CompleteAdding();
+        }) { IsBackground = true }.Start();
+
+        EngineHost.LoadScene("InitializeScene");
+        Stopwatch clock = Stopwatch.StartNew();
+        float waitUntil = 0;
+        while (!EngineHost.QuitRequested)
+        {
+            EngineHost.RunFrame();
+            int ahead = (int)((Time.unscaledTime - clock.Elapsed.TotalSeconds) * 1000);
+            if (ahead > 0) Thread.Sleep(ahead);
+            if (Time.unscaledTime < waitUntil) continue;
+            if (commands.IsCompleted) break;
+            if (!commands.TryTake(out string command)) continue;
+            if (Console.IsInputRedirected) Console.WriteLine("> " + command);
+            string[] words = command.Split(' ', 2);
+            if (words[0] == "quit") break;
+            if (words[0] == "wait" && words.Length == 2 && float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds)) waitUntil = Time.unscaledTime + seconds;
+            else if (words[0] == "click" && words.Length == 2) Click(words[1]);
+            else if (command.Length > 0) Console.WriteLine("commands: click PATH, wait SECONDS, quit");
+        }
+    }
+
+    // Presses the button at the object path; otherwise names the buttons that can be pressed now.
+    static void Click(string path)
+    {
+        if (EngineHost.Click(GameObject.Find(path))) return;
+        Console.WriteLine("nothing to click at " + path + "; buttons:");
+        foreach (Button button in UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.IsInteractable()))
+            Console.WriteLine("  " + string.Join("/", button.GetComponentsInParent<Transform>().Reverse().Select(t => t.name)));
+    }
+}
