@@ -12,7 +12,7 @@ namespace SolbeVan.Fenvitia.Helpa.Helpers
 		/// </summary>
 		/// <param name="go">The GameObject.</param>
 		/// <param name="enabled">If set to <c>true</c>, checks whether go.activeSelf is is enabled and if not sets it, otherwise indicates that no action was needed.</param>
-		public static void EnableGameObject(GameObject go, bool enabled)
+		public static void EnableGameObject(this GameObject go, bool enabled)
 		{
 			// Only the object's own active flag is compared; an inactive parent is not considered.
 			if(go.activeSelf != enabled)
