@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using SolbeVan.Fenvitia.Helpa.Helpers;
-using SolbeVan.Fenvitia.Helpa.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -231,7 +230,7 @@ namespace CydeRio
             PunchSelectionView.OnChangedPunch += () =>
             {
                 AudioPlayer.PlaySound("ChoosePunch", false);
-                _descriptionView.UpdateHighscoreAndStarsForPunch(_puzzleContainer, PunchSelectionView.PunchID);
+                _descriptionView.UpdateHighscoreAndStarsForPunch(_puzzleContainer, PunchSelectionView.PunchID, true);
                 _punchPreview.ShowPunch(PunchSelectionView.PunchID);
                 TutorialManager.SignalPerformedCommand(TutorialCommand.DetailViewSelectPunch, PunchSelectionView.PunchID);
             };
@@ -657,7 +656,7 @@ namespace CydeRio
                 return;
             }
 
-            var didWarnAboutHighPunchForPhone = PersistenceManager.Instance.GetPlayerPrefsBool("MainMenuDetailViewPlayDidWarnAboutHighPunchOnPhone");
+            var didWarnAboutHighPunchForPhone = PersistenceManager.Instance.GetPlayerPrefsBool("MainMenuDetailViewPlayDidWarnAboutHighPunchOnPhone", false);
             // The warning for 200 or more pieces on a phone is shown once; accepting it calls this
             // method again, and the saved flag lets it pass through.
             if (HardwareHelper.IsPhone && punchID >= 200 && !didWarnAboutHighPunchForPhone)

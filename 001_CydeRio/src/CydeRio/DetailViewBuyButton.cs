@@ -1,4 +1,3 @@
-using SolbeVan.Fenvitia.Helpa.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -324,15 +324,15 @@ namespace CydeRio
                     foreach (StoreProductDescriptionMessage description in product.descriptions)
                     {
                         string text = PuzzleContainer.GetStringFromLocalizedStringMessages(description.descriptions, string.Empty, false);
-                        if (description.type == StoreProductDescriptionType.StoreProductDescriptionTypeTopMessage)
+                        if (description.type == StoreProductDescriptionType.TOP_MESSAGE)
                         {
                             topMessage = text;
                         }
-                        else if (description.type == StoreProductDescriptionType.StoreProductDescriptionTypeRegularText)
+                        else if (description.type == StoreProductDescriptionType.REWARD_BASE)
                         {
                             regularText = text;
                         }
-                        else if (description.type == StoreProductDescriptionType.StoreProductDescriptionTypeBonusText)
+                        else if (description.type == StoreProductDescriptionType.REWARD_BONUS)
                         {
                             bonusText = text;
                         }

@@ -365,7 +365,7 @@ namespace CydeRio
                         // block animations
 
                     } else if (SpotlightView.State == SpotlightViewState.Opened) {
-                        SpotlightView.ToggleSpotlightVisibility ();
+                        SpotlightView.ToggleSpotlightVisibility (null);
 
                     } else if (ShopView.CloseByBackButton ()) {
                         // close shop view
@@ -443,7 +443,7 @@ namespace CydeRio
         {
             var order = ShopView.SortingAndCategoryView.SortOrder;
             var category = ShopView.SortingAndCategoryView.Category;
-            var puzzles = PersistenceManager.Instance.LoadPuzzlesByCategoryAndSortOrder (PuzzleSource.ShopPuzzles, category, order);
+            var puzzles = PersistenceManager.Instance.LoadPuzzlesByCategoryAndSortOrder (PuzzleSource.ShopPuzzles, category, order, null);
             ShopView.ShowPuzzles (puzzles);
         }
 
@@ -451,7 +451,7 @@ namespace CydeRio
         {
             var order = MyPuzzlesView.SortingAndCategoryView.SortOrder;
             var category = MyPuzzlesView.SortingAndCategoryView.Category;
-            var puzzles = PersistenceManager.Instance.LoadPuzzlesByCategoryAndSortOrder (PuzzleSource.PurchasedPuzzles, category, order);
+            var puzzles = PersistenceManager.Instance.LoadPuzzlesByCategoryAndSortOrder (PuzzleSource.PurchasedPuzzles, category, order, null);
             MyPuzzlesView.ShowPuzzles (puzzles);
         }
 
@@ -459,7 +459,7 @@ namespace CydeRio
         /// Every button goes through here so the debounce and tutorial gating are the same
         /// everywhere; when click is true the Click sound plays.
         /// </summary>
-        public static void Connect (Button button, Action action, bool click, TutorialCommand command = TutorialCommand.None)
+        public static void Connect (Button button, Action action, bool click = false, TutorialCommand command = TutorialCommand.None)
         {
             if (click) {
                 Connect (button, action, "Click", command);

@@ -1,15 +1,11 @@
 using SolbeVan.Fenvitia.Helpa;
 using SolbeVan.Fenvitia.Helpa.Helpers;
-using PeldeRen.Communication;
 using ProtoDataModel;
 using System;
 using System.Collections.Generic;
 using System.Net;
 using UnityEngine;
 using UnityEngine.UI;
-using SolbeVan.Fenvitia.OS;
-using SolbeVan.Fenvitia.Puzzle.ProtoData;
-using SolbeVan.Fenvitia.Puzzle;
 using SolbeVan.Fenvitia.GameNetwork;
 using Prime31;
 

@@ -1,6 +1,4 @@
 using SolbeVan.Fenvitia.GameNetwork;
-using SolbeVan.Fenvitia.OS;
-using SolbeVan.Fenvitia.Puzzle;
 using UnityEngine;
 using UnityEngine.UI;
 

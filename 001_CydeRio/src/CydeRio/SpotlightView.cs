@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using ProtoDataModel;
 
-using RayAssetLoader;
 
 using SolbeVan.Fenvitia.Helpa.ExtensionMethods;
 using SolbeVan.Fenvitia.Helpa.Helpers;
@@ -105,7 +104,7 @@ namespace CydeRio {
 
             State = SpotlightViewState.Closed;
 
-            _rectTransform = GetRectTransform();
+            _rectTransform = this.GetRectTransform();
 
             _pageWidth = _rectTransform.sizeDelta.x;
             _pageHeight = _rectTransform.sizeDelta.y;
@@ -135,7 +134,7 @@ namespace CydeRio {
             _pageWidth = width;
             _pageHeight = height;
             var size = new Vector2(width, height);
-            GetRectTransform().sizeDelta = size;
+            this.GetRectTransform().sizeDelta = size;
             _backgroundImage.rectTransform.sizeDelta = size;
 
             _scrollRect.GetRectTransform().sizeDelta = size;

@@ -1,9 +1,7 @@
 using SolbeVan.Fenvitia.Helpa;
 using SolbeVan.Fenvitia.Helpa.Helpers;
-using SolbeVan.Fenvitia.Helpa.Ravitonin.Puzzles;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Rendering;
 using UnityEngine.UI;
 using Action = System.Action;
 

@@ -273,7 +273,7 @@ namespace CydeRio
 			else
 			{
                 AudioPlayer.PlaySound("PanelHide");
-				MainMenu.Instance.SetAllViewsVisibleExcept(visible: true, viewToExclude: null);
+				MainMenu.Instance.SetAllViewsVisibleExcept(visible: true, view: null);
 			}
 
 			ThumbnailScrollViewLayout fromLayout = GetLayout(!maximize);
@@ -305,7 +305,7 @@ namespace CydeRio
 
 			if (maximize)
 			{
-				MainMenu.Instance.SetAllViewsVisibleExcept(visible: false, viewToExclude: this);
+				MainMenu.Instance.SetAllViewsVisibleExcept(visible: false, view: this);
 			}
 
 			CreateThumbnails(maximize);

@@ -1,11 +1,11 @@
 namespace CydeRio
 {
     /// <summary>
-    /// PuzzleShop is 0, so the default view type is PuzzleShop.
+    /// Shop is 0, so the default view type is Shop.
     /// </summary>
     public enum ThumbnailScrollViewType
     {
-        PuzzleShop,
+        Shop,
         MyPuzzles,
         SpotlightContent
     }
