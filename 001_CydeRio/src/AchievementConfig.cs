@@ -24,7 +24,7 @@ public class AchievementConfig
     /// </summary>
     /// <param name="id">The id of the achievement</param>
     /// <param name="reportProgress">Should we report the achievement as played, even if the rules are not met.</param>
-    public AchievementConfig(string id, bool reportProgress)
+    public AchievementConfig(string id, bool reportProgress = true)
     {
         this.m_achievemtnId = id;
         this.m_reportProgress = reportProgress;

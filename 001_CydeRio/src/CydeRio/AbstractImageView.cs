@@ -55,7 +55,7 @@ namespace CydeRio {
 
 			PuzzleContainer = container;
 
-			var texture = TexturePoolManager.Instance.GetTexture(PuzzleContainer, this);
+			var texture = TexturePoolManager.Instance.GetTexture(PuzzleContainer);
 			if(texture != null) {
 				ShowTexture(PuzzleContainer, texture);
 			} else {
