@@ -42,12 +42,33 @@ static class Program
         }
     }
 
-    // Presses the button at the object path; otherwise names the buttons that can be pressed now.
+    // Presses the button at the object path (an NGUI one with a tap on its spot of the screen); otherwise names the
+    // buttons that can be pressed now.
     static void Click(string path)
     {
-        if (EngineHost.Click(GameObject.Find(path))) return;
+        GameObject target = GameObject.Find(path);
+        if (EngineHost.Click(target) || Tap(target)) return;
         Console.WriteLine("nothing to click at " + path + "; buttons:");
-        foreach (Button button in UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.IsInteractable()))
-            Console.WriteLine("  " + string.Join("/", button.GetComponentsInParent<Transform>().Reverse().Select(t => t.name)));
+        var buttons = UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.IsInteractable()).Select(b => b.gameObject)
+            .Concat(UnityEngine.Object.FindObjectsOfType<UIButtonMessage>().Select(b => b.gameObject));
+        foreach (GameObject button in buttons)
+            Console.WriteLine("  " + string.Join("/", button.GetComponentsInParent<Transform>(true).Reverse().Select(t => t.name)));
+    }
+
+    static bool Tap(GameObject target)
+    {
+        Collider collider = target == null ? null : target.GetComponent<Collider>();
+        if (collider == null) return false;
+        Camera camera = UnityEngine.Object.FindObjectsOfType<UICamera>().Where(c => c.isActiveAndEnabled && (c.eventReceiverMask & 1 << target.layer) != 0)
+            .Select(c => c.GetComponent<Camera>()).FirstOrDefault(c => c.enabled);
+        if (camera == null) return false;
+        Vector2 spot = camera.WorldToScreenPoint(collider.bounds.center);
+        foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
+        {
+            EngineHost.SetTouches(new Touch { position = spot, phase = phase });
+            EngineHost.RunFrame();
+        }
+        EngineHost.SetTouches();
+        return true;
     }
 }
