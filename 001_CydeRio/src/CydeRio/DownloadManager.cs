@@ -34,7 +34,7 @@ namespace CydeRio
 
     public static List<PuzzleMessage> GetDownloadablePuzzles()
     {
-      List<PuzzleMessage> allAvailablePuzzles = PersistenceManager.Instance.LastUserMessage.puzzles;
+      List<PuzzleMessage> allAvailablePuzzles = PersistenceManager.Instance.LastUserMessage.puzzles ?? new List<PuzzleMessage>();
       List<PuzzleMessage> puzzlesToDownload = new List<PuzzleMessage>();
       foreach (PuzzleMessage puzzle in allAvailablePuzzles)
       {

@@ -218,6 +218,7 @@ namespace CydeRio
 
     public void UpdateLastAccessTimeOfFile(string filePath)
     {
+      File.SetLastAccessTime(filePath, DateTime.Now);
     }
 
     public bool CheckFreeSpace()
