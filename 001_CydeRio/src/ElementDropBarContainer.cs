@@ -102,7 +102,7 @@ public class ElementDropBarContainer : MonoBehaviour
     {
         if (pressed && m_dragable != null)
         {
-            if (Services.PuzzleTouchControler.ActiveAction == PuzzleState.Idle)
+            if (Services.PuzzleTouchControler.ActiveAction == PuzzleTouchControler.Action.None)
             {
                 if (UICamera.touchCount == 1)
                 {
@@ -206,7 +206,7 @@ public class ElementDropBarContainer : MonoBehaviour
             // Dropping onto a loose piece or chunk builds a new group holding the old pieces
             // first, then the dropped ones; the joint is released first because the old content
             // stops being the held body.
-            if (m_dragable.Type == DraggableType.PiecePart || m_dragable.Type == DraggableType.PieceJunk)
+            if (m_dragable.Type == DraggableType.Piece || m_dragable.Type == DraggableType.PieceJunk)
             {
                 m_joint.connectedBody = null;
                 PuzzlePieceGroup pg = PuzzlePieceGroup.CreateGroup();

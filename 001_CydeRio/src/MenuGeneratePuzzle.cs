@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using SolbeVan.Fenvitia.General;
-
 using ProtoDataModel;
 
 /// <summary>

@@ -6,7 +6,6 @@ using UnityEngine;
 using ProtoDataModel;
 using SolbeVan.Fenvitia.Helpa.Helpers;
 using CydeRio;
-using CydeRio.Popups;
 
 public class PuzzleController : MonoBehaviour {
     // table of piece ids --> piece objects currently loaded into the puzzle (initialized on start)

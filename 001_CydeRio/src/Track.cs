@@ -1,13 +1,6 @@
 using UnityEngine;
 using System;
 
-public enum TrackType
-{
-    Biggest,            //Keep the Biggest Value Submitted
-    Smallest,             //Keep the Smallest COnvertable Value to a Double
-    Incriment,            //Total The Values
-    Decrement,           //Subtract the values     
-}
 public class Track  {
     private String m_ident;
     private Int64 m_value;

@@ -1312,18 +1312,24 @@ namespace  CydeRio
         return puzzle2.popularity.CompareTo(puzzle1.popularity);
     }
     #endregion
+  }
 
-    public static float[] ToArray(Vector3 vec)
+  /// <summary>
+  /// Conversions between the save format's float arrays and vectors and rotations.
+  /// </summary>
+  public static class PersistenceExtensions
+  {
+    public static float[] ToArray(this Vector3 vec)
     {
         return  new float[]{ vec.x, vec.y, vec.z };
     }
 
-    public static float[] ToArray(Quaternion q)
+    public static float[] ToArray(this Quaternion q)
     {
         return  new float[]{ q.x, q.y, q.z, q.w };
     }
     
-    public static Vector3 ToVector3(float[] array)
+    public static Vector3 ToVector3(this float[] array)
     {
         if (array == null)
         {
@@ -1346,7 +1352,7 @@ namespace  CydeRio
         return Vector3.zero;
     }
     
-    public static Quaternion ToQuaternion(float[] array)
+    public static Quaternion ToQuaternion(this float[] array)
     {
         // Fewer than four values give the identity rotation.
         if (array != null && array.Length >= 4)

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+/// <summary>
+/// The top bar of the game menu; on the score screen its home button pulses.
+/// </summary>
+public class TopBarView : MonoBehaviour
+{
+    [SerializeField]
+    private GameObject m_homeButton;
+
+    private Vector3 m_homeScale;
+
+    private void Awake()
+    {
+        m_homeScale = m_homeButton.transform.localScale;
+    }
+
+    public void AnimateHomeButton()
+    {
+        m_homeButton.transform.localScale = m_homeScale;
+        TweenScale tween = TweenScale.Begin(m_homeButton, 0.5f, m_homeScale * 1.2f);
+        tween.style = UITweener.Style.PingPong;
+    }
+}
