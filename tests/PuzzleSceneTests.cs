@@ -1,0 +1,334 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CydeRio;
+using Prime31;
+using SolbeVan.Fenvitia.GameNetwork;
+using UnityEngine;
+using Xunit;
+using static PuzzleScene;
+using Object = UnityEngine.Object;
+
+[Collection("Engine")]
+public class PuzzleSceneTests : IDisposable
+{
+    readonly List<string> m_errors = new List<string>();
+
+    public PuzzleSceneTests()
+    {
+        Application.logMessageReceived += OnLog;
+    }
+
+    void OnLog(string message, string stack, LogType type)
+    {
+        if (type == LogType.Exception || type == LogType.Error) m_errors.Add(message + "\n" + stack);
+    }
+
+    public void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        NewDevice();
+        Assert.True(m_errors.Count == 0, string.Join("\n", m_errors));
+    }
+
+    [Fact]
+    public void StartScattersThePunchPiecesWithTheMotif()
+    {
+        PuzzleController controller = Start();
+        PuzzlePiece[] pieces = Pieces;
+
+        Assert.Equal(20, controller.TotalPieceCount);
+        Assert.Equal(20, pieces.Select(p => p.transform.position).Distinct().Count());
+        Assert.All(pieces, p => Assert.Null(p.transform.parent));
+        Assert.All(pieces, p => Assert.Same(GameConfig.TargetMotive, p.GetComponent<Renderer>().sharedMaterial.mainTexture));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal("MenuGame", MenuManager.Instance.ActiveMenu);
+        Assert.True(Services.TableCamera.GetComponent<Camera>().enabled);
+    }
+
+    [Fact]
+    public void TouchesTurnDragAndDropAPiece()
+    {
+        Start();
+        PuzzlePiece piece = Pieces[0];
+        var drag = (PuzzleDragSystem)Get<IPuzzleDragSystem>(Services.PuzzleTouchControler, "m_dragControler");
+        float before = piece.Angle;
+
+        // A tap turns the piece a quarter.
+        Touch((0, OnScreen(piece.Trans.position), TouchPhase.Began));
+        Lift();
+        Assert.Equal(90f, Mathf.Abs(Mathf.DeltaAngle(PuzzleDragSystem.AlignAngle(before), piece.Angle)), 1);
+
+        // A drag holds it under the finger, lifted above the table; a second finger's tap turns it.
+        Vector2 to = OnScreen(piece.Trans.position) + new Vector2(300, 100);
+        Swipe(OnScreen(piece.Trans.position), to, lift: false);
+        Assert.Same(piece.gameObject, drag.GetComponent<DragJoint>().TargetObject);
+        Assert.Equal(PhysicsUtil.LayerPieceDrag, piece.Layer);
+        Assert.True((OnScreen(drag.transform.position) - to).magnitude < 5, OnScreen(drag.transform.position) + " " + to);
+        float yaw = drag.transform.eulerAngles.y;
+        Touch((0, to, TouchPhase.Stationary), (1, to + new Vector2(200, 0), TouchPhase.Began));
+        Touch((0, to, TouchPhase.Stationary), (1, to + new Vector2(200, 0), TouchPhase.Ended));
+        Assert.Equal(90f, Mathf.Abs(Mathf.DeltaAngle(yaw, drag.transform.eulerAngles.y)), 1);
+
+        Lift();
+        Assert.Equal(PhysicsUtil.LayerPiece, piece.Layer);
+        Assert.Null(drag.GetComponent<DragJoint>().TargetObject);
+    }
+
+    [Fact]
+    public void MatchingPiecesAndJunksFuseWhenTheyMeet()
+    {
+        PuzzleController controller = Start();
+        PuzzlePiece[] p = Pieces;
+        long fused = PuzzleController.FuseTrack.Value;
+
+        PlaceBeside(p[0], p[2]);
+        Collide(p[0], p[2]);
+        Assert.Null(p[0].Junk);
+        PlaceBeside(p[0], p[1]);
+        Collide(p[0], p[1]);
+        PuzzleJunk a = p[0].Junk;
+        Assert.Same(a, p[1].Junk);
+        PlaceBeside(p[1], p[2]);
+        Collide(p[1], p[2]);
+        Assert.Equal(3, a.PieceCount);
+
+        PlaceBeside(p[5], p[6]);
+        Collide(p[5], p[6]);
+        PlaceBeside(p[0], p[5]);
+        Collide(p[0], p[5]);
+        EngineHost.RunFrame();
+        Assert.Equal(5, p[0].Junk.PieceCount);
+        Assert.Single(Object.FindObjectsOfType<PuzzleJunk>());
+        Assert.Equal(fused + 4, PuzzleController.FuseTrack.Value);
+        Assert.Equal(1 - 16f / 21, controller.Progress, 3);
+    }
+
+    [Fact]
+    public void APieceNearItsPlaceOnTheCardSnapsAndLocks()
+    {
+        Start();
+        PuzzleToolsView tools = Services.MenuGame.PuzzleToolsView;
+        tools.SendMessage("ToggleReferenceCard");
+        tools.SendMessage("ToggleSnap");
+        Assert.True(Services.ReferenceCard.SnapModeEnabled);
+
+        PuzzlePiece piece = Pieces[7];
+        Transform card = Services.ReferenceCard.SnapToPunch.transform;
+        piece.Trans.rotation = Quaternion.Euler(-90, 10, 0);
+        piece.Trans.position = card.TransformPoint(piece.Node.PunchPos + new Vector3(0.05f, 0, 0));
+        card.SendMessage("OnTriggerEnter", piece.GetComponent<Collider>());
+
+        Assert.True(piece.PosLocked);
+        Assert.True(piece.RootRigidbody.isKinematic);
+        Assert.Equal(card.TransformPoint(piece.Node.PunchPos), piece.Trans.position);
+        var used = GameConfig.Interactions;
+        Assert.Equal((1, 1, 1), (used.ToolPlacePreviewOnTable, used.ToolSnapToPreview, used.ToolSnapToPreviewUsed));
+    }
+
+    [Fact]
+    public void FingersOnTheTablePanAndZoomTheCamera()
+    {
+        Start();
+        TableCamera cam = Services.TableCamera;
+        Vector2 spot = EmptySpot();
+
+        Swipe(spot, spot + new Vector2(200, 0), lift: false);
+        Assert.True(cam.transform.position.x < -1, cam.transform.position.ToString());
+        Lift();
+
+        float zoom = cam.CurrentZoom;
+        Touch((0, spot, TouchPhase.Began));
+        Touch((0, spot, TouchPhase.Stationary), (1, spot + new Vector2(100, 0), TouchPhase.Began));
+        for (int i = 1; i <= 5; i++) Touch((0, spot, TouchPhase.Stationary), (1, spot + new Vector2(100 + 20 * i, 0), TouchPhase.Moved));
+        Assert.True(cam.CurrentZoom < zoom);
+        Lift();
+    }
+
+    [Fact]
+    public void TheDropBarTakesGroupsGivesBackAndScrolls()
+    {
+        Start();
+        PuzzlePiece[] p = Pieces;
+        ElementDropBar bar = Services.DropBar;
+
+        Swipe(OnScreen(p[0].Trans.position), new Vector2(30, 60));
+        Assert.Equal(0, bar.GetDropBarIndex(p[0]));
+        Assert.Equal(PhysicsUtil.LayerGUIIgnoreCol, p[0].Layer);
+        Swipe(OnScreen(p[1].Trans.position), new Vector2(60, 60));
+        Assert.Equal(DraggableType.PieceGroup, bar.GetContainer(0).Dragabale.Type);
+        Assert.Equal((2, 1, 1), (bar.PieceCount, GameConfig.Interactions.DropBarPiece, GameConfig.Interactions.DropBarPieceGroup));
+
+        Swipe(new Vector2(60, 60), EmptySpot());
+        Assert.Equal(0, bar.PieceCount);
+        Assert.All(new[] { p[0], p[1] }, piece => Assert.Equal((PhysicsUtil.LayerPiece, (Transform)null), (piece.Layer, piece.RootTransfrom.parent)));
+
+        foreach (PuzzlePiece piece in p.Skip(2)) bar.AddPiece(piece, -1);
+        bar.Reposition();
+        float x = bar.transform.position.x;
+        Swipe(new Vector2(60, 60), new Vector2(60 - 300, 60), lift: false);
+        Assert.True(bar.transform.position.x < x - 100);
+        Lift();
+    }
+
+    [Fact]
+    public void TheToolsViewRunsEachHelperTool()
+    {
+        PuzzleController controller = Start();
+        PuzzleToolsView tools = Services.MenuGame.PuzzleToolsView;
+        tools.SendMessage("Toggle");
+        Assert.True(tools.IsVisible());
+
+        tools.SendMessage("AlignPieces");
+        Assert.All(Pieces, p => Assert.True(Quaternion.Angle(Quaternion.Euler(270, 180, 0), p.Trans.rotation) <= 7.01f));
+        tools.SendMessage("JoinRandom");
+        EngineHost.RunFrame();
+        Assert.Single(Object.FindObjectsOfType<PuzzleJunk>());
+        PuzzlePiece[] inner = Pieces.Where(p => !p.IsBorder && !p.HasJunk).ToArray();
+        tools.SendMessage("FilterEdge");
+        Assert.All(inner, p => Assert.Equal(0, Services.DropBar.GetDropBarIndex(p)));
+        tools.SendMessage("JoinEdge");
+        PuzzlePiece[] border = Pieces.Where(p => p.IsBorder).ToArray();
+        Assert.All(border, p => Assert.Same(border[0].Junk, p.Junk));
+        Assert.Equal(1, Services.DropBar.GetDropBarIndex(border[0]));
+
+        var used = GameConfig.Interactions;
+        Assert.Equal((1, 1, 1), (used.ToolSolvePiecesRotation, used.ToolMoveInnerPiecesToDropBar, used.ToolSolveBorderPieces));
+        Assert.Equal((4, 1), (controller.SaveSession().HelpsUsed, controller.HelpJoinEdgeUsed));
+    }
+
+    [Fact]
+    public void TheLastFuseFinishesWithScoreAndStars()
+    {
+        PuzzleController controller = Start();
+        Track completed = MetricService.Instance.Tracker.GetTrack("Punsh20", "Completed");
+        long before = completed.Value;
+        EngineHost.RunSeconds(2);
+
+        FuseInOrder(Pieces, 5);
+        Assert.Equal(1f, controller.Progress);
+        Assert.False(controller.Timer.Running);
+        EngineHost.RunSeconds(3);
+
+        Assert.Equal("MenuScore", MenuManager.Instance.ActiveMenu);
+        Assert.False(Services.MenuGame.gameObject.activeSelf);
+        Assert.Equal(before + 1, completed.Value);
+        Assert.Equal(3, PuzzleRatingManager.Instance.GetPunchRatingForPuzzleAndPunch(GameConfig.TargetMotiveId, 20).stars);
+        Assert.Empty(Pieces);
+    }
+
+    [Fact]
+    public void FinishingSignedInUnlocksAchievementsAndSubmitsScores()
+    {
+        Start();
+        GameNetworkManager.CreateProvider();
+        PlayGameServices.authenticate();
+        FuseInOrder(Pieces, 5);
+        EngineHost.RunSeconds(1);
+
+        Assert.Contains(MetricService.GetAchievementID("Start"), PlayGameServices.unlockedAchievements);
+        Assert.Contains(MetricService.GetAchievementID("Puzzle", "20"), PlayGameServices.unlockedAchievements);
+        Assert.Contains(MetricService.GetAchievementID("Speed", "20"), PlayGameServices.unlockedAchievements);
+        foreach (string board in new[] { "Puzzles", "Clean", "Speed" })
+            Assert.Contains(PlayGameServices.submittedScores, s => s.leaderboardId == MetricService.GetLeaderboardID(board, "20"));
+    }
+
+    [Fact]
+    public void LeavingSavesTheSessionAndStartingAgainResumesIt()
+    {
+        Start();
+        string id = GameConfig.TargetMotiveId;
+        PuzzlePiece[] p = Pieces;
+        PlaceBeside(p[0], p[1]);
+        Collide(p[0], p[1]);
+        Swipe(OnScreen(p[2].Trans.position), new Vector2(30, 60));
+        var poses = Pieces.Where(x => x.Layer == PhysicsUtil.LayerPiece).ToDictionary(x => x.Id, x => x.Trans.position);
+        float time = Services.PuzzleController.Timer.Time;
+
+        Services.MenuGame.SendMessage("GoHome");
+        Assert.True(Services.MessageBox.Open);
+        Services.MessageBox.SendMessage("OnYes");
+        EngineHost.RunFrames(5);
+        Assert.True(PuzzleSessionService.HasSession(id));
+        Assert.Equal(NextScene.MainMenu, SceneLoader.NextScene);
+        Assert.Empty(Pieces);
+
+        Start(motiveId: id);
+        p = Pieces;
+        Assert.All(poses, pose => Assert.True((p[pose.Key].Trans.position - pose.Value).magnitude < 1e-3f));
+        Assert.Same(p[0].Junk, p[1].Junk);
+        Assert.Equal(0, Services.DropBar.GetDropBarIndex(p[2]));
+        Assert.True(Services.PuzzleController.Timer.Time >= time);
+    }
+
+    [Fact]
+    public void BackAsksBeforeLeavingAndRestartBuildsTheSamePuzzleAnew()
+    {
+        PuzzleController controller = Start();
+        EngineHost.PressKey(KeyCode.Escape);
+        EngineHost.RunFrame();
+        Assert.True(Services.MessageBox.Open);
+        Assert.False(controller.Timer.Running);
+        EngineHost.PressKey(KeyCode.Escape);
+        EngineHost.RunFrame();
+        Assert.False(Services.MessageBox.Open);
+
+        PuzzlePiece[] old = Pieces;
+        PlaceBeside(old[0], old[1]);
+        Collide(old[0], old[1]);
+        Services.MenuGame.SendMessage("ToggleOptions");
+        Services.MenuGame.Options.SendMessage("Restart");
+        Assert.False(Services.MenuGame.Options.IsVisible());
+        Services.MessageBox.SendMessage("OnNo");
+        EngineHost.RunFrame();
+
+        Assert.All(old, p => Assert.True(p == null));
+        Assert.Equal(20, Pieces.Length);
+        Assert.All(Pieces, p => Assert.False(p.HasJunk));
+        Assert.Equal(0f, controller.Progress, 2);
+    }
+
+    [Fact]
+    public void OptionsChangeTheTableBackgroundAndTheCardAlpha()
+    {
+        PuzzleController controller = Start();
+        Services.MenuGame.SendMessage("ToggleOptions");
+        PopUpOptions options = Services.MenuGame.Options;
+        Assert.True(options.IsVisible());
+        Assert.False(controller.Timer.Running);
+
+        DisplayTableData[] items = options.GetComponentsInChildren<DisplayTableData>();
+        Assert.Equal(2, items.Length);
+        items[0].SendMessage("OnClick");
+        items[1].SendMessage("OnClick");
+        TableData felt = Get<TableData>(items[1], "m_data");
+        Assert.Same(felt.GetTexture(), Services.Table.GetComponent<Renderer>().material.mainTexture);
+        options.GetComponentInChildren<UISlider>().sliderValue = 0.3f;
+        Assert.Equal(0.3f, Services.ReferenceCard.TableColor.a, 3);
+
+        Services.MenuGame.SendMessage("ToggleOptions");
+        Assert.True(controller.Timer.Running);
+        Assert.False(Get<TableData>(items[0], "m_data").IsLoaded);
+        Assert.True(felt.IsLoaded);
+    }
+
+    [Fact]
+    public void TheDeveloperMenuGeneratesTheChosenPuzzle()
+    {
+        Start();
+        MenuManager.Instance.ActiveMenu = "MenuGeneratePuzzle";
+        EngineHost.RunFrame();
+        var menu = MenuManager.Instance.GetActiveMenu().GetComponent<MenuGeneratePuzzle>();
+        UIPopupList punches = Get<UIPopupList>(menu, "m_punchPopupList");
+        Assert.Equal(9, punches.items.Count);
+        punches.selection = "punch_40";
+
+        menu.SendMessage("GeneratePuzzle");
+        EngineHost.RunFrame();
+        Assert.Equal("MenuGame", MenuManager.Instance.ActiveMenu);
+        Assert.Equal(40, Pieces.Length);
+        Texture wool = Pieces[0].GetComponent<Renderer>().sharedMaterial.mainTexture;
+        Assert.Equal("wool", wool.name);
+        Assert.All(Pieces, p => Assert.Equal(0f, p.Angle, 1));
+    }
+}
