@@ -64,7 +64,7 @@ namespace UnityEngine
 	// Legacy animation: playing a clip lasts its length in scaled time.
 	public class Animation : Behaviour
 	{
-		[NonSerialized] readonly Dictionary<string, AnimationClip> m_clips = new Dictionary<string, AnimationClip>();
+		Dictionary<string, AnimationClip> m_clips = new Dictionary<string, AnimationClip>();
 		AnimationClip m_playing;
 		float m_start;
 

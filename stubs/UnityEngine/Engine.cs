@@ -61,6 +61,11 @@ namespace UnityEngine
 				Debug.LogException(e.InnerException);
 				return null;
 			}
+			catch (ArgumentException e)
+			{
+				Debug.LogError($"{b.GetType().Name}.{m.Name} couldn't be called: {e.Message}");
+				return null;
+			}
 		}
 
 		static void Call(MonoBehaviour b, string name)
@@ -227,7 +232,7 @@ namespace UnityEngine
 				foreach (var c in go.m_components.ToArray())
 				{
 					if (!(c is MonoBehaviour b) || b.m_destroyed) continue;
-					var m = FindMethod(b.GetType(), name, 1) ?? FindMethod(b.GetType(), name, 0);
+					var m = value != null ? FindMethod(b.GetType(), name, 1) ?? FindMethod(b.GetType(), name, 0) : FindMethod(b.GetType(), name, 0) ?? FindMethod(b.GetType(), name, 1);
 					if (m == null) continue;
 					received = true;
 					Call(b, m, m.GetParameters().Length == 1 ? new[] { value } : null);

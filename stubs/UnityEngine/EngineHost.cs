@@ -16,8 +16,8 @@
 //       LateUpdate, end-of-frame coroutines, destruction, pending scene load. Nothing depends on the wall clock.
 //   EngineHost.SetMouse(Vector3 position, bool pressed), SetTouches(params Touch[]), PressKey(KeyCode)
 //       input state for the following frames (a pressed key holds for one frame).
-//   EngineHost.Click(GameObject target)     a tap: OnPointerDown, OnPointerUp, OnPointerClick, each on the nearest enabled
-//       handler from the target upwards (a Button's onClick runs if it is interactable); false if nothing took the click.
+//   EngineHost.Click(GameObject target)     a tap at the object's screen point: OnPointerDown, OnPointerUp, OnPointerClick,
+//       each on the nearest enabled handler from the target upwards (a Button's onClick runs if it is interactable); false if nothing took the click.
 //       EventTrigger entries fire the same way, or directly: trigger.OnPointerDown(new PointerEventData(null)).
 //   EngineHost.LogOutput                    TextWriter that Debug.Log* write to (null: quiet); Application.logMessageReceived
 //       is raised for every message either way, exceptions thrown by scripts included.
@@ -79,12 +79,22 @@ namespace UnityEngine
 		public static bool Click(GameObject target)
 		{
 			if (target == null || !target.activeInHierarchy) return false;
-			var data = new EventSystems.PointerEventData(EventSystems.EventSystem.current);
+			var data = new EventSystems.PointerEventData(EventSystems.EventSystem.current) { position = ScreenPoint(target) };
 			Handler<EventSystems.IPointerDownHandler>(target)?.OnPointerDown(data);
 			Handler<EventSystems.IPointerUpHandler>(target)?.OnPointerUp(data);
 			var click = Handler<EventSystems.IPointerClickHandler>(target);
 			click?.OnPointerClick(data);
 			return click != null;
+		}
+
+		// Where the object shows on the screen: the middle of a UI rectangle, or a 3D object seen by the main camera.
+		static Vector2 ScreenPoint(GameObject go)
+		{
+			var rt = go.transform as RectTransform;
+			var world = rt != null ? rt.TransformPoint(rt.rect.center) : go.transform.position;
+			var canvas = go.GetComponentsInParent<Canvas>(true).LastOrDefault();
+			var cam = canvas == null ? Camera.main : canvas.renderMode == RenderMode.ScreenSpaceCamera ? canvas.worldCamera : null;
+			return cam != null ? (Vector2)cam.WorldToScreenPoint(world) : (Vector2)world;
 		}
 
 		static T Handler<T>(GameObject go) where T : class

@@ -78,8 +78,36 @@ namespace UnityEngine
 			}
 		}
 
+		// Unity places a root screen-space canvas itself: overlay canvases so that world units are screen pixels,
+		// camera canvases on the camera's plane at planeDistance, filling its view.
+		bool Placed(out Vector3 pos, out Quaternion rot, out float scale)
+		{
+			pos = default;
+			rot = Quaternion.identity;
+			scale = 1;
+			var canvas = m_parent == null ? gameObject.GetComponent<Canvas>() : null;
+			if (canvas == null || canvas.renderMode == RenderMode.WorldSpace) return false;
+			var cam = canvas.renderMode == RenderMode.ScreenSpaceCamera ? canvas.worldCamera : null;
+			if (cam == null)
+			{
+				pos = new Vector3(Screen.width / 2f, Screen.height / 2f);
+				scale = canvas.scaleFactor;
+				return true;
+			}
+			var t = cam.transform;
+			float viewHeight = cam.orthographic ? 2 * cam.orthographicSize : 2 * canvas.planeDistance * (float)Math.Tan(cam.fieldOfView * Mathf.Deg2Rad / 2);
+			pos = t.position + t.forward * canvas.planeDistance;
+			rot = t.rotation;
+			scale = viewHeight / (Screen.height / canvas.scaleFactor);
+			return true;
+		}
+
+		internal override Quaternion GetLocalRotation() => Placed(out _, out var rot, out _) ? rot : m_localRotation;
+		internal override Vector3 GetLocalScale() => Placed(out _, out _, out float scale) ? Vector3.one * scale : m_localScale;
+
 		internal override Vector3 GetLocalPosition()
 		{
+			if (Placed(out var placed, out _, out _)) return placed;
 			var p = AnchorReference + m_anchoredPosition;
 			return new Vector3(p.x, p.y, m_localPosition.z);
 		}

@@ -102,6 +102,10 @@ namespace UnityEngine
 					var list = (IList)Activator.CreateInstance(v.GetType());
 					foreach (var e in l) list.Add(CopyValue(e, map));
 					return list;
+				case IDictionary d:
+					var dict = (IDictionary)Activator.CreateInstance(v.GetType());
+					foreach (DictionaryEntry e in d) dict[e.Key] = CopyValue(e.Value, map);
+					return dict;
 				case Events.UnityEventBase _:
 					return Activator.CreateInstance(v.GetType());
 			}

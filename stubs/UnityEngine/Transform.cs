@@ -17,14 +17,16 @@ namespace UnityEngine
 
 		internal Transform() { }
 
-		// RectTransform derives its local position from its anchors.
+		// RectTransform derives its local position from its anchors; a root canvas is placed by the screen.
 		internal virtual Vector3 GetLocalPosition() => m_localPosition;
 		internal virtual void SetLocalPosition(Vector3 v) { m_localPosition = v; }
+		internal virtual Quaternion GetLocalRotation() => m_localRotation;
+		internal virtual Vector3 GetLocalScale() => m_localScale;
 
 		public Vector3 localPosition { get { return GetLocalPosition(); } set { SetLocalPosition(value); } }
-		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = Quaternion.Normalize(value); } }
-		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
-		public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
+		public Quaternion localRotation { get { return GetLocalRotation(); } set { m_localRotation = Quaternion.Normalize(value); } }
+		public Vector3 localScale { get { return GetLocalScale(); } set { m_localScale = value; } }
+		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
 
 		public Transform parent { get { return m_parent; } set { SetParent(value); } }
 		public Transform root => m_parent == null ? this : m_parent.root;
@@ -34,7 +36,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				var local = Matrix4x4.TRS(localPosition, m_localRotation, m_localScale);
+				var local = Matrix4x4.TRS(localPosition, localRotation, localScale);
 				return m_parent == null ? local : m_parent.localToWorldMatrix * local;
 			}
 		}
@@ -49,13 +51,13 @@ namespace UnityEngine
 
 		public Quaternion rotation
 		{
-			get { return m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
+			get { return m_parent == null ? localRotation : m_parent.rotation * localRotation; }
 			set { localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
 		}
 
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
-		public Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
+		public Vector3 lossyScale => m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale);
 
 		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
@@ -71,14 +73,14 @@ namespace UnityEngine
 		public void Rotate(Vector3 eulers, Space relativeTo)
 		{
 			var q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) localRotation = m_localRotation * q;
+			if (relativeTo == Space.Self) localRotation = localRotation * q;
 			else rotation = q * rotation;
 		}
 		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 		public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
 		public void Rotate(Vector3 axis, float angle, Space relativeTo)
 		{
-			if (relativeTo == Space.Self) localRotation = m_localRotation * Quaternion.AngleAxis(angle, axis);
+			if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
 		}
 

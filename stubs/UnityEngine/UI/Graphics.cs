@@ -12,6 +12,8 @@ namespace UnityEngine
 	public sealed class Canvas : Behaviour
 	{
 		public RenderMode renderMode { get; set; }
+		public Camera worldCamera { get; set; }
+		public float planeDistance { get; set; } = 100;
 		public float scaleFactor { get; set; } = 1;
 		public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
 	}
