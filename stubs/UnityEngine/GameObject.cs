@@ -130,9 +130,6 @@ namespace UnityEngine
 			return Engine.gameObjects.FirstOrDefault(go => !go.m_destroyed && go.activeInHierarchy && go.name == name);
 		}
 
-		public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-		public static GameObject[] FindGameObjectsWithTag(string tag) =>
-			Engine.gameObjects.Where(go => !go.m_destroyed && go.activeInHierarchy && go.m_tag == tag).ToArray();
 
 		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);

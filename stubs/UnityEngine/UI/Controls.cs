@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
 	[RequireComponent(typeof(RectTransform))]
-	public class Selectable : UIBehaviour
+	public class Selectable : UIBehaviour, IPointerDownHandler
 	{
 		public enum Transition { None, ColorTint, SpriteSwap, Animation }
 
@@ -14,6 +14,12 @@ namespace UnityEngine.UI
 		public Graphic targetGraphic { get; set; }
 		public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
 		public Animator animator => GetComponent<Animator>();
+
+		// Pressing a control selects it, as Unity's event system does.
+		public virtual void OnPointerDown(PointerEventData eventData)
+		{
+			if (IsInteractable() && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject);
+		}
 
 		// Interactable itself and not blocked by a canvas group above it.
 		public virtual bool IsInteractable()
