@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Menu = 319 }
+	public enum KeyCode { None = 0, Escape = 27 }
 
 	public struct Touch
 	{
@@ -23,7 +23,6 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get; internal set; }
 		public static int touchCount => s_touches.Length;
 		public static Touch[] touches => (Touch[])s_touches.Clone();
-		public static Touch GetTouch(int index) => s_touches[index];
 
 		public static bool GetMouseButton(int button) => s_buttons[button];
 		public static bool GetKeyDown(KeyCode key) => s_keysDown.Contains(key);

@@ -12,7 +12,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool m_awoken, m_started, m_on;
 		[NonSerialized] internal Action m_update, m_lateUpdate, m_fixedUpdate;
 
-
 		public Coroutine StartCoroutine(IEnumerator routine) => StartCoroutine(routine, null);
 
 		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);

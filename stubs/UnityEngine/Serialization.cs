@@ -40,7 +40,7 @@ namespace UnityEngine
 			var go = original as GameObject ?? (original as Component)?.gameObject;
 			if (go == null)
 			{
-				var copy = original.CloneShallow();
+				var copy = original is Material m ? new Material(m) : original.CloneShallow();
 				copy.name = original.name + "(Clone)";
 				return copy;
 			}
@@ -56,8 +56,8 @@ namespace UnityEngine
 				clone.name = go.name + "(Clone)";
 				if (placement != null)
 				{
-					clone.transform.m_localPosition = placement.Value.pos;
-					clone.transform.m_localRotation = placement.Value.rot;
+					clone.transform.localPosition = placement.Value.pos;
+					clone.transform.localRotation = placement.Value.rot;
 				}
 				if (parent != null) clone.transform.SetParent(parent, worldPositionStays || placement != null);
 			}
@@ -77,7 +77,7 @@ namespace UnityEngine
 				map[c] = c is RectTransform ? dst.AddComponent<RectTransform>() : c is Transform ? dst.transform : dst.AddOne(c.GetType());
 			}
 			foreach (var child in src.transform.m_children)
-				((GameObject)map.GetValueOrDefault(child.gameObject) ?? CopyTree(child.gameObject, map)).transform.SetParent(dst.transform, false);
+				CopyTree(child.gameObject, map).transform.SetParent(dst.transform, false);
 			return dst;
 		}
 
@@ -111,7 +111,8 @@ namespace UnityEngine
 			}
 			var t = v.GetType();
 			if (t.IsPrimitive || t.IsEnum || typeof(Delegate).IsAssignableFrom(t)) return v;
-			var copy = t.IsValueType ? v : Activator.CreateInstance(t, true);
+			var copy = t.IsValueType ? v : t.GetConstructor(Fields & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 			CopyFields(v, copy, t, map);
 			return copy;
 		}
