@@ -30,6 +30,9 @@ static class PuzzleScene
         throw new MissingFieldException(target.GetType().Name, field);
     }
 
+    static void SetStatic(Type type, string field, object value) =>
+        type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
+
     public static T Get<T>(object target, string field)
     {
         for (Type t = target.GetType(); t != null; t = t.BaseType)
@@ -59,6 +62,9 @@ static class PuzzleScene
     {
         if (motiveId == null) NewDevice();
         EngineHost.Reset();
+        // Statics as a new process has them.
+        SetStatic(typeof(PuzzleController), "m_lastRevardPlayPos", 0);
+        SetStatic(typeof(PuzzleController), "m_lastRevardPlayTime", 0f);
         EngineHost.AssetProvider = Asset;
         AudioManager.Initialize();
         GameConfig.TargetPunch = punch;
@@ -83,6 +89,7 @@ static class PuzzleScene
             return Punch(w, count / w);
         }
         if (type == typeof(Material) || path.StartsWith("Materials/")) return new Material(Shader.Find(path));
+        if (type == typeof(AudioClip)) return new AudioClip { length = 1, name = path.Substring(path.LastIndexOf('/') + 1) };
         return null;
     }
 

@@ -331,4 +331,84 @@ public class PuzzleSceneTests : IDisposable
         Assert.Equal("wool", wool.name);
         Assert.All(Pieces, p => Assert.Equal(0f, p.Angle, 1));
     }
+
+    [Fact]
+    public void MenusSwitchByNameAndBack()
+    {
+        Start();
+        MenuManager menus = MenuManager.Instance;
+        menus.ActiveMenu = "MenuScore";
+        Assert.True(menus.GetMenu("MenuScore").gameObject.activeSelf);
+        Assert.False(Services.MenuGame.gameObject.activeSelf);
+
+        menus.NavigateBack();
+        Assert.Equal("MenuGame", menus.ActiveMenu);
+        Assert.True(Services.MenuGame.gameObject.activeSelf);
+        Assert.False(menus.GetMenu("MenuScore").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void MessagesShowTheSheetTextsInTheChosenLanguage()
+    {
+        Start();
+        InternationalizationManager.Language = "de";
+        try
+        {
+            Services.MenuGame.SendMessage("GoHome");
+            Assert.Equal("Möchtest du das Puzzle verlassen? Dein Fortschritt wird gespeichert.", Get<UILabel>(Services.MessageBox, "m_text").text);
+            Assert.Equal(("Ja", "Nein"), (Get<UILabel>(Services.MessageBox, "m_yesLable").text, Get<UILabel>(Services.MessageBox, "m_noLabel").text));
+        }
+        finally
+        {
+            InternationalizationManager.Language = "en";
+        }
+    }
+
+    [Fact]
+    public void TheCoreTutorialGoesStepByStepAndEndsWhenSkipped()
+    {
+        Start(mode: PuzzleMode.CoreTutorial);
+        TutorialManager tutorial = Services.TutorialManager;
+        GameObject tools = Services.MenuGame.transform.Find("PuzzleTools").gameObject;
+        Assert.True(tutorial.IsTutorialRunning);
+        Assert.Equal(InternationalizationManager.GetString("tutorial_intro_step_5"), tutorial.Display.Text);
+        Assert.False(tools.activeSelf);
+
+        // The step lets the player drag pieces, not the table.
+        Vector2 spot = EmptySpot();
+        Swipe(spot, spot + new Vector2(200, 0));
+        Assert.Equal(0f, Services.TableCamera.transform.position.x);
+        Swipe(OnScreen(Pieces[0].Trans.position), OnScreen(Pieces[0].Trans.position) + new Vector2(100, 0));
+        EngineHost.RunFrames(3);
+        Assert.Equal(InternationalizationManager.GetString("tutorial_intro_step_6"), tutorial.Display.Text);
+
+        Services.MenuGame.SendMessage("SkipTutorial");
+        Assert.False(tutorial.IsTutorialRunning);
+        Assert.True(MenuGame.TutorialDone);
+        Assert.True(tools.activeSelf);
+        Assert.True(tutorial.CheckCommandState(TutorialCommand.ViewDrag));
+    }
+
+    [Fact]
+    public void PuzzleEventsPlayTheirSounds()
+    {
+        Start();
+        Func<string[]> playing = () => AudioPlayer.Instance.GetComponents<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name).ToArray();
+        Assert.Contains(playing(), c => c.StartsWith("music_game_"));
+        Assert.Contains("puzzle_start", playing());
+
+        PuzzlePiece[] p = Pieces;
+        PlaceBeside(p[0], p[1]);
+        Collide(p[0], p[1]);
+        Assert.Contains("piece_join", playing());
+        Assert.Contains("join_reward", playing());
+        PlaceBeside(p[1], p[2]);
+        Collide(p[1], p[2]);
+        Assert.Contains("join_reward_chain_1", playing());
+
+        Touch((0, OnScreen(p[10].Trans.position), TouchPhase.Began));
+        Assert.Contains("pick_up_single", playing());
+        Lift();
+        Assert.Contains("drop_to_table_single", playing());
+    }
 }

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The top bar of the game menu; on the score screen its home button pulses.
+/// The top bar of the game menu; on the score screen its home button pulses until the game menu
+/// shows again.
 /// </summary>
 public class TopBarView : MonoBehaviour
 {
@@ -13,6 +14,16 @@ public class TopBarView : MonoBehaviour
     private void Awake()
     {
         m_homeScale = m_homeButton.transform.localScale;
+    }
+
+    private void MenuShow()
+    {
+        TweenScale tween = m_homeButton.GetComponent<TweenScale>();
+        if (tween != null)
+        {
+            tween.enabled = false;
+        }
+        m_homeButton.transform.localScale = m_homeScale;
     }
 
     public void AnimateHomeButton()
