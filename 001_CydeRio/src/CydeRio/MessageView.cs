@@ -344,7 +344,7 @@ namespace CydeRio
 
         private void ConfigureButton(Button button, String text, Color color, String backgroundSprite)
         {
-            Text textOnButton = button.GetComponentInChildren<Text>();
+            Text textOnButton = button.GetComponentInChildren<Text>(true);
             textOnButton.text = text;
             textOnButton.color = color;
 
