@@ -32,7 +32,8 @@ static class MainMenuScene
 
     /// <summary>
     /// A start of the app on a new device (new data folder, statics of a new process) booted into
-    /// the main menu; unless firstStart, the device has run the app before.
+    /// the main menu, with the combined data of the backend when the app updates it; unless firstStart,
+    /// the device has run the app before.
     /// </summary>
     public static MainMenu Boot(bool firstStart = false)
     {
@@ -40,6 +41,8 @@ static class MainMenuScene
         Environment.SetEnvironmentVariable("PUZZLE_DATA_DIR", Path.Combine(Path.GetTempPath(), "puzzle-views-" + Guid.NewGuid()));
         _ = BackendServer.Shared;
         SetStatic(typeof(MainMenu), "_isAppStart", true);
+        MainMenu.TutorialWasStartedAutomatically = false;
+        InteractionSpacer.Block = false;
         SetStatic(typeof(PersistenceManager), "_instance", null);
         _ = firstStart || PersistenceManager.Instance.IsFirstAppStart;
         Log.Clear();
@@ -52,6 +55,7 @@ static class MainMenuScene
         EngineHost.RegisterScene("Puzzle", () => { });
         EngineHost.LoadScene("InitializeScene");
         EngineHost.RunSeconds(2);
+        RunUntil(() => !Get<bool>(MainMenu.Instance, "_isUpdatingCombinedData"));
         return MainMenu.Instance;
     }
 
@@ -72,8 +76,18 @@ static class MainMenuScene
     public static void Click(Component target)
     {
         EngineHost.RunSeconds(0.3f);
-        if (!EngineHost.Click(target.gameObject)) throw new InvalidOperationException(target.name + " took no click");
+        if (!EngineHost.Click(target.gameObject)) throw new InvalidOperationException(target.name + " took no click\n" + string.Join("\n", Log));
         EngineHost.RunSeconds(0.5f);
+    }
+
+    /// <summary>The text of the open message, after the tap on one of its buttons ("Yes", "No", "OK"; null: none).</summary>
+    public static string Answer(string button)
+    {
+        MessageView view = MainMenu.Instance.MessageView;
+        RunUntil(() => view.IsVisible);
+        string text = Get<Text>(view, "_text").text;
+        if (button != null) Click(Get<Button>(view, "_button" + button));
+        return text;
     }
 
     public static void Set(object target, string field, object value) => Field(target.GetType(), field).SetValue(target, value);
