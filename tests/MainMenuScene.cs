@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Backend;
 using CydeRio;
 using CydeRio.Loading;
@@ -40,10 +39,10 @@ static class MainMenuScene
         EngineHost.Reset();
         Environment.SetEnvironmentVariable("PUZZLE_DATA_DIR", Path.Combine(Path.GetTempPath(), "puzzle-views-" + Guid.NewGuid()));
         _ = BackendServer.Shared;
-        SetStatic(typeof(MainMenu), "_isAppStart", true);
+        PuzzleScene.SetStatic(typeof(MainMenu), "_isAppStart", true);
         MainMenu.TutorialWasStartedAutomatically = false;
         InteractionSpacer.Block = false;
-        SetStatic(typeof(PersistenceManager), "_instance", null);
+        PuzzleScene.SetStatic(typeof(PersistenceManager), "_instance", null);
         _ = firstStart || PersistenceManager.Instance.IsFirstAppStart;
         Log.Clear();
         Application.logMessageReceived -= Record;
@@ -55,7 +54,7 @@ static class MainMenuScene
         EngineHost.RegisterScene("Puzzle", () => { });
         EngineHost.LoadScene("InitializeScene");
         EngineHost.RunSeconds(2);
-        RunUntil(() => !Get<bool>(MainMenu.Instance, "_isUpdatingCombinedData"));
+        RunUntil(() => !PuzzleScene.Get<bool>(MainMenu.Instance, "_isUpdatingCombinedData"));
         return MainMenu.Instance;
     }
 
@@ -85,25 +84,9 @@ static class MainMenuScene
     {
         MessageView view = MainMenu.Instance.MessageView;
         RunUntil(() => view.IsVisible);
-        string text = Get<Text>(view, "_text").text;
-        if (button != null) Click(Get<Button>(view, "_button" + button));
+        string text = PuzzleScene.Get<Text>(view, "_text").text;
+        if (button != null) Click(PuzzleScene.Get<Button>(view, "_button" + button));
         return text;
-    }
-
-    public static void Set(object target, string field, object value) => Field(target.GetType(), field).SetValue(target, value);
-
-    public static T Get<T>(object target, string field) => (T)Field(target.GetType(), field).GetValue(target);
-
-    static void SetStatic(Type type, string field, object value) => Field(type, field).SetValue(null, value);
-
-    static FieldInfo Field(Type type, string name)
-    {
-        for (Type t = type; t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return f;
-        }
-        throw new MissingFieldException(type.Name, name);
     }
 
     static GameObject UI(string name, Transform parent, params Type[] components)
@@ -122,14 +105,14 @@ static class MainMenuScene
         return sprite;
     }
 
-    static void Localisation() => Set(new GameObject("Localisation").AddComponent<InternationalizationManager>(), "i18n", Resources.Load<TextAsset>("i18n"));
+    static void Localisation() => PuzzleScene.Set(new GameObject("Localisation").AddComponent<InternationalizationManager>(), "i18n", Resources.Load<TextAsset>("i18n"));
 
     static void BuildBoot()
     {
         Localisation();
         var boot = UI("InitializeScene", null, typeof(Canvas)).AddComponent<InitializeScene>();
-        Set(boot, "_errorText", Add<Text>("ErrorText", UI("ErrorPanel", boot.transform).transform));
-        Set(boot, "_loadingIndicatorImage", Add<Image>("LoadingIndicator", UI("LoadingPanel", boot.transform).transform));
+        PuzzleScene.Set(boot, "_errorText", Add<Text>("ErrorText", UI("ErrorPanel", boot.transform).transform));
+        PuzzleScene.Set(boot, "_loadingIndicatorImage", Add<Image>("LoadingIndicator", UI("LoadingPanel", boot.transform).transform));
     }
 
     static void BuildLoading() => new GameObject("LoadingScene").AddComponent<LoadingScene>();
@@ -154,18 +137,19 @@ static class MainMenuScene
         {
             var button = UI(name, menu.MessageView.transform, typeof(Image)).AddComponent<Button>();
             Add<Text>("Text", button.transform);
-            Set(menu.MessageView, name, button);
+            PuzzleScene.Set(menu.MessageView, name, button);
         }
         menu.SerializedAssets = Add<SerializedAssets>("SerializedAssets", overlay.transform);
-        Set(menu.SerializedAssets, "_sprites", SpriteNames.Select(Sprite).ToList());
+        PuzzleScene.Set(menu.SerializedAssets, "_sprites", SpriteNames.Select(Sprite).ToList());
     }
 
     static T ScrollView<T>(string name, Transform parent, ThumbnailScrollViewType type) where T : ThumbnailScrollView
     {
         var view = UI(name, parent, typeof(Image)).AddComponent<T>();
         view.Type = type;
+        PuzzleScene.Set(view, "_expandContractButton", UI("ExpandContract", view.transform, typeof(Image)).AddComponent<Button>());
         RectTransform content = ScrollRect(view.transform);
-        Set(view, "_pages", Enumerable.Range(0, 3).Select(i => UI("Page" + i, content, typeof(GridLayoutGroup)).AddComponent<ThumbnailPageView>()).ToArray());
+        PuzzleScene.Set(view, "_pages", Enumerable.Range(0, 3).Select(i => UI("Page" + i, content, typeof(GridLayoutGroup)).AddComponent<ThumbnailPageView>()).ToArray());
         return view;
     }
 
@@ -183,7 +167,7 @@ static class MainMenuScene
         for (int i = 0; i < 3; i++)
         {
             var item = UI("Spotlight" + i, content, typeof(RawImage), typeof(Button)).AddComponent<SpotlightItemView>();
-            Set(item, "_spotlightSubtitle", Add<Text>("Subtitle", UI("SubtitlePanel", item.transform).transform));
+            PuzzleScene.Set(item, "_spotlightSubtitle", Add<Text>("Subtitle", UI("SubtitlePanel", item.transform).transform));
         }
         view.ThumbnailView = ScrollView<SpotlightThumbnailView>("ThumbnailView", view.transform, ThumbnailScrollViewType.SpotlightContent);
         foreach (string name in new[] { "HeaderNewsView", "BodyNewsView" })
@@ -191,7 +175,7 @@ static class MainMenuScene
             var news = Add<SpotlightNewsView>(name, view.transform);
             ScrollRect(news.transform);
             news.ScrollView = news.GetComponentInChildren<ScrollRect>();
-            Set(view, name, news);
+            PuzzleScene.Set(view, name, news);
         }
         return view;
     }
@@ -212,8 +196,10 @@ static class MainMenuScene
             return image.gameObject.AddComponent<PunchSelectionItem>();
         };
         punches.PunchItems = new[] { "20", "40", "60", "100", "150", "200", "300", "400", "500" }.Select(punch).ToList();
-        Set(punches, "_hypen", punch("-"));
-        Set(punches, "_visiblePunchItemIfDisabled", new List<PunchSelectionItem> { punches.PunchItems[0], punches.PunchItems[8] });
+        // Where the scene's vertical layout group puts them.
+        punches.PunchItems.ForEach(item => ((RectTransform)item.transform).anchoredPosition = new Vector2(0, -60 * punches.PunchItems.IndexOf(item)));
+        PuzzleScene.Set(punches, "_hypen", punch("-"));
+        PuzzleScene.Set(punches, "_visiblePunchItemIfDisabled", new List<PunchSelectionItem> { punches.PunchItems[0], punches.PunchItems[8] });
         return view;
     }
 }

@@ -30,7 +30,7 @@ static class PuzzleScene
         throw new MissingFieldException(target.GetType().Name, field);
     }
 
-    static void SetStatic(Type type, string field, object value) =>
+    public static void SetStatic(Type type, string field, object value) =>
         type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
 
     public static T Get<T>(object target, string field)
