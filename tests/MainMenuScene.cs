@@ -32,18 +32,21 @@ static class MainMenuScene
     /// <summary>
     /// A start of the app on a new device (new data folder, statics of a new process) booted into
     /// the main menu, with the combined data of the backend when the app updates it; unless firstStart,
-    /// the device has run the app before.
+    /// the device has run the app before; device stores what earlier runs left.
     /// </summary>
-    public static MainMenu Boot(bool firstStart = false)
+    public static MainMenu Boot(bool firstStart = false, Action device = null)
     {
         EngineHost.Reset();
         Environment.SetEnvironmentVariable("PUZZLE_DATA_DIR", Path.Combine(Path.GetTempPath(), "puzzle-views-" + Guid.NewGuid()));
         _ = BackendServer.Shared;
+        Prime31.PlayGameServices.attemptSilentAuthentication();
         PuzzleScene.SetStatic(typeof(MainMenu), "_isAppStart", true);
         MainMenu.TutorialWasStartedAutomatically = false;
         InteractionSpacer.Block = false;
+        PuzzleScene.SetStatic(typeof(InteractionSpacer), "_lastInteractionTime", float.MinValue);
         PuzzleScene.SetStatic(typeof(PersistenceManager), "_instance", null);
         _ = firstStart || PersistenceManager.Instance.IsFirstAppStart;
+        device?.Invoke();
         Log.Clear();
         Application.logMessageReceived -= Record;
         Application.logMessageReceived += Record;

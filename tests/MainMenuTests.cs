@@ -48,6 +48,126 @@ public class MainMenuTests
         MainMenuScene.RunUntil(() => shop.State == ThumbnailScrollViewState.Initial);
         Assert.True(menu.SpotlightView.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void OptionsCreditsAndLinks()
+    {
+        MainMenu menu = MainMenuScene.Boot();
+        OptionsView options = menu.OptionsView;
+        MainMenuScene.Click(menu.OptionsButton);
+        Assert.True(options.IsVisible);
+        Assert.False(menu.MainMenuCanvas.gameObject.activeSelf);
+        CydeRio.ButtonContainer music = PuzzleScene.Get<CydeRio.ButtonContainer>(options, "_musicButton");
+        MainMenuScene.Click(music.Button);
+        MainMenuScene.Click(PuzzleScene.Get<CydeRio.ButtonContainer>(options, "_soundEffectButton").Button);
+        Assert.True(AudioPlayer.MuteMusic && AudioPlayer.MuteSounds);
+        Assert.Equal(InternationalizationManager.GetString("main_options_music_off"), music.Text.text);
+
+        // Signed out, the first tap signs in to the game network; then the boards open.
+        Button leaderboards = PuzzleScene.Get<Button>(options, "_showLeaderboardsButton");
+        int shown = Prime31.PlayGameServices.leaderboardsShown;
+        MainMenuScene.Click(leaderboards);
+        MainMenuScene.Click(leaderboards);
+        Assert.Equal(shown + 1, Prime31.PlayGameServices.leaderboardsShown);
+        MainMenuScene.Click(PuzzleScene.Get<Button>(options, "_downloadPuzzleButton"));
+        Assert.Equal(InternationalizationManager.GetString("puzzle_download_message_all_downloaded"), MainMenuScene.Answer("OK"));
+        MainMenuScene.Click(PuzzleScene.Get<Button>(options, "_customerSupportButton"));
+        Assert.Contains(MainMenuScene.Log, l => l.StartsWith("Log: Application.OpenURL: mailto:"));
+        MainMenuScene.Click(PuzzleScene.Get<Button>(options, "_closeButton"));
+        Assert.True(menu.MainMenuCanvas.gameObject.activeSelf);
+        MainMenuScene.Click(menu.OptionsButton);
+        EngineHost.PressKey(KeyCode.Escape);
+        EngineHost.RunSeconds(0.5f);
+        Assert.False(options.IsVisible);
+
+        MainMenuScene.Click(menu.CreditsButton);
+        Assert.True(menu.CreditsView.IsVisible);
+        MainMenuScene.Click(menu.MainMenuOverlay._closeButton);
+        Assert.False(menu.CreditsView.IsVisible);
+        MainMenuScene.Click(menu.PrivacyButton);
+        MainMenuScene.Click(menu.MoreGamesButton);
+        MainMenuScene.Click(menu.NewsButton);
+        string[] opened = MainMenuScene.Log.Where(l => l.StartsWith("Log: Application.OpenURL: ")).Select(l => l.Substring(26)).TakeLast(3).ToArray();
+        Assert.Equal(ConfigurationManager.PrivacyPolicyURL, opened[0]);
+        Assert.StartsWith("market://search", opened[1]);
+        Assert.StartsWith("http://", opened[2]);
+    }
+
+    [Fact]
+    public void PushSignUpMessagesAndOptOut()
+    {
+        MainMenuScene.Boot();
+        // The sign-up question comes when the menu scene loads again, e.g. back from a puzzle.
+        EngineHost.LoadScene("MainMenu");
+        EngineHost.RunSeconds(1);
+        MainMenu menu = MainMenu.Instance;
+        Assert.Equal(InternationalizationManager.GetString("push_sign_up_request_android"), MainMenuScene.Answer("Yes"));
+        var provider = SolbeVan.Fenvitia.PushNotification.PushNotificationManager.Provider;
+        MainMenuScene.RunUntil(() => CydeRioPushNotificationManager.IsPushAndAlertEnabled);
+        Assert.True(Backend.BackendServer.Shared.IsRegisteredForPush(provider.GetDeviceToken()));
+
+        PuzzleScene.Call(provider, "RaiseReceivedNotificationEvent", "New puzzles", "https://news.example/");
+        Assert.Equal("New puzzles", MainMenuScene.Answer("Yes"));
+        Assert.Equal("Log: Application.OpenURL: https://news.example/", MainMenuScene.Log.Last(l => l.Contains("OpenURL")));
+
+        MainMenuScene.Click(menu.OptionsButton);
+        MainMenuScene.Click(PuzzleScene.Get<CydeRio.ButtonContainer>(menu.OptionsView, "_pushNotificationsButton").Button);
+        MainMenuScene.RunUntil(() => !Backend.BackendServer.Shared.IsRegisteredForPush(provider.GetDeviceToken()));
+    }
+
+    [Fact]
+    public void ThirdStartAsksForRatingHintsAtCoinsAndBackButtonQuits()
+    {
+        MainMenu menu = MainMenuScene.Boot(device: () => { PersistenceManager.Instance.AppStart = 2; PersistenceManager.Instance.Coins = 150; });
+        Assert.Equal(InternationalizationManager.GetString("message_review_question"), MainMenuScene.Answer("OK"));
+        Assert.Equal("Log: Application.OpenURL: market://details?id=com.example.puzzle", MainMenuScene.Log.Last(l => l.Contains("OpenURL")));
+
+        MainMenuScene.RunUntil(() => menu.RemainingCoinsInfoView.IsVisible);
+        Assert.Equal(string.Format(InternationalizationManager.GetString("message_remaining_start_coins"), "<color=#FFBE42>0", "</color>"),
+            PuzzleScene.Get<Text>(menu.RemainingCoinsInfoView, "_text").text);
+        MainMenuScene.RunUntil(() => PuzzleScene.Get<Button>(menu.RemainingCoinsInfoView, "_closeButton").transform.localScale.x == 1);
+        MainMenuScene.Click(PuzzleScene.Get<Button>(menu.RemainingCoinsInfoView, "_closeButton"));
+        Assert.False(menu.RemainingCoinsInfoView.IsVisible);
+
+        EngineHost.PressKey(KeyCode.Escape);
+        Assert.Equal(InternationalizationManager.GetString("message_quit_application"), MainMenuScene.Answer("Yes"));
+        Assert.True(EngineHost.QuitRequested);
+    }
+
+    [Fact]
+    public void BlockedVersionAsksOnlyForTheUpdate()
+    {
+        MainMenu menu = MainMenuScene.Boot(device: () => PersistenceManager.Instance.BlockedAppVersion = ConfigurationManager.ApplicationVersion);
+        Assert.True(menu.IsBlocked);
+        Assert.Equal(InternationalizationManager.GetString("message_user_management_requires_app_update"), MainMenuScene.Answer("OK"));
+        Assert.True(menu.MessageView.IsVisible);
+        Assert.Contains("Log: Application.OpenURL: market://details?id=com.example.puzzle", MainMenuScene.Log);
+    }
+
+    [Fact]
+    public void FirstStartTeachesAPuzzleThenTheShopTutorialCanBeLeft()
+    {
+        MainMenu menu = MainMenuScene.Boot(firstStart: true);
+        TutorialView tutorial = menu.TutorialView;
+        Assert.True(CydeRio.TutorialManager.IsTutorialRunning);
+        MainMenuScene.Click(tutorial.MessageView.ContinueButton.Button);
+        MainMenuScene.Click(menu.MyPuzzlesView.GetFirstThumbnailItemView());
+        EngineHost.RunSeconds(0.5f);
+        MainMenuScene.Click(menu.DetailView.PunchSelectionView.PunchItems[0]);
+        MainMenuScene.Click(menu.DetailView.PlayButton);
+        MainMenuScene.RunUntil(() => SceneManager.GetActiveScene().name == "Puzzle");
+        Assert.Equal((PuzzleMode.CoreTutorial, "20"), (GameConfig.TargetGameMode, GameConfig.TargetPunch));
+
+        // Back from the tutorial puzzle, the shop tutorial starts; Later leaves it for the normal menu.
+        SceneLoader.FinishLoading();
+        SceneLoader.LoadScene(NextScene.MainMenu, null);
+        MainMenuScene.RunUntil(() => MainMenu.Instance != menu && MainMenu.Instance.TutorialView.IsVisible);
+        menu = MainMenu.Instance;
+        MainMenuScene.Click(menu.TutorialView.MessageView.LaterButton.Button);
+        Assert.False(CydeRio.TutorialManager.IsTutorialRunning);
+        Assert.False(menu.TutorialView.IsVisible);
+        MainMenuScene.RunUntil(() => menu.ShopView.Puzzles.Any(p => p.PuzzleMessage.id == "harbour"));
+    }
 }
 
 [Collection("Engine")]
@@ -116,6 +236,10 @@ public class PurchaseTests
         PersistenceManager.Instance.LastInAppPurchaseReceipt = "FakeReceipt";
         PersistenceManager.Instance.LastInAppPurchaseID = "puzzle.coinpack.2";
         MainMenuScene.Click(menu.InAppPurchaseView.CloseButton);
+        // The purchase made a temporary account, which the options show.
+        MainMenuScene.Click(menu.OptionsButton);
+        Assert.Equal("Temp ID: " + PersistenceManager.Instance.TempAuthID, PuzzleScene.Get<Text>(menu.OptionsView, "_userIdText").text);
+        MainMenuScene.Click(PuzzleScene.Get<Button>(menu.OptionsView, "_closeButton"));
         MainMenuScene.Click(menu.CoinsView.Button);
         Assert.Equal(InternationalizationManager.GetString("message_unredeemed_iap_receipt"), MainMenuScene.Answer("OK"));
         MainMenuScene.RunUntil(() => menu.CoinsView.CoinsText.text == "350");

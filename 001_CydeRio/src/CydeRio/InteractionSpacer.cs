@@ -20,7 +20,7 @@ namespace CydeRio
         public static bool IsTooNarrow()
         {
             float now = Time.realtimeSinceStartup;
-            if (Block || (now >= _lastInteractionTime && now < _lastInteractionTime + MINIMUM_SPACE_IN_SECONDS))
+            if (Block || now < _lastInteractionTime + MINIMUM_SPACE_IN_SECONDS)
             {
                 return true;
             }
