@@ -26,6 +26,8 @@ namespace Backend
         public List<PuzzleMessage> Puzzles { get; set; }
         public List<Offer> Promos { get; set; }
         public List<NewsItemMessage> News { get; set; }
+        public List<MarketingBoxMessage> MarketingBoxes { get; set; }
+        public List<LinkViewMessage> ReusableViews { get; set; }
         public List<StoreProductMessage> CoinPacks { get; set; }
     }
 
@@ -120,8 +122,8 @@ namespace Backend
                 puzzles = catalogue.Puzzles.Select(p => Puzzle(p, user, r)).ToList(),
                 promos = catalogue.Promos.Where(o => o.Expires > DateTime.UtcNow).Select(o => Clone(o.Item)).ToList(),
                 categories = catalogue.Categories,
-                marketingBoxes = new List<MarketingBoxMessage>(),
-                reusableViews = new List<LinkViewMessage>(),
+                marketingBoxes = catalogue.MarketingBoxes,
+                reusableViews = catalogue.ReusableViews,
                 news = catalogue.News.Select(n => Clone(n)).ToList()
             };
             shop.promos.ForEach(p => p.promoImage = Url(r, p.id));
