@@ -316,4 +316,19 @@ public class PurchaseTests
         SceneLoader.LoadScene(NextScene.MainMenu, null);
         MainMenuScene.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && SceneLoader.Instance == null);
     }
+
+    [Fact]
+    public void DetailViewShowsTheMarketingBoxOfThePuzzle()
+    {
+        MainMenu menu = MainMenuScene.Boot();
+        MainMenuScene.Click(Thumbnail(menu.ShopView, "forest"));
+        MarketingBoxView box = menu.DetailView.MarketingBox;
+        Assert.True(box.gameObject.activeSelf);
+        Text[] texts = box.BackgroundImage.GetComponentsInChildren<Text>();
+        Assert.Equal(new[] { "The forest as a print", "Order" }, texts.Select(t => t.text));
+        MainMenuScene.Click(texts[1]);
+        Assert.Equal("Log: Application.OpenURL: https://shop.example/forest-print", MainMenuScene.Log.Last(l => l.Contains("OpenURL")));
+        MainMenuScene.Click(box.CloseButton);
+        Assert.Equal(Vector3.zero, box.transform.localScale);
+    }
 }
