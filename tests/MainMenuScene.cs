@@ -44,6 +44,10 @@ static class MainMenuScene
         MainMenu.TutorialWasStartedAutomatically = false;
         InteractionSpacer.Block = false;
         PuzzleScene.SetStatic(typeof(InteractionSpacer), "_lastInteractionTime", float.MinValue);
+        SolbeVan.Fenvitia.InAppPurchasia.InAppPurchaseManager.Provider = null;
+        SolbeVan.Fenvitia.PushNotification.PushNotificationManager.Provider = null;
+        SolbeVan.Fenvitia.CloudStorage.CloudStorageManager.Provider = null;
+        SolbeVan.Fenvitia.GameNetwork.GameNetworkManager.Provider = null;
         PuzzleScene.SetStatic(typeof(PersistenceManager), "_instance", null);
         _ = firstStart || PersistenceManager.Instance.IsFirstAppStart;
         device?.Invoke();
