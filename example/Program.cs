@@ -8,11 +8,13 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 
-static class Program
+public static class Program
 {
     static void Main()
     {
         EngineHost.LogOutput = Console.Out;
+        // A development build: it talks to a development server (the stand-in) and keeps the game's log on.
+        CydeRio.ConfigurationManager.ServerType = CydeRio.ServerType.Development;
         Scenes.Register();
         var commands = new BlockingCollection<string>();
         new Thread(() =>
@@ -44,15 +46,30 @@ static class Program
 
     // Presses the button at the object path (an NGUI one with a tap on its spot of the screen); otherwise names the
     // buttons that can be pressed now.
-    static void Click(string path)
+    public static bool Click(string path)
     {
-        GameObject target = GameObject.Find(path);
-        if (EngineHost.Click(target) || Tap(target)) return;
+        GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
+            .Select(t => Find(t, path.Split('/'), 0)).FirstOrDefault(found => found != null);
+        if (EngineHost.Click(target) || Tap(target)) return true;
         Console.WriteLine("nothing to click at " + path + "; buttons:");
         var buttons = UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.IsInteractable()).Select(b => b.gameObject)
             .Concat(UnityEngine.Object.FindObjectsOfType<UIButtonMessage>().Select(b => b.gameObject));
-        foreach (GameObject button in buttons)
-            Console.WriteLine("  " + string.Join("/", button.GetComponentsInParent<Transform>(true).Reverse().Select(t => t.name)));
+        foreach (string button in buttons.Select(b => string.Join("/", b.GetComponentsInParent<Transform>(true).Reverse().Select(t => t.name))).Distinct())
+            Console.WriteLine("  " + button);
+        return false;
+    }
+
+    // The first active object on the path, children in their order (a path can name several objects).
+    static GameObject Find(Transform t, string[] names, int i)
+    {
+        if (t.name != names[i] || !t.gameObject.activeInHierarchy) return null;
+        if (i == names.Length - 1) return t.gameObject;
+        foreach (Transform child in t)
+        {
+            GameObject found = Find(child, names, i + 1);
+            if (found != null) return found;
+        }
+        return null;
     }
 
     static bool Tap(GameObject target)

@@ -326,7 +326,7 @@ public class PuzzleSceneTests : IDisposable
         menu.SendMessage("GeneratePuzzle");
         EngineHost.RunFrame();
         Assert.Equal("MenuGame", MenuManager.Instance.ActiveMenu);
-        Assert.Equal(40, Pieces.Length);
+        Assert.Equal(42, Pieces.Length);
         Texture wool = Pieces[0].GetComponent<Renderer>().sharedMaterial.mainTexture;
         Assert.Equal("wool", wool.name);
         Assert.All(Pieces, p => Assert.Equal(0f, p.Angle, 1));

@@ -1,0 +1,47 @@
+using CydeRio;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The start (issue 7): the README's sample session, its commands given to the example in-process, against the backend stand-in.
+[Collection("Engine")]
+public class StartTests
+{
+    const string Detail = "OverlayCanvas/DetailView/";
+
+    // Each click as a player makes it: once the detail's preview and a purchase have arrived, and the views have settled.
+    static void Click(params string[] paths)
+    {
+        foreach (string path in paths)
+        {
+            EngineHost.RunSeconds(1);
+            MainMenuScene.RunUntil(() => SceneManager.GetActiveScene().name != "MainMenu" ||
+                !PuzzleScene.Get<bool>(MainMenu.Instance.DetailView, "_isDownloadingPreviewImage") && !MainMenu.Instance.LoadingIndicatorView.gameObject.activeSelf);
+            Assert.True(Program.Click(path), path);
+        }
+    }
+
+    [Fact]
+    public void BootBuyWithCoinsPlayAndBackWithTheSessionSaved()
+    {
+        MainMenu menu = MainMenuScene.Boot();
+        Scenes.Register();
+        Assert.Equal(4, menu.ShopView.Puzzles.Count);
+
+        // The free puzzle registers the user, who gets the start coins; then one is bought with coins.
+        Click("MainMenuCanvas/ShopView/ScrollRect/Content/Page0/Thumbnail", Detail + "BrowseRight", Detail + "BrowseRight", Detail + "BrowseRight",
+            Detail + "_buyButton/Button", "OverlayCanvas/MessageView/_buttonYes");
+        MainMenuScene.RunUntil(() => PersistenceManager.Instance.Coins == 100);
+        Assert.True(PersistenceManager.Instance.HasTempUserCredentials);
+        Click(Detail + "BrowseLeft", Detail + "_buyButton/Button", "OverlayCanvas/MessageView/_buttonYes");
+        MainMenuScene.RunUntil(() => PersistenceManager.Instance.Coins == 70);
+
+        Click(Detail + "PlayButton");
+        MainMenuScene.RunUntil(() => SceneManager.GetActiveScene().name == "Puzzle" && Object.FindObjectsOfType<PuzzlePiece>().Length == 20);
+        Assert.Equal("harbour", GameConfig.TargetMotiveId);
+
+        Click("MenuGame/PuzzleTools/Toggle", "MenuGame/PuzzleTools/Panel/JoinEdge", "MenuGameHomeButton", "MessageBoxAnchor/MessageBox/Yes");
+        MainMenuScene.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && SceneLoader.Instance == null);
+        Assert.True(PuzzleSessionService.HasSession("harbour"));
+    }
+}
