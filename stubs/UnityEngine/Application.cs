@@ -40,8 +40,8 @@ namespace UnityEngine
 		public static string persistentDataPath => DataDir("persistent");
 		public static string temporaryCachePath => DataDir("cache");
 		public static string version => Environment.GetEnvironmentVariable("PUZZLE_APP_VERSION") ?? "1.0.0";
-		public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsEditor : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXEditor : RuntimePlatform.LinuxEditor;
-		public static bool isEditor => true;
+		public static RuntimePlatform platform => EngineHost.Platform ?? (OperatingSystem.IsWindows() ? RuntimePlatform.WindowsEditor : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXEditor : RuntimePlatform.LinuxEditor);
+		public static bool isEditor => EngineHost.Platform == null;
 		public static bool isPlaying => true;
 		public static SystemLanguage systemLanguage
 		{

@@ -22,6 +22,10 @@
 //   EngineHost.LogOutput                    TextWriter that Debug.Log* write to (null: quiet); Application.logMessageReceived
 //       is raised for every message either way, exceptions thrown by scripts included.
 //   EngineHost.QuitRequested                set by Application.Quit.
+//   EngineHost.Platform                     the device the player runs on (null: this machine's editor); Application.platform
+//       and Application.isEditor follow it.
+//   EngineHost.Java                         Func<string className, string member, object[] args, object>: the device's Java
+//       side, asked by AndroidJavaObject's GetStatic and CallStatic (a Java object calls back with GameObject.SendMessage).
 //   EngineHost.Reset()                      destroys every object, forgets the scene, invokes, coroutines, time, input,
 //       the random seed and the PlayerPrefs cache (the file stays).
 // Settings: PUZZLE_DATA_DIR (persistentDataPath and temporaryCachePath below it), PUZZLE_RESOURCES_DIR, PUZZLE_APP_VERSION.
@@ -37,6 +41,8 @@ namespace UnityEngine
 		public static Func<string, Type, Object> AssetProvider;
 		public static TextWriter LogOutput;
 		public static bool QuitRequested { get; internal set; }
+		public static RuntimePlatform? Platform;
+		public static Func<string, string, object[], object> Java;
 
 		public static void RegisterScene(string name, Action builder) { SceneManagement.SceneManager.s_builders[name] = builder; }
 
@@ -118,6 +124,8 @@ namespace UnityEngine
 			Array.Clear(Input.s_buttons, 0, 3);
 			Input.s_keysDown.Clear();
 			QuitRequested = false;
+			Platform = null;
+			Java = null;
 		}
 	}
 }

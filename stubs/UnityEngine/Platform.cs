@@ -1,23 +1,26 @@
-// Part of the Unity engine stand-in: the Android Java bridge (no Java on this machine) and the Social API's local user.
+// Part of the Unity engine stand-in: the Android Java bridge (answered by the host, if at all) and the Social API's local user.
 using System;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine
 {
-	// Nothing answers on this machine: calls are logged, reads give the type's default.
+	// The host may play the device's Java side (EngineHost.Java); without it calls are logged and reads give the type's default.
 	public class AndroidJavaObject : IDisposable
 	{
 		readonly string m_className;
 
 		public AndroidJavaObject(string className, params object[] args) { m_className = className; }
 
-		public T GetStatic<T>(string fieldName) => default;
-		public void CallStatic(string methodName, params object[] args) => Debug.Log($"{m_className}.{methodName}: no Java runtime on this machine");
-		public T CallStatic<T>(string methodName, params object[] args)
+		object Ask(string member, object[] args)
 		{
-			CallStatic(methodName, args);
-			return default;
+			if (EngineHost.Java != null) return EngineHost.Java(m_className, member, args);
+			Debug.Log($"{m_className}.{member}: no Java runtime on this machine");
+			return null;
 		}
+
+		public T GetStatic<T>(string fieldName) => Ask(fieldName, null) is T value ? value : default;
+		public void CallStatic(string methodName, params object[] args) => Ask(methodName, args);
+		public T CallStatic<T>(string methodName, params object[] args) => Ask(methodName, args) is T value ? value : default;
 		public void Dispose() { }
 	}
 
