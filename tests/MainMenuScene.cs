@@ -7,6 +7,7 @@ using CydeRio;
 using CydeRio.Loading;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
@@ -19,7 +20,7 @@ static class MainMenuScene
     /// <summary>
     /// A start of the app on a new device (new data folder, statics of a new process) booted into
     /// the main menu, with the combined data of the backend when the app updates it; unless firstStart,
-    /// the device has run the app before; device stores what earlier runs left.
+    /// the device has run the app before; device stores what earlier runs left. Null while the boot screen waits.
     /// </summary>
     public static MainMenu Boot(bool firstStart = false, Action device = null)
     {
@@ -45,6 +46,7 @@ static class MainMenuScene
         EngineHost.RegisterScene("Puzzle", () => { });
         EngineHost.LoadScene("InitializeScene");
         EngineHost.RunSeconds(2);
+        if (SceneManager.GetActiveScene().name != "MainMenu") return null;
         RunUntil(() => !PuzzleScene.Get<bool>(MainMenu.Instance, "_isUpdatingCombinedData"));
         return MainMenu.Instance;
     }

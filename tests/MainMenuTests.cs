@@ -1,8 +1,11 @@
+using System;
+using System.IO;
 using System.Linq;
 using CydeRio;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 using Xunit;
 
 // The main menu's jobs, each from the view the player uses, on the engine stand-in against the backend stand-in.
@@ -17,6 +20,29 @@ public class MainMenuTests
         Assert.Equal(new[] { "forest", "castle", "harbour", "sunset" }, menu.ShopView.Puzzles.Select(p => p.PuzzleMessage.id));
         Assert.Equal("0", menu.CoinsView.CoinsText.text);
         Assert.Empty(menu.MyPuzzlesView.Puzzles);
+    }
+
+    [Fact]
+    public void GooglePlayDeviceBootsOnceItsExpansionFileIsThere()
+    {
+        string expansion = Path.Combine(Path.GetTempPath(), "main.1.com.example.puzzle.obb");
+        File.WriteAllText(expansion, "expansion");
+        Environment.SetEnvironmentVariable("PUZZLE_OBB_SOURCE", expansion);
+        // An Android 6 device; its Java side answers the permission request as a player granting it.
+        Assert.Null(MainMenuScene.Boot(device: () =>
+        {
+            EngineHost.Platform = RuntimePlatform.Android;
+            EngineHost.Java = (type, member, args) =>
+            {
+                if (member == "grantPermission") GameObject.Find("GarrozaPermissionRequester").SendMessage("PermissionRequestCallbackInternal", "PERMISSION_GRANTED");
+                return member == "SDK_INT" ? 23 : null;
+            };
+        }));
+        RequestPermissionView permission = Object.FindObjectOfType<RequestPermissionView>();
+        Assert.Equal(InternationalizationManager.GetString("google_play_obb_permission_explanation"), PuzzleScene.Get<Text>(permission, "_text").text);
+        MainMenuScene.Click(PuzzleScene.Get<Button>(permission, "_button"));
+        MainMenuScene.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
+        Assert.True(File.Exists(Path.Combine(GooglePlayDownloader.GetExpansionFilePath(), "main.1.com.example.puzzle.obb")));
     }
 
     static string[] Ids(ThumbnailScrollView view) => view.Puzzles.Select(p => p.PuzzleMessage.id).ToArray();
