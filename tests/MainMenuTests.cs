@@ -278,6 +278,8 @@ public class PurchaseTests
         MainMenuScene.Click(Thumbnail(menu.ShopView, "sunset"));
         Buy(menu.DetailView);
         MainMenuScene.Click(menu.DetailView.CloseButton);
+        // The purchase reloaded the shop under the detail view; its images load all the same.
+        MainMenuScene.RunUntil(() => Thumbnail(menu.MyPuzzlesView, "sunset").Image.texture != null);
         SpotlightItemView[] items = menu.SpotlightView.ScrollRect.content.GetComponentsInChildren<SpotlightItemView>();
 
         MainMenuScene.Click(items.First(i => i.PuzzleContainer.NewsItemMessage != null));

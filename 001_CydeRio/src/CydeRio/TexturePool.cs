@@ -62,7 +62,7 @@ namespace CydeRio
                 OnTextureLoaded(view, puzzleContainer, cached);
                 return;
             }
-            view.StartCoroutine(ImageManager.Instance.DownloadImage(puzzleContainer, imageCacheType, percent => { },
+            App.Instance.StartCoroutine(ImageManager.Instance.DownloadImage(puzzleContainer, imageCacheType, percent => { },
                 (error, container, texture) => OnTextureLoaded(view, container, texture)));
         }
 
