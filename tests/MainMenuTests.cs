@@ -95,6 +95,9 @@ public class MainMenuTests
         MainMenuScene.Click(leaderboards);
         MainMenuScene.Click(leaderboards);
         Assert.Equal(shown + 1, Prime31.PlayGameServices.leaderboardsShown);
+        shown = Prime31.PlayGameServices.achievementsShown;
+        MainMenuScene.Click(PuzzleScene.Get<Button>(options, "_showAchievementsButton"));
+        Assert.Equal(shown + 1, Prime31.PlayGameServices.achievementsShown);
         MainMenuScene.Click(PuzzleScene.Get<Button>(options, "_downloadPuzzleButton"));
         Assert.Equal(InternationalizationManager.GetString("puzzle_download_message_all_downloaded"), MainMenuScene.Answer("OK"));
         MainMenuScene.Click(PuzzleScene.Get<Button>(options, "_customerSupportButton"));
