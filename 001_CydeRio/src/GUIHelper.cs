@@ -17,14 +17,9 @@ public static class GUIHelper
 
     public static void SetLocalPositionX(Component component, float x)
     {
-        SetLocalPositionX(component.gameObject, x);
-    }
-
-    public static void SetLocalPositionX(GameObject go, float x)
-    {
-        Vector3 pos = go.transform.localPosition;
+        Vector3 pos = component.transform.localPosition;
         pos.x = x;
-        go.transform.localPosition = pos;
+        component.transform.localPosition = pos;
     }
 
     public static void SetLocalPositionY(Component component, float y)

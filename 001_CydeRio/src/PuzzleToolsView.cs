@@ -38,7 +38,7 @@ public class PuzzleToolsView : MonoBehaviour
         }
     }
 
-    public void Open()
+    private void Open()
     {
         if (Services.MenuGame.Options.IsVisible())
         {
