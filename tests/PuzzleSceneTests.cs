@@ -369,9 +369,10 @@ public class PuzzleSceneTests : IDisposable
     {
         Start(mode: PuzzleMode.CoreTutorial);
         TutorialManager tutorial = Services.TutorialManager;
+        GenericTutorialDisplay display = Object.FindObjectOfType<GenericTutorialDisplay>();
         GameObject tools = Services.MenuGame.transform.Find("PuzzleTools").gameObject;
         Assert.True(tutorial.IsTutorialRunning);
-        Assert.Equal(InternationalizationManager.GetString("tutorial_intro_step_5"), tutorial.Display.Text);
+        Assert.Equal(InternationalizationManager.GetString("tutorial_intro_step_5"), display.Text);
         Assert.False(tools.activeSelf);
 
         // The step lets the player drag pieces, not the table.
@@ -380,7 +381,7 @@ public class PuzzleSceneTests : IDisposable
         Assert.Equal(0f, Services.TableCamera.transform.position.x);
         Swipe(OnScreen(Pieces[0].Trans.position), OnScreen(Pieces[0].Trans.position) + new Vector2(100, 0));
         EngineHost.RunFrames(3);
-        Assert.Equal(InternationalizationManager.GetString("tutorial_intro_step_6"), tutorial.Display.Text);
+        Assert.Equal(InternationalizationManager.GetString("tutorial_intro_step_6"), display.Text);
 
         Services.MenuGame.SendMessage("SkipTutorial");
         Assert.False(tutorial.IsTutorialRunning);

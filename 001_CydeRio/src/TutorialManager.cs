@@ -19,11 +19,6 @@ public class TutorialManager
         set { CydeRio.TutorialManager.IsTutorialRunning = value; }
     }
 
-    public ITutorialDisplay Display
-    {
-        get { return m_display; }
-    }
-
     public bool CheckCommandState(TutorialCommand cmd)
     {
         return !IsTutorialRunning || m_system.IsCommandAllowed(cmd);
