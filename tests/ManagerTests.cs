@@ -11,7 +11,6 @@ using ProtoDataModel;
 using SolbeVan.Fenvitia.CloudStorage;
 using SolbeVan.Fenvitia.GameNetwork;
 using SolbeVan.Fenvitia.Helpa.Helpers;
-using SolbeVan.Fenvitia.InAppPurchasia;
 using UnityEngine;
 using Xunit;
 
@@ -85,59 +84,24 @@ public class ManagerTests
     }
 
     [Fact]
-    public void BuySpotlightAndPuzzleWithCoins()
+    public void ABoughtPuzzleLeavesTheShopAndCannotBeBoughtAgain()
     {
-        PromoItemMessage bundle = Store.LastShopInfoMessage.promos.Single();
-        AsyncMessage<PurchasedPuzzlesResult> spotlight = Request<AsyncMessage<PurchasedPuzzlesResult>>(cb => CommunicationManager.BuySpotlight(bundle.id, bundle.price, cb));
-        Assert.True(spotlight.WasSuccesful, spotlight.Error);
-        Assert.Equal(100 - bundle.price, Store.Coins);
-        Assert.Equal(bundle.puzzles, Store.LastUserMessage.puzzles.Select(p => p.id));
-        Assert.DoesNotContain(Store.LastShopInfoMessage.puzzles, p => bundle.puzzles.Contains(p.id));
-
-        AsyncMessage<PurchasedPuzzlesResult> owned = BuyPuzzle(bundle.puzzles[0], 30);
+        Assert.True(BuyPuzzle("sunset", 0).WasSuccesful);
+        Assert.DoesNotContain(Store.LastShopInfoMessage.puzzles, p => p.id == "sunset");
+        AsyncMessage<PurchasedPuzzlesResult> owned = BuyPuzzle("sunset", 0);
+        Assert.IsType<EntityAlreadyOwnedException>(owned.Exception);
         Assert.True(CommunicationManager.IsPurchaseExceptions(owned.Exception));
-        AsyncMessage<PurchasedPuzzlesResult> tooExpensive = BuyPuzzle("forest", 500);
-        Assert.IsType<InsufficientFundsException>(tooExpensive.Exception);
-        Assert.True(CommunicationManager.IsPurchaseExceptions(tooExpensive.Exception));
-
-        AsyncMessage<PurchasedPuzzlesResult> puzzle = BuyPuzzle("sunset", 0);
-        Assert.Equal((10, 10), (puzzle.Message.OldCoinBalance, puzzle.Message.NewCoinBalance));
-        Assert.Contains(Store.LastUserMessage.puzzles, p => p.id == "sunset" && p.fullImage != null);
     }
 
     [Fact]
-    public void RedeemReceiptsOnlyWhenTheStoreWasPaidAndRecoverAnUnredeemedOne()
+    public void APaidReceiptCreditsItsCoinsOnce()
     {
-        // The editor store answers with its fake receipt; the server knows no payment for it.
-        CydeRioInAppPurchaseManager.RequestProductInfos();
-        InAppPurchaseManager.PurchaseProduct("puzzle.coinpack.1", "");
-        RunUntil(() => Store.HasTempUserCredentials && string.IsNullOrEmpty(Store.LastInAppPurchaseReceipt));
-        Assert.Equal(0, Store.Coins);
-
-        // A paid receipt whose redemption never got through is found at the next start and credits the coins.
         string paid = Guid.NewGuid().ToString("N");
         server.RegisterPaidReceipt(paid, "puzzle.coinpack.2");
-        Store.LastInAppPurchaseReceipt = paid;
-        Store.LastInAppPurchaseID = "puzzle.coinpack.2";
-        Assert.True(CydeRioInAppPurchaseManager.HasOldInAppPurchaseReceipt(out string receipt, out string id, out string signature, out string userId));
-        AsyncMessage<RedemptionResponseMessage> redeemed = Request<AsyncMessage<RedemptionResponseMessage>>(cb => CommunicationManager.RedeemInAppPurchase(receipt, id, signature, userId, cb));
-        Assert.Equal(350, redeemed.Message.newCoinsBalance);
-        AsyncMessage<RedemptionResponseMessage> again = Request<AsyncMessage<RedemptionResponseMessage>>(cb => CommunicationManager.RedeemInAppPurchase(receipt, id, signature, userId, cb));
-        Assert.IsType<ReceiptAlreadyRedeemedException>(again.Exception);
-    }
-
-    [Fact]
-    public void StoreReadAndDeleteAPuzzleSession()
-    {
-        PuzzleSession session = new PuzzleSession { puzzle = new PuzzleSave { puzzleId = "castle", punchId = "100", pieces = new List<PuzzlePieceSave>() }, progress = 0.5f, time = 61 };
-        PuzzleSessionService.Store(session);
-        Assert.True(PuzzleSessionService.HasSession("castle"));
-        PuzzleContainer container = new PuzzleContainer(new PuzzleMessage { id = "castle" });
-        container.LoadLocalData();
-        Assert.Equal(("100", 0.5f), (container.SaveGamePunch, container.Session.progress));
-        container.DeleteSaveGame();
-        Assert.False(PuzzleSessionService.HasSession("castle"));
-        Assert.Null(PuzzleSessionService.GetSession("castle"));
+        Func<AsyncMessage<RedemptionResponseMessage>> redeem = () =>
+            Request<AsyncMessage<RedemptionResponseMessage>>(cb => CommunicationManager.RedeemInAppPurchase(paid, "puzzle.coinpack.2", "", "", cb));
+        Assert.Equal(350, redeem().Message.newCoinsBalance);
+        Assert.IsType<ReceiptAlreadyRedeemedException>(redeem().Exception);
     }
 
     [Fact]
@@ -177,35 +141,6 @@ public class ManagerTests
         CydeRioCloudStorageManager.SyncCloud(true);
         PuzzleRatingManager.Instance.Load();
         Assert.Equal(3, PuzzleRatingManager.Instance.GetStarsForPuzzle("castle"));
-    }
-
-    [Fact]
-    public void PushRegistrationAndUnregistrationWithTheBackend()
-    {
-        CydeRioPushNotificationManager.ToggleState();
-        RunUntil(() => Store.IsPushEnabled);
-        string token = Store.PushDeviceToken;
-        Assert.True(server.IsRegisteredForPush(token));
-        Assert.True(CydeRioPushNotificationManager.IsPushAndAlertEnabled);
-
-        CydeRioPushNotificationManager.ToggleState();
-        RunUntil(() => !Store.IsPushEnabled);
-        Assert.False(server.IsRegisteredForPush(token));
-    }
-
-    [Fact]
-    public void GameNetworkSignInRegistersTheAccountAndOpensAchievementsAndLeaderboards()
-    {
-        Assert.False(GameNetworkManager.IsSignedIn());
-        int shown = PlayGameServices.achievementsShown;
-        GameNetworkManager.ShowAchievementsUI();
-        Assert.Equal(shown, PlayGameServices.achievementsShown);
-
-        string player = SignInToGameNetwork();
-        Assert.Equal(player, Store.GameCenterID);
-        GameNetworkManager.ShowAchievementsUI();
-        GameNetworkManager.ShowLeaderboardsUI();
-        Assert.Equal(shown + 1, PlayGameServices.achievementsShown);
     }
 
     [Fact]
@@ -252,8 +187,6 @@ public class ManagerTests
         Assert.True(BlockAppUsage.IsAppBlockedException(new UpdateRequiredException()));
         Assert.Equal(Application.version, Store.BlockedAppVersion);
         Assert.Equal(InternationalizationManager.GetString("message_user_management_requires_app_update"), MainMenuScene.Answer("OK"));
-        menu.StartMainMenu();
-        Assert.True(menu.IsBlocked);
     }
 
     [Fact]

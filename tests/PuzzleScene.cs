@@ -13,8 +13,6 @@ static class PuzzleScene
 {
     public static readonly Vector2 Screen = new Vector2(1920, 1080);
 
-    public static void Set(object target, string field, object value) => Scenes.Set(target, field, value);
-
     public static void SetStatic(Type type, string field, object value) =>
         type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
 
