@@ -121,6 +121,7 @@ public static class Scenes
     {
         Localisation();
         Obj("EventSystem", null, 0, typeof(EventSystem));
+        Obj("CrossPromo", null, 0, typeof(CrossPromo));
         var overlay = UI("OverlayCanvas", null, typeof(Canvas));
         var app = overlay.AddComponent<App>();
         var menu = overlay.AddComponent<CydeRio.MainMenu>();

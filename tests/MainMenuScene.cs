@@ -32,6 +32,8 @@ static class MainMenuScene
         MainMenu.TutorialWasStartedAutomatically = false;
         InteractionSpacer.Block = false;
         PuzzleScene.SetStatic(typeof(InteractionSpacer), "_lastInteractionTime", float.MinValue);
+        PuzzleScene.SetStatic(typeof(CrossPromo), "_initialized", false);
+        RenmeRia.RDWebManager.AppID = "undefined";
         SolbeVan.Fenvitia.InAppPurchasia.InAppPurchaseManager.Provider = null;
         SolbeVan.Fenvitia.PushNotification.PushNotificationManager.Provider = null;
         SolbeVan.Fenvitia.CloudStorage.CloudStorageManager.Provider = null;

@@ -45,6 +45,24 @@ public class MainMenuTests
         Assert.True(File.Exists(Path.Combine(GooglePlayDownloader.GetExpansionFilePath(), "main.1.com.example.puzzle.obb")));
     }
 
+    [Fact]
+    public void AndroidStartNoticeReachesTheSwitchedOffCrossPromoOnce()
+    {
+        // An Android device whose expansion file is in place: the menu opens and its CrossPromo notices the start.
+        MainMenuScene.Boot(device: () =>
+        {
+            EngineHost.Platform = RuntimePlatform.Android;
+            File.WriteAllText(Path.Combine(GooglePlayDownloader.GetExpansionFilePath(), "main.1.com.example.puzzle.obb"), "expansion");
+        });
+        CrossPromo crossPromo = Object.FindObjectOfType<CrossPromo>();
+        EngineHost.LoadScene("MainMenu");
+        EngineHost.RunSeconds(1);
+        Assert.Same(crossPromo, Assert.Single(Object.FindObjectsOfType<CrossPromo>()));
+        Assert.Equal("CydeRio", RenmeRia.RDWebManager.AppID);
+        // The service's switch is off: no popup, no web page.
+        Assert.DoesNotContain(MainMenuScene.Log, l => l.Contains("OpenURL"));
+    }
+
     static string[] Ids(ThumbnailScrollView view) => view.Puzzles.Select(p => p.PuzzleMessage.id).ToArray();
 
     [Fact]
