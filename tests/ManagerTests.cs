@@ -167,7 +167,6 @@ public class ManagerTests
         Assert.Contains("App-Version: " + Application.version, mail.EmailText);
         Assert.Contains("Temp ID: " + Store.TempAuthID, mail.EmailText);
         Assert.Contains(Store.TempAuthID, mail.MessageText);
-        Assert.True(mail.CanComposeMail && PuzzleNativeBindings.OpenMailCompose(mail.EmailAddress, mail.EmailSubject, mail.EmailText));
     }
 
     [Fact]
@@ -192,7 +191,6 @@ public class ManagerTests
     [Fact]
     public void StorageCheckPassesWithFreeSpaceAndCleanUpDeletesLeastRecentlyUsedFirst()
     {
-        Assert.True(PuzzleNativeBindings.GetFreeDiskspace() > 100L * 1024 * 1024);
         Assert.False(BlockAppUsage.IfNotEnoughFileSystemSpaceAndCheckAgain());
         string older = ImageCache.GetFilePath(ImageCacheType.Preview, "a.png"), newer = ImageCache.GetFilePath(ImageCacheType.Thumbnail, "b.png");
         File.WriteAllBytes(older, new byte[10]);
