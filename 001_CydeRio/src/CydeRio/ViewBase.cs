@@ -43,14 +43,14 @@ namespace CydeRio
             return Animate(visible, LeanTween.scale(gameObject, new Vector3(scale.x, scale.y, 1), _animationDuration), onComplete);
         }
 
-        protected LTDescr SetVisibleWithPosition(bool visible, Vector2 hiddenPosition, Vector2 shownPosition)
+        protected void SetVisibleWithPosition(bool visible, Vector2 hiddenPosition, Vector2 shownPosition)
         {
             if (visible)
             {
                 gameObject.SetActive(true);
                 transform.localPosition = hiddenPosition;
             }
-            return Animate(visible, LeanTween.moveLocal(gameObject, visible ? shownPosition : hiddenPosition, _animationDuration), null);
+            Animate(visible, LeanTween.moveLocal(gameObject, visible ? shownPosition : hiddenPosition, _animationDuration), null);
         }
 
         /// <summary>
