@@ -192,6 +192,35 @@ public class MainMenuTests
     }
 
     [Fact]
+    public void LowStorageBlocksUntilACheckAgainFindsSpace()
+    {
+        // A device whose storage holds 50 MB: a small file system of its own (mounting it needs root, as here).
+        string storage = Path.Combine(Path.GetTempPath(), "puzzle-storage-" + Guid.NewGuid());
+        Directory.CreateDirectory(storage);
+        Assert.Equal(0, Run("mount", "-t tmpfs -o size=50m tmpfs " + storage));
+        try
+        {
+            MainMenu menu = MainMenuScene.Boot(device: () => Environment.SetEnvironmentVariable("PUZZLE_DATA_DIR", storage));
+            Assert.True(menu.IsBlocked);
+            Assert.Equal(string.Format(InternationalizationManager.GetString("message_requires_minimum_capacity"), "100").Replace("iPad", "device"), MainMenuScene.Answer(null));
+            Assert.Equal(0, Run("mount", "-o remount,size=200m " + storage));
+            MainMenuScene.Answer("OK");
+            Assert.False(menu.IsBlocked);
+        }
+        finally
+        {
+            Run("umount", storage);
+        }
+    }
+
+    static int Run(string command, string arguments)
+    {
+        using var process = System.Diagnostics.Process.Start(command, arguments);
+        process.WaitForExit();
+        return process.ExitCode;
+    }
+
+    [Fact]
     public void FirstStartTeachesAPuzzleThenTheShopTutorialCanBeLeft()
     {
         MainMenu menu = MainMenuScene.Boot(firstStart: true);
