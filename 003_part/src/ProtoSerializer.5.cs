@@ -59,16 +59,8 @@ public sealed partial class ProtoSerializer : TypeModel
     private static void Write(StoreProductDescriptionMessage value, ProtoWriter dest)
     {
         CheckType(value, typeof(StoreProductDescriptionMessage));
-        ProtoWriter.WriteFieldHeader(1, WireType.Variant, dest);
-        // TOP_MESSAGE, REWARD_BASE, REWARD_BONUS and REWARD_TOTAL are wire numbers 0 to 3.
-        switch (value.type)
-        {
-            case StoreProductDescriptionType.TOP_MESSAGE: ProtoWriter.WriteInt32(0, dest); break;
-            case StoreProductDescriptionType.REWARD_BASE: ProtoWriter.WriteInt32(1, dest); break;
-            case StoreProductDescriptionType.REWARD_BONUS: ProtoWriter.WriteInt32(2, dest); break;
-            case StoreProductDescriptionType.REWARD_TOTAL: ProtoWriter.WriteInt32(3, dest); break;
-            default: ProtoWriter.ThrowEnumException(dest, value.type); break;
-        }
+        // The enum's own Write puts it in field 1, the type's field here.
+        Write(value.type, dest);
         WriteSubs(2, value.descriptions, Write, dest);
     }
 
@@ -78,17 +70,7 @@ public sealed partial class ProtoSerializer : TypeModel
         {
             switch (num)
             {
-                case 1:
-                    int enumVal = source.ReadInt32();
-                    switch (enumVal)
-                    {
-                        case 0: v.type = StoreProductDescriptionType.TOP_MESSAGE; break;
-                        case 1: v.type = StoreProductDescriptionType.REWARD_BASE; break;
-                        case 2: v.type = StoreProductDescriptionType.REWARD_BONUS; break;
-                        case 3: v.type = StoreProductDescriptionType.REWARD_TOTAL; break;
-                        default: source.ThrowEnumException(typeof(StoreProductDescriptionType), enumVal); break;
-                    }
-                    break;
+                case 1: v.type = Read(v.type, source); break;
                 case 2: v.descriptions = ReadSubs(v.descriptions, Read, source); break;
                 default: source.SkipField(); break;
             }
