@@ -8,15 +8,6 @@ namespace UnityEngine
 	[Serializable]
 	public struct Keyframe
 	{
-		public Keyframe(float time, float value) : this(time, value, 0, 0) { }
-		public Keyframe(float time, float value, float inTangent, float outTangent)
-		{
-			this.time = time;
-			this.value = value;
-			this.inTangent = inTangent;
-			this.outTangent = outTangent;
-		}
-
 		public float time { get; set; }
 		public float value { get; set; }
 		public float inTangent { get; set; }
@@ -31,16 +22,6 @@ namespace UnityEngine
 
 		public AnimationCurve() : this(new Keyframe[0]) { }
 		public AnimationCurve(params Keyframe[] keys) { m_keys = keys.OrderBy(k => k.time).ToArray(); }
-
-		public Keyframe[] keys { get { return (Keyframe[])m_keys.Clone(); } set { m_keys = value.OrderBy(k => k.time).ToArray(); } }
-		public int length => m_keys.Length;
-		public Keyframe this[int index] => m_keys[index];
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0, slope), new Keyframe(timeEnd, valueEnd, slope, 0));
-		}
 
 		public float Evaluate(float time)
 		{
@@ -64,20 +45,17 @@ namespace UnityEngine
 	// Legacy animation: playing a clip lasts its length in scaled time.
 	public class Animation : Behaviour
 	{
-		Dictionary<string, AnimationClip> m_clips = new Dictionary<string, AnimationClip>();
 		AnimationClip m_playing;
 		float m_start;
 
 		public AnimationClip clip { get; set; }
 		public bool isPlaying => m_playing != null && Time.time - m_start < m_playing.length;
 
-		public void AddClip(AnimationClip c, string newName) => m_clips[newName] = c;
-
 		public bool Play() => clip != null ? Start(clip) : false;
 
 		public bool Play(string animation)
 		{
-			if (m_clips.TryGetValue(animation, out var c) || (clip != null && clip.name == animation && (c = clip) != null)) return Start(c);
+			if (clip != null && clip.name == animation) return Start(clip);
 			Debug.LogWarning($"The animation state {animation} could not be played because it couldn't be found!");
 			return false;
 		}
@@ -88,9 +66,6 @@ namespace UnityEngine
 			m_start = Time.time;
 			return true;
 		}
-
-		public void Stop() { m_playing = null; }
-		public bool IsPlaying(string name) => isPlaying && m_playing.name == name;
 	}
 
 	public class RuntimeAnimatorController : Object { }
@@ -101,7 +76,6 @@ namespace UnityEngine
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public bool isInitialized => runtimeAnimatorController != null && isActiveAndEnabled;
-		public float speed { get; set; } = 1;
 
 		public void SetTrigger(string name) => m_triggers.Add(name);
 	}
@@ -134,7 +108,7 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		bool m_playing = true, m_emitting = true;
+		bool m_emitting = true;
 
 		public struct EmissionModule
 		{
@@ -143,9 +117,5 @@ namespace UnityEngine
 		}
 
 		public EmissionModule emission => new EmissionModule { m_system = this };
-		public bool isPlaying => m_playing;
-		public void Play() { m_playing = true; }
-		public void Stop() { m_playing = false; }
-		public void Clear() { }
 	}
 }

@@ -42,7 +42,6 @@ namespace UnityEngine
 		public static string version => Environment.GetEnvironmentVariable("PUZZLE_APP_VERSION") ?? "1.0.0";
 		public static RuntimePlatform platform => EngineHost.Platform ?? (OperatingSystem.IsWindows() ? RuntimePlatform.WindowsEditor : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXEditor : RuntimePlatform.LinuxEditor);
 		public static bool isEditor => EngineHost.Platform == null;
-		public static bool isPlaying => true;
 		public static SystemLanguage systemLanguage
 		{
 			get
@@ -97,15 +96,9 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; private set; } = 1920;
-		public static int height { get; private set; } = 1080;
-		public static float dpi { get; internal set; } = 320;
-
-		public static void SetResolution(int w, int h, bool full)
-		{
-			width = w;
-			height = h;
-		}
+		public static int width { get; } = 1920;
+		public static int height { get; } = 1080;
+		public static float dpi { get; } = 320;
 	}
 
 	public static class SystemInfo
@@ -131,14 +124,9 @@ namespace UnityEngine
 		}
 
 		public static void Log(object message) => Write(LogType.Log, message);
-		public static void Log(object message, Object context) => Write(LogType.Log, message);
 		public static void LogWarning(object message) => Write(LogType.Warning, message);
-		public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
 		public static void LogError(object message) => Write(LogType.Error, message);
-		public static void LogError(object message, Object context) => Write(LogType.Error, message);
 		public static void LogException(Exception exception) => Write(LogType.Exception, exception);
-		public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
-		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
 	}
 
 	// Kept in a JSON file under Application.persistentDataPath, written on every change.

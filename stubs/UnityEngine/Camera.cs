@@ -13,7 +13,6 @@ namespace UnityEngine
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000;
 		public float depth { get; set; }
-		public Color backgroundColor { get; set; } = Color.black;
 		public RenderTexture targetTexture { get; set; }
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		float m_aspect = -1;

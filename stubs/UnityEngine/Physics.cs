@@ -9,12 +9,6 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		int m_mask;
-
-		public int value { get { return m_mask; } set { m_mask = value; } }
-		public static implicit operator int(LayerMask m) => m.m_mask;
-		public static implicit operator LayerMask(int i) => new LayerMask { m_mask = i };
-
 		// Unity's built-in layers; a name the project uses gets the next free user layer (8 and up), as its
 		// layer settings would give it.
 		static readonly List<string> s_layers = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
@@ -27,7 +21,6 @@ namespace UnityEngine
 			s_layers.Add(layerName);
 			return s_layers.Count - 1;
 		}
-
 	}
 
 	public class Rigidbody : Component
@@ -57,7 +50,6 @@ namespace UnityEngine
 	{
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
-		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
 		internal virtual bool Cast(Ray ray, float inflate, out RaycastHit hit)
@@ -65,9 +57,6 @@ namespace UnityEngine
 			hit = default;
 			return false;
 		}
-
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) =>
-			Cast(ray, 0, out hitInfo) && hitInfo.distance <= maxDistance;
 	}
 
 	public class BoxCollider : Collider
@@ -132,8 +121,6 @@ namespace UnityEngine
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; set; }
-		public Transform transform => collider?.transform;
-		public Rigidbody rigidbody => collider?.attachedRigidbody;
 	}
 
 	// What OnCollisionEnter/Stay receive; built by whoever plays the physics engine's part (a test).
@@ -141,14 +128,11 @@ namespace UnityEngine
 	{
 		public Collider collider { get; set; }
 		public Transform transform => collider?.transform;
-		public GameObject gameObject => collider?.gameObject;
-		public Rigidbody rigidbody => collider?.attachedRigidbody;
 	}
 
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);
-		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
 
 		static IEnumerable<Collider> Colliders(int layerMask) =>
 			Object.FindObjectsOfType<Collider>().Where(c => c.enabled && (layerMask & 1 << c.gameObject.layer) != 0);
@@ -164,20 +148,6 @@ namespace UnityEngine
 					any = true;
 				}
 			return any;
-		}
-
-		public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(ray, out _, maxDistance, layerMask);
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-			Raycast(new Ray(origin, direction), out _, maxDistance, layerMask);
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-			Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			var hits = new List<RaycastHit>();
-			foreach (var c in Colliders(layerMask))
-				if (c.Cast(ray, 0, out var h) && h.distance <= maxDistance) hits.Add(h);
-			return hits.ToArray();
 		}
 
 		// The capsule is swept as rays from points along its axis against the boxes widened by the radius.

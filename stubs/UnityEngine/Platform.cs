@@ -20,7 +20,6 @@ namespace UnityEngine
 
 		public T GetStatic<T>(string fieldName) => Ask(fieldName, null) is T value ? value : default;
 		public void CallStatic(string methodName, params object[] args) => Ask(methodName, args);
-		public T CallStatic<T>(string methodName, params object[] args) => Ask(methodName, args) is T value ? value : default;
 		public void Dispose() { }
 	}
 
@@ -56,7 +55,6 @@ namespace UnityEngine.SocialPlatforms
 
 	public interface ILeaderboard
 	{
-		string id { get; }
 		IScore localUserScore { get; }
 		IScore[] scores { get; }
 	}

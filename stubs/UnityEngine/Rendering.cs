@@ -68,15 +68,11 @@ namespace UnityEngine
 		}
 
 		public void ReadPixels(Rect source, int destX, int destY) { }
-		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
 	}
 
 	public class RenderTexture : Texture
 	{
-		public static RenderTexture active { get; set; }
-
 		public RenderTexture(int width, int height, int depth)
 		{
 			m_width = width;
@@ -100,11 +96,7 @@ namespace UnityEngine
 			new Sprite { texture = texture, rect = rect, pivot = Vector2.Scale(pivot, rect.size) };
 	}
 
-	public class Font : Object
-	{
-		public Font() { }
-		public Font(string name) { this.name = name; }
-	}
+	public class Font : Object { }
 
 	public class Shader : Object
 	{
@@ -131,7 +123,6 @@ namespace UnityEngine
 		T Get<T>(string n, T fallback) => m_props.TryGetValue(n, out var v) && v is T t ? t : fallback;
 
 		public void SetFloat(string n, float v) => m_props[n] = v;
-		public float GetFloat(string n) => Get(n, 0f);
 		public void SetColor(string n, Color v) => m_props[n] = v;
 		public Color GetColor(string n) => Get(n, Color.white);
 		public void SetTexture(string n, Texture v) => m_props[n] = v;
@@ -164,7 +155,6 @@ namespace UnityEngine
 			bounds = b;
 		}
 
-
 		// Joins the meshes into this one, each moved by its matrix; one sub-mesh.
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true)
 		{
@@ -193,63 +183,35 @@ namespace UnityEngine
 
 	public class MeshFilter : Component
 	{
-		Mesh m_mesh;
-
-		public Mesh sharedMesh { get { return m_mesh; } set { m_mesh = value; } }
-		public Mesh mesh
-		{
-			get { return m_mesh == null ? m_mesh = new Mesh() : m_mesh; }
-			set { m_mesh = value; }
-		}
+		public Mesh sharedMesh { get; set; }
 	}
 
 	public class Renderer : Component
 	{
-		Material[] m_materials = new Material[0];
+		Material m_material;
 		bool m_instanced;
 
 		public bool enabled { get; set; } = true;
-		public bool isVisible => enabled && gameObject.activeInHierarchy;
 
 		public Material sharedMaterial
 		{
-			get { return m_materials.FirstOrDefault(); }
-			set { m_materials = new[] { value }; m_instanced = false; }
+			get { return m_material; }
+			set { m_material = value; m_instanced = false; }
 		}
-
-		public Material[] sharedMaterials { get { return (Material[])m_materials.Clone(); } set { m_materials = (Material[])value.Clone(); m_instanced = false; } }
 
 		// Reading .material gives the renderer its own copy, as Unity does.
 		public Material material
 		{
 			get
 			{
-				if (!m_instanced && sharedMaterial != null)
+				if (!m_instanced && m_material != null)
 				{
-					m_materials[0] = new Material(m_materials[0]) { name = m_materials[0].name + " (Instance)" };
+					m_material = new Material(m_material) { name = m_material.name + " (Instance)" };
 					m_instanced = true;
 				}
-				return sharedMaterial;
+				return m_material;
 			}
 			set { sharedMaterial = value; m_instanced = true; }
-		}
-
-		public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
-
-		// World box around the mesh (a point at the object for renderers without one).
-		public Bounds bounds
-		{
-			get
-			{
-				var mesh = GetComponent<MeshFilter>()?.sharedMesh;
-				if (mesh == null) return new Bounds(transform.position, Vector3.zero);
-				var local = mesh.bounds;
-				var m = transform.localToWorldMatrix;
-				var b = new Bounds(m.MultiplyPoint3x4(local.center), Vector3.zero);
-				for (int i = 0; i < 8; i++)
-					b.Encapsulate(m.MultiplyPoint3x4(local.center + Vector3.Scale(local.extents, new Vector3((i & 1) * 2 - 1, (i & 2) - 1, (i & 4) / 2 - 1))));
-				return b;
-			}
 		}
 	}
 
@@ -257,7 +219,6 @@ namespace UnityEngine
 
 	public static class Gizmos
 	{
-		public static Color color { get; set; } = Color.white;
 		public static void DrawCube(Vector3 center, Vector3 size) { }
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 		public static void DrawLine(Vector3 from, Vector3 to) { }

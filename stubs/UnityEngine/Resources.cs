@@ -28,8 +28,6 @@ namespace UnityEngine
 			awake?.Invoke(o, null);
 			return o;
 		}
-
-		public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
 	}
 
 	// Paths have no extension and any extension matches, as in Unity; text and data files load as TextAsset,

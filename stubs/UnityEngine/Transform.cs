@@ -59,24 +59,11 @@ namespace UnityEngine
 
 		public Vector3 lossyScale => m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale);
 
-		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 
 		public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
-		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 		public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
-		public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 
-		public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
-		public void Rotate(Vector3 eulers, Space relativeTo)
-		{
-			var q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) localRotation = localRotation * q;
-			else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 		public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
 		public void Rotate(Vector3 axis, float angle, Space relativeTo)
 		{
@@ -127,25 +114,12 @@ namespace UnityEngine
 			return t;
 		}
 
-
 		public bool IsChildOf(Transform p)
 		{
 			for (var t = this; t != null; t = t.m_parent)
 				if (t == p) return true;
 			return false;
 		}
-
-		List<Transform> Siblings => m_parent?.m_children ?? RootSiblings();
-
-		List<Transform> RootSiblings()
-		{
-			var roots = new List<Transform>();
-			foreach (var go in Engine.gameObjects)
-				if (go.m_transform.m_parent == null) roots.Add(go.m_transform);
-			return roots;
-		}
-
-		public int GetSiblingIndex() => Siblings.IndexOf(this);
 
 		public void SetSiblingIndex(int index)
 		{

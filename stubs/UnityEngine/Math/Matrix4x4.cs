@@ -8,7 +8,6 @@ namespace UnityEngine
 	{
 		public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
 
-		public static Matrix4x4 identity => new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 };
 		public static Matrix4x4 zero => new Matrix4x4();
 
 		public float this[int row, int column]
@@ -114,13 +113,6 @@ namespace UnityEngine
 					for (int c = 0; c < 4; c++) m[r, c] = (float)a[r, c + 4];
 				return m;
 			}
-		}
-
-		public Vector3 MultiplyPoint(Vector3 p)
-		{
-			var v = MultiplyPoint3x4(p);
-			float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-			return w == 0 ? v : v / w;
 		}
 
 		public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(

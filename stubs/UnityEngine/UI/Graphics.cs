@@ -36,10 +36,8 @@ namespace UnityEngine.UI
 
 		public Color color { get; set; } = Color.white;
 		public RectTransform rectTransform => (RectTransform)transform;
-		public Canvas canvas => GetComponentInParent<Canvas>();
 		public virtual Material material { get { return m_material ?? defaultMaterial; } set { m_material = value; } }
 		public virtual Material defaultMaterial => s_defaultMaterial ?? (s_defaultMaterial = new Material(Shader.Find("UI/Default")));
-		public virtual Texture mainTexture => null;
 	}
 
 	public abstract class MaskableGraphic : Graphic { }
@@ -50,14 +48,12 @@ namespace UnityEngine.UI
 
 		public Sprite sprite { get; set; }
 		public Type type { get; set; }
-		public override Texture mainTexture => sprite?.texture;
 	}
 
 	public class RawImage : MaskableGraphic
 	{
 		public Texture texture { get; set; }
 		public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
-		public override Texture mainTexture => texture;
 	}
 
 	public class Text : MaskableGraphic
