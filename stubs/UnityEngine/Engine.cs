@@ -28,7 +28,7 @@ namespace UnityEngine
 
 		static readonly Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
 
-		// A method of the script's own classes (any access), with the given parameter count (-1: any).
+		// A method of the script's own classes (any access), with the given parameter count.
 		internal static MethodInfo FindMethod(Type type, string name, int parameters)
 		{
 			var key = (type, name, parameters);
@@ -36,7 +36,7 @@ namespace UnityEngine
 			for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 			{
 				found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-					.FirstOrDefault(m => m.Name == name && (parameters < 0 || m.GetParameters().Length == parameters));
+					.FirstOrDefault(m => m.Name == name && m.GetParameters().Length == parameters);
 				if (found != null) break;
 			}
 			return s_methods[key] = found;

@@ -12,23 +12,7 @@ namespace UnityEngine
 		[NonSerialized] internal bool m_awoken, m_started, m_on;
 		[NonSerialized] internal Action m_update, m_lateUpdate, m_fixedUpdate;
 
-		public Coroutine StartCoroutine(IEnumerator routine) => StartCoroutine(routine, null);
-
-		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			var m = Engine.FindMethod(GetType(), methodName, value != null ? 1 : 0) ?? Engine.FindMethod(GetType(), methodName, 0);
-			if (m == null)
-			{
-				Debug.LogError($"Coroutine '{methodName}' couldn't be started!");
-				return null;
-			}
-			var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
-			return StartCoroutine(routine, methodName);
-		}
-
-		Coroutine StartCoroutine(IEnumerator routine, string methodName)
+		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null) throw new NullReferenceException("routine is null");
 			if (!gameObject.activeInHierarchy)
@@ -36,20 +20,18 @@ namespace UnityEngine
 				Debug.LogError($"Coroutine couldn't be started because the the game object '{name}' is inactive!");
 				return null;
 			}
-			var c = new Coroutine(this, routine, methodName);
+			var c = new Coroutine(this, routine);
 			Engine.coroutines.Add(c);
 			c.Step();
 			return c;
 		}
 
-		public void StopCoroutine(Coroutine routine) => routine?.Stop();
-		public void StopCoroutine(IEnumerator routine) => StopWhere(c => c.m_root == routine);
-		public void StopCoroutine(string methodName) => StopWhere(c => c.m_methodName == methodName);
-		public void StopAllCoroutines() => StopWhere(c => true);
+		// By name Unity stops only the coroutines started by name, and none are started so here.
+		public void StopCoroutine(string methodName) { }
 
-		void StopWhere(Func<Coroutine, bool> match)
+		public void StopAllCoroutines()
 		{
-			foreach (var c in Engine.coroutines.Where(c => c.m_owner == this && match(c)).ToArray()) c.Stop();
+			foreach (var c in Engine.coroutines.Where(c => c.m_owner == this).ToArray()) c.Stop();
 		}
 
 		public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, 0);
@@ -60,9 +42,6 @@ namespace UnityEngine
 		}
 
 		public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.owner == this);
-		public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-		public bool IsInvoking() => Engine.invokes.Any(i => i.owner == this);
-		public bool IsInvoking(string methodName) => Engine.invokes.Any(i => i.owner == this && i.method == methodName);
 	}
 
 	public class YieldInstruction { }
@@ -83,8 +62,6 @@ namespace UnityEngine
 		internal enum Wait { Frame, Seconds, EndOfFrame, Fixed, Routine }
 
 		internal readonly MonoBehaviour m_owner;
-		internal readonly IEnumerator m_root;
-		internal readonly string m_methodName;
 		readonly System.Collections.Generic.Stack<IEnumerator> m_stack = new System.Collections.Generic.Stack<IEnumerator>();
 		internal Wait m_wait;
 		internal int m_frame;
@@ -92,11 +69,9 @@ namespace UnityEngine
 		internal Coroutine m_child;
 		internal bool m_done;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			m_owner = owner;
-			m_root = routine;
-			m_methodName = methodName;
 			m_stack.Push(routine);
 		}
 
