@@ -50,7 +50,7 @@ namespace UnityEngine
 				return Enum.TryParse(n, out SystemLanguage l) ? l : SystemLanguage.English;
 			}
 		}
-		public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static NetworkReachability internetReachability { get; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static int targetFrameRate { get; set; } = -1;
 
 		public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
