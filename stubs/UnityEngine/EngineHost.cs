@@ -14,7 +14,7 @@
 //   EngineHost.RunFrame() / RunFrames(int n) / RunSeconds(float seconds)
 //       run frames of FrameDelta simulated seconds (default 1/60): fixed updates, Start, Update, invokes, coroutines,
 //       LateUpdate, end-of-frame coroutines, destruction, pending scene load. Nothing depends on the wall clock.
-//   EngineHost.SetMouse(Vector3 position, bool pressed), SetTouches(params Touch[]), PressKey(KeyCode)
+//   EngineHost.SetTouches(params Touch[]), PressKey(KeyCode)
 //       input state for the following frames (a pressed key holds for one frame).
 //   EngineHost.Click(GameObject target)     a tap at the object's screen point: OnPointerDown, OnPointerUp, OnPointerClick,
 //       each on the nearest enabled handler from the target upwards (a Button's onClick runs if it is interactable); false if nothing took the click.
@@ -71,12 +71,6 @@ namespace UnityEngine
 			while (Time.unscaledTime < end) RunFrame();
 		}
 
-		public static void SetMouse(Vector3 position, bool pressed)
-		{
-			Input.mousePosition = position;
-			Input.s_buttons[0] = pressed;
-		}
-
 		public static void SetTouches(params Touch[] touches) { Input.s_touches = touches; }
 
 		public static void PressKey(KeyCode key) { Input.s_keysDown.Add(key); }
@@ -121,7 +115,6 @@ namespace UnityEngine
 			Random.Reset();
 			PlayerPrefs.ClearCache();
 			Input.s_touches = new Touch[0];
-			Array.Clear(Input.s_buttons, 0, 3);
 			Input.s_keysDown.Clear();
 			QuitRequested = false;
 			Platform = null;

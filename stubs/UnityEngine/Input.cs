@@ -1,5 +1,6 @@
-// Part of the Unity engine stand-in: touch, mouse and key state, set by the host (EngineHost.SetMouse/SetTouches/PressKey).
+// Part of the Unity engine stand-in: touch and key state, set by the host (EngineHost.SetTouches/PressKey).
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -17,14 +18,13 @@ namespace UnityEngine
 	public static class Input
 	{
 		internal static Touch[] s_touches = new Touch[0];
-		internal static readonly bool[] s_buttons = new bool[3];
 		internal static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
 
-		public static Vector3 mousePosition { get; internal set; }
 		public static int touchCount => s_touches.Length;
 		public static Touch[] touches => (Touch[])s_touches.Clone();
 
-		public static bool GetMouseButton(int button) => s_buttons[button];
+		// As on a device, a touch that is down holds the left mouse button.
+		public static bool GetMouseButton(int button) => button == 0 && s_touches.Any(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled);
 		public static bool GetKeyDown(KeyCode key) => s_keysDown.Contains(key);
 	}
 }
