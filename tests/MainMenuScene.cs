@@ -20,18 +20,20 @@ static class MainMenuScene
     /// <summary>
     /// A start of the app on a new device (new data folder, statics of a new process) booted into
     /// the main menu, with the combined data of the backend when the app updates it; unless firstStart,
-    /// the device has run the app before; device stores what earlier runs left. Null while the boot screen waits.
+    /// the device has run the app before; device stores what earlier runs left; dataDir keeps the data of an earlier start.
+    /// Null while the boot screen waits.
     /// </summary>
-    public static MainMenu Boot(bool firstStart = false, Action device = null)
+    public static MainMenu Boot(bool firstStart = false, Action device = null, string dataDir = null)
     {
         EngineHost.Reset();
-        Environment.SetEnvironmentVariable("PUZZLE_DATA_DIR", Path.Combine(Path.GetTempPath(), "puzzle-views-" + Guid.NewGuid()));
+        Environment.SetEnvironmentVariable("PUZZLE_DATA_DIR", dataDir ?? Path.Combine(Path.GetTempPath(), "puzzle-views-" + Guid.NewGuid()));
         _ = BackendServer.Shared;
         Prime31.PlayGameServices.attemptSilentAuthentication();
         PuzzleScene.SetStatic(typeof(MainMenu), "_isAppStart", true);
         MainMenu.TutorialWasStartedAutomatically = false;
         InteractionSpacer.Block = false;
         PuzzleScene.SetStatic(typeof(InteractionSpacer), "_lastInteractionTime", float.MinValue);
+        PuzzleScene.SetStatic(typeof(InteractionSpacer), "_lastInteractionFrame", -1);
         PuzzleScene.SetStatic(typeof(CrossPromo), "_initialized", false);
         RenmeRia.RDWebManager.AppID = "undefined";
         SolbeVan.Fenvitia.InAppPurchasia.InAppPurchaseManager.Provider = null;

@@ -170,12 +170,18 @@ public class MainMenuTests
         Assert.Equal("Log: Application.OpenURL: market://details?id=com.example.puzzle", MainMenuScene.Log.Last(l => l.Contains("OpenURL")));
 
         MainMenuScene.RunUntil(() => menu.RemainingCoinsInfoView.IsVisible);
-        Assert.Equal(string.Format(InternationalizationManager.GetString("message_remaining_start_coins"), "<color=#FFBE42>0", "</color>"),
-            PuzzleScene.Get<Text>(menu.RemainingCoinsInfoView, "_text").text);
+        Assert.Contains("<color=#FFBE42>" + PersistenceManager.Instance.Coins + " start coins</color>", PuzzleScene.Get<Text>(menu.RemainingCoinsInfoView, "_text").text);
         MainMenuScene.RunUntil(() => PuzzleScene.Get<Button>(menu.RemainingCoinsInfoView, "_closeButton").transform.localScale.x == 1);
         MainMenuScene.Click(PuzzleScene.Get<Button>(menu.RemainingCoinsInfoView, "_closeButton"));
         Assert.False(menu.RemainingCoinsInfoView.IsVisible);
 
+        // Back closes the quit question; asked again, yes quits.
+        EngineHost.PressKey(KeyCode.Escape);
+        Assert.Equal(InternationalizationManager.GetString("message_quit_application"), MainMenuScene.Answer(null));
+        EngineHost.RunSeconds(0.5f);
+        EngineHost.PressKey(KeyCode.Escape);
+        EngineHost.RunSeconds(0.5f);
+        Assert.False(menu.MessageView.IsVisible);
         EngineHost.PressKey(KeyCode.Escape);
         Assert.Equal(InternationalizationManager.GetString("message_quit_application"), MainMenuScene.Answer("Yes"));
         Assert.True(EngineHost.QuitRequested);

@@ -44,6 +44,15 @@ public class PuzzleSceneTests : IDisposable
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal("MenuGame", MenuManager.Instance.ActiveMenu);
         Assert.True(Services.TableCamera.GetComponent<Camera>().enabled);
+
+        // Every piece count the data offers starts, its pieces shuffled onto distinct spawn points.
+        foreach ((string punch, int count) in new[] { ("40", 42), ("60", 60), ("100", 104), ("150", 150), ("200", 204), ("300", 300), ("400", 408) })
+        {
+            Start(punch);
+            EngineHost.RunFrames(10);
+            Assert.Equal(count, Services.PuzzleController.TotalPieceCount);
+            Assert.Equal(count, Pieces.Select(p => p.transform.position).Distinct().Count());
+        }
     }
 
     [Fact]

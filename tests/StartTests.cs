@@ -1,3 +1,6 @@
+using System.IO;
+using System.Linq;
+using Backend;
 using CydeRio;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -43,5 +46,41 @@ public class StartTests
         Click("MenuGame/PuzzleTools/Toggle", "MenuGame/PuzzleTools/Panel/JoinEdge", "MenuGameHomeButton", "MessageBoxAnchor/MessageBox/Yes");
         MainMenuScene.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && SceneLoader.Instance == null);
         Assert.True(PuzzleSessionService.HasSession("harbour"));
+    }
+
+    [Fact]
+    public void ASecondStartOfThePlayerMeetsItsAccountCoinsAndPuzzles()
+    {
+        _ = BackendServer.Shared;
+        string sharedPort = System.Environment.GetEnvironmentVariable(BackendServer.PortVariable);
+        string state = Path.Combine(Path.GetTempPath(), "puzzle-backend-state-" + System.Guid.NewGuid() + ".json");
+        try
+        {
+            string dataDir;
+            using (BackendServer first = BackendServer.Start(0, state))
+            {
+                System.Environment.SetEnvironmentVariable(BackendServer.PortVariable, first.Port.ToString());
+                MainMenuScene.Boot();
+                dataDir = System.Environment.GetEnvironmentVariable("PUZZLE_DATA_DIR");
+                Scenes.Register();
+                Click("MainMenuCanvas/ShopView/ScrollRect/Content/Page0/Thumbnail", Detail + "BrowseRight", Detail + "BrowseRight", Detail + "BrowseRight",
+                    Detail + "_buyButton/Button", "OverlayCanvas/MessageView/_buttonYes");
+                MainMenuScene.RunUntil(() => PersistenceManager.Instance.Coins == 100);
+            }
+            // A new stand-in on the same state file, the game on the same data folder.
+            using (BackendServer second = BackendServer.Start(0, state))
+            {
+                System.Environment.SetEnvironmentVariable(BackendServer.PortVariable, second.Port.ToString());
+                MainMenu menu = MainMenuScene.Boot(dataDir: dataDir);
+                Assert.DoesNotContain(MainMenuScene.Log, l => l.Contains("Unknown user"));
+                Assert.Equal(100, PersistenceManager.Instance.Coins);
+                Assert.Equal("sunset", PersistenceManager.Instance.LastUserMessage.puzzles.Single().id);
+                Assert.Equal(new[] { "castle", "forest", "harbour" }, menu.ShopView.Puzzles.Select(p => p.PuzzleMessage.id).OrderBy(id => id));
+            }
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable(BackendServer.PortVariable, sharedPort);
+        }
     }
 }

@@ -174,9 +174,8 @@ public class PuzzleGenerator : MonoBehaviour {
 
 		List<PuzzlePiece> pieces = punch.GetPieces();
 
-		// The comparer returns random values, so this sort only shuffles the order. The result is
-		// not a uniform shuffle.
-		pieces.Sort(ScramblePieces);
+		// Shuffles the pieces into a random order.
+		ScramblePieces(pieces);
 
 		Quaternion rot = new Quaternion();
 		rot.eulerAngles = new Vector3(0,UnityEngine.Random.Range(0,360));
@@ -244,8 +243,13 @@ public class PuzzleGenerator : MonoBehaviour {
 
 	} 
 
-	public static int ScramblePieces(PuzzlePiece left,PuzzlePiece right){
-		return UnityEngine.Random.Range(int.MinValue,int.MaxValue);
+	public static void ScramblePieces(List<PuzzlePiece> pieces){
+		for(int n = pieces.Count - 1; n > 0; n--){
+			int k = UnityEngine.Random.Range(0,n + 1);
+			PuzzlePiece swap = pieces[n];
+			pieces[n] = pieces[k];
+			pieces[k] = swap;
+		}
 	}
 
     public void Unload()

@@ -18,13 +18,15 @@ using ProtoDataModel;
 namespace Backend
 {
     /// <summary>
-    /// One running stand-in. Start it with Start(port) (0 picks a free port), or use Shared, which starts
-    /// one for the whole process and points PUZZLE_BACKEND_HOST and PUZZLE_BACKEND_PORT at it.
+    /// One running stand-in. Start it with Start(port, statePath) (0 picks a free port; a null statePath keeps
+    /// the state in memory), or use Shared, which starts one in memory for the whole process and points
+    /// PUZZLE_BACKEND_HOST and PUZZLE_BACKEND_PORT at it.
     /// </summary>
     public sealed class BackendServer : IDisposable
     {
         public const string HostVariable = "PUZZLE_BACKEND_HOST";
         public const string PortVariable = "PUZZLE_BACKEND_PORT";
+        public const string StateVariable = "PUZZLE_BACKEND_STATE";
 
         static readonly object sharedLock = new object();
         static BackendServer shared;
@@ -49,7 +51,7 @@ namespace Backend
                 {
                     if (shared == null)
                     {
-                        shared = Start(0);
+                        shared = Start(0, null);
                         Environment.SetEnvironmentVariable(HostVariable, "localhost");
                         Environment.SetEnvironmentVariable(PortVariable, shared.Port.ToString());
                     }
@@ -61,7 +63,7 @@ namespace Backend
         public static void Main(string[] args)
         {
             string port = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable(PortVariable) ?? "8443";
-            using (BackendServer server = Start(int.Parse(port)))
+            using (BackendServer server = Start(int.Parse(port), Environment.GetEnvironmentVariable(StateVariable)))
             {
                 Console.WriteLine("Backend stand-in listening on https://localhost:" + server.Port);
                 server.app.WaitForShutdown();
@@ -71,11 +73,11 @@ namespace Backend
         /// <summary>
         /// Listens on 127.0.0.1 with the certificate from SSL_CERT_FILE, made there first if missing.
         /// </summary>
-        public static BackendServer Start(int port)
+        public static BackendServer Start(int port, string statePath)
         {
             string folder = Path.GetDirectoryName(typeof(BackendServer).Assembly.Location);
             X509Certificate2 certificate = LocalhostCertificate();
-            GameState state = new GameState(Path.Combine(folder, "catalogue.json"));
+            GameState state = new GameState(Path.Combine(folder, "catalogue.json"), statePath);
             byte[] blank = File.ReadAllBytes(Path.Combine(folder, "blank.png"));
             WebApplicationBuilder builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ContentRootPath = folder });
             builder.Logging.ClearProviders();
@@ -96,7 +98,11 @@ namespace Backend
         /// </summary>
         public void RegisterPaidReceipt(string receiptData, string productId)
         {
-            lock (state) state.PaidReceipts[receiptData] = productId;
+            lock (state)
+            {
+                state.PaidReceipts[receiptData] = productId;
+                state.Save();
+            }
         }
 
         public bool IsRegisteredForPush(string registrationId)
@@ -136,7 +142,11 @@ namespace Backend
             object answer;
             try
             {
-                lock (state) answer = state.Handle(call);
+                lock (state)
+                {
+                    answer = state.Handle(call);
+                    state.Save();
+                }
             }
             catch (ServiceError e)
             {

@@ -1,4 +1,5 @@
-// Stand-in for the game's backend server: users, coins, owned puzzles, receipts and push registrations.
+// Stand-in for the game's backend server: users, coins, owned puzzles, receipts and push registrations,
+// kept in the file that PUZZLE_BACKEND_STATE names (in memory without it).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,10 +34,24 @@ namespace Backend
 
     class User
     {
+        public HashSet<string> Ids = new HashSet<string>();
         public string AccessToken = Guid.NewGuid().ToString("N");
         public int Coins;
-        public readonly HashSet<string> Puzzles = new HashSet<string>();
-        public readonly List<string> Payloads = new List<string>();
+        public HashSet<string> Puzzles = new HashSet<string>();
+        public List<string> Payloads = new List<string>();
+    }
+
+    /// <summary>
+    /// What the state file holds: each user once, with the ids it is found under.
+    /// </summary>
+    class SavedState
+    {
+        public static readonly JsonSerializerOptions Options = new JsonSerializerOptions { IncludeFields = true };
+
+        public List<User> Users = new List<User>();
+        public HashSet<string> RedeemedReceipts = new HashSet<string>();
+        public Dictionary<string, string> PaidReceipts = new Dictionary<string, string>();
+        public Dictionary<string, string> PushRegistrations = new Dictionary<string, string>();
     }
 
     class GameState
@@ -44,6 +59,7 @@ namespace Backend
         public static readonly ProtoSerializer Model = new ProtoSerializer();
 
         readonly Catalogue catalogue;
+        readonly string statePath;
         // Keyed by authIdType and authId; a linked temporary user is found under both of its ids.
         readonly Dictionary<string, User> users = new Dictionary<string, User>();
         readonly HashSet<string> redeemedReceipts = new HashSet<string>();
@@ -51,11 +67,30 @@ namespace Backend
         public readonly Dictionary<string, string> PushRegistrations = new Dictionary<string, string>();
         public readonly List<BugReportMessage> BugReports = new List<BugReportMessage>();
 
-        public GameState(string cataloguePath)
+        public GameState(string cataloguePath, string statePath)
         {
             JsonSerializerOptions options = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
             options.Converters.Add(new JsonStringEnumConverter());
             catalogue = JsonSerializer.Deserialize<Catalogue>(File.ReadAllText(cataloguePath), options);
+            this.statePath = statePath;
+            if (statePath == null || !File.Exists(statePath)) return;
+            SavedState saved = JsonSerializer.Deserialize<SavedState>(File.ReadAllText(statePath), SavedState.Options);
+            saved.Users.ForEach(user => user.Ids.ToList().ForEach(id => users[id] = user));
+            redeemedReceipts.UnionWith(saved.RedeemedReceipts);
+            saved.PaidReceipts.ToList().ForEach(p => PaidReceipts[p.Key] = p.Value);
+            saved.PushRegistrations.ToList().ForEach(p => PushRegistrations[p.Key] = p.Value);
+        }
+
+        /// <summary>
+        /// Writes the state to its file, if it has one, so that the next start meets the same players.
+        /// </summary>
+        public void Save()
+        {
+            if (statePath == null) return;
+            SavedState saved = new SavedState { Users = users.Values.Distinct().ToList(), RedeemedReceipts = redeemedReceipts, PaidReceipts = PaidReceipts, PushRegistrations = PushRegistrations };
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(statePath)));
+            File.WriteAllText(statePath + ".new", JsonSerializer.Serialize(saved, SavedState.Options));
+            File.Move(statePath + ".new", statePath, true);
         }
 
         public object Handle(Request r)
@@ -95,7 +130,7 @@ namespace Backend
             User user;
             if (!users.TryGetValue(Key(type, id), out user))
             {
-                users[Key(type, id)] = user = new User { Coins = catalogue.StartCoins };
+                users[Key(type, id)] = user = new User { Ids = { Key(type, id) }, Coins = catalogue.StartCoins };
             }
             return new RegistrationResponseMessage { authId = id, authIdType = type, accessToken = user.AccessToken };
         }
@@ -111,6 +146,7 @@ namespace Backend
                 throw new ServiceError(ErrorType.ENTITY_ALREADY_OWNED, type + " " + id + " belongs to another user.");
             }
             users[Key(type, id)] = user;
+            user.Ids.Add(Key(type, id));
             return new RegistrationResponseMessage { authId = id, authIdType = type, accessToken = user.AccessToken };
         }
 
@@ -119,7 +155,7 @@ namespace Backend
             User user = r.AuthId == "anonymous" && r.AccessToken == "anonymous" ? null : Authenticate(r);
             ShopInfoMessage shop = new ShopInfoMessage
             {
-                puzzles = catalogue.Puzzles.Select(p => Puzzle(p, user, r)).ToList(),
+                puzzles = catalogue.Puzzles.Where(p => user == null || !user.Puzzles.Contains(p.id)).Select(p => Puzzle(p, user, r)).ToList(),
                 promos = catalogue.Promos.Where(o => o.Expires > DateTime.UtcNow).Select(o => Clone(o.Item)).ToList(),
                 categories = catalogue.Categories,
                 marketingBoxes = catalogue.MarketingBoxes,
@@ -131,7 +167,7 @@ namespace Backend
             UserInfoMessage userInfo = new UserInfoMessage
             {
                 coins = user == null ? 0 : user.Coins,
-                puzzles = shop.puzzles.Where(p => user != null && user.Puzzles.Contains(p.id)).ToList()
+                puzzles = catalogue.Puzzles.Where(p => user != null && user.Puzzles.Contains(p.id)).Select(p => Puzzle(p, user, r)).ToList()
             };
             return new CombinedInfoMessage { shopInfo = shop, userInfo = userInfo, storeProducts = StoreProducts() };
         }
