@@ -211,6 +211,8 @@ public static class Scenes
     {
         Vector2 screen = new Vector2(Screen.width, Screen.height);
         int gui = PhysicsUtil.LayerGUI;
+        // The project's physics settings: a dragged piece passes over the others.
+        Physics.IgnoreLayerCollision(PhysicsUtil.LayerPieceDrag, PhysicsUtil.LayerPiece);
         Localisation();
         var data = Add<DataComponent>(Obj("Data"), ("m_dataPath", "Data/puzzle_data"));
 
@@ -261,6 +263,11 @@ public static class Scenes
         GameObject guiCard = Obj("GuiCard", card.transform, gui);
         GameObject tableCard = Obj("TableCard", card.transform, PhysicsUtil.LayerTable, typeof(BoxCollider));
         tableCard.GetComponent<BoxCollider>().isTrigger = true;
+        // The card lies on the table beside the scattered pieces, a thin trigger over the places of the largest punch's
+        // pieces (24 by 17): a piece lying on it touches it, a dragged one passes above.
+        tableCard.transform.position = new Vector3(5, 0, -3);
+        tableCard.GetComponent<BoxCollider>().center = new Vector3(11.5f, -0.02f, 8);
+        tableCard.GetComponent<BoxCollider>().size = new Vector3(24, 0.06f, 17);
         Rendered(guiCard);
         Rendered(tableCard);
         Add<PuzzleSnapToPunch>(tableCard, ("m_checkPos", tableCard.transform), ("m_checkRot", Obj("Rot", tableCard.transform).transform));

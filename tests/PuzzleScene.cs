@@ -92,29 +92,40 @@ static class PuzzleScene
 
     public static PuzzlePiece[] Pieces => Object.FindObjectsOfType<PuzzlePiece>().OrderBy(p => p.Id).ToArray();
 
-    /// <summary>Lays b beside a as in the punch, at a's turn, the way two fitting pieces meet on the table.</summary>
-    public static void PlaceBeside(PuzzlePiece a, PuzzlePiece b)
+    /// <summary>Where b lies beside a as in the punch, at a's turn.</summary>
+    public static Vector3 Beside(PuzzlePiece a, PuzzlePiece b)
     {
         Vector3 d = b.Node.PunchPos - a.Node.PunchPos;
-        Transform tb = b.RootTransfrom;
-        tb.rotation = a.Trans.rotation;
-        tb.position += a.Trans.TransformPoint(new Vector3(d.x, -d.z, d.y)) - b.Trans.position;
+        return a.Trans.TransformPoint(new Vector3(d.x, -d.z, d.y));
     }
 
-    /// <summary>Does the physics engine's part: the body of piece a (its junk's, once fused) collides with piece b.</summary>
-    public static void Collide(PuzzlePiece a, PuzzlePiece b)
+    /// <summary>A finger drags the piece to the point on the table and lets it go; it comes to rest there.</summary>
+    public static void DragTo(PuzzlePiece piece, Vector3 world)
     {
-        a.RootTransfrom.SendMessage("OnCollisionEnter", new Collision { collider = b.GetComponent<Collider>() });
+        Swipe(OnScreen(piece.Trans.position), OnScreen(world), 5);
+        EngineHost.RunSeconds(0.2f);
+        Assert.True((piece.Trans.position - world).magnitude < 0.05f, piece.Id + " lies at " + piece.Trans.position + ", not " + world);
     }
 
-    /// <summary>Fuses the pieces one by one, each beside a neighbour fused before it.</summary>
+    /// <summary>Taps turn the piece a quarter at a time until it stands as in the punch.</summary>
+    public static void Upright(PuzzlePiece piece)
+    {
+        while (Mathf.Abs(Mathf.DeltaAngle(piece.Angle, 0)) > 45)
+        {
+            Touch((0, OnScreen(piece.Trans.position), TouchPhase.Began));
+            Lift();
+        }
+    }
+
+    /// <summary>
+    /// Each piece, stood upright, is dragged beside a neighbour dragged before it, the first to a free part of the table.
+    /// </summary>
     public static void FuseInOrder(PuzzlePiece[] pieces, int width)
     {
-        for (int i = 1; i < pieces.Length; i++)
+        for (int i = 0; i < pieces.Length; i++)
         {
-            PuzzlePiece neighbour = pieces[i % width == 0 ? i - width : i - 1];
-            PlaceBeside(neighbour, pieces[i]);
-            Collide(neighbour, pieces[i]);
+            Upright(pieces[i]);
+            DragTo(pieces[i], i == 0 ? new Vector3(4.8f, 0, -2) : Beside(pieces[i % width == 0 ? i - width : i - 1], pieces[i]));
         }
     }
 }

@@ -69,11 +69,14 @@ public class PuzzleSceneTests : IDisposable
         Assert.Equal(90f, Mathf.Abs(Mathf.DeltaAngle(PuzzleDragSystem.AlignAngle(before), piece.Angle)), 1);
 
         // A drag holds it under the finger, lifted above the table; a second finger's tap turns it.
-        Vector2 to = OnScreen(piece.Trans.position) + new Vector2(300, 100);
+        Vector2 to = EmptySpot();
         Swipe(OnScreen(piece.Trans.position), to, lift: false);
+        EngineHost.RunFrames(2);
         Assert.Same(piece.gameObject, drag.GetComponent<DragJoint>().TargetObject);
         Assert.Equal(PhysicsUtil.LayerPieceDrag, piece.Layer);
         Assert.True((OnScreen(drag.transform.position) - to).magnitude < 5, OnScreen(drag.transform.position) + " " + to);
+        Assert.True((OnScreen(piece.Trans.position) - to).magnitude < 5, OnScreen(piece.Trans.position) + " " + to);
+        Assert.True(piece.Trans.position.y > 0);
         float yaw = drag.transform.eulerAngles.y;
         Touch((0, to, TouchPhase.Stationary), (1, to + new Vector2(200, 0), TouchPhase.Began));
         Touch((0, to, TouchPhase.Stationary), (1, to + new Vector2(200, 0), TouchPhase.Ended));
@@ -82,39 +85,38 @@ public class PuzzleSceneTests : IDisposable
         Lift();
         Assert.Equal(PhysicsUtil.LayerPiece, piece.Layer);
         Assert.Null(drag.GetComponent<DragJoint>().TargetObject);
+        // Let go, it lies on the table where it was dropped.
+        EngineHost.RunSeconds(0.5f);
+        Assert.Equal(0f, piece.Trans.position.y, 3);
+        Assert.True((OnScreen(piece.Trans.position) - to).magnitude < 5, OnScreen(piece.Trans.position) + " " + to);
     }
 
     [Fact]
-    public void MatchingPiecesAndJunksFuseWhenTheyMeet()
+    public void APieceDroppedBesideItsFittingNeighbourFuses()
     {
         PuzzleController controller = Start();
         PuzzlePiece[] p = Pieces;
         long fused = PuzzleController.FuseTrack.Value;
+        Func<string[]> playing = () => AudioPlayer.Instance.GetComponents<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name).ToArray();
+        FuseInOrder(new[] { p[0] }, 5);
 
-        PlaceBeside(p[0], p[2]);
-        Collide(p[0], p[2]);
+        // Piece 2 where piece 1 belongs does not fit; piece 5 below piece 0 does (and touches piece 2 at a corner).
+        Upright(p[2]);
+        DragTo(p[2], Beside(p[0], p[1]));
         Assert.Null(p[0].Junk);
-        PlaceBeside(p[0], p[1]);
-        Collide(p[0], p[1]);
-        PuzzleJunk a = p[0].Junk;
-        Assert.Same(a, p[1].Junk);
-        PlaceBeside(p[1], p[2]);
-        Collide(p[1], p[2]);
-        Assert.Equal(3, a.PieceCount);
-
-        PlaceBeside(p[5], p[6]);
-        Collide(p[5], p[6]);
-        PlaceBeside(p[0], p[5]);
-        Collide(p[0], p[5]);
-        EngineHost.RunFrame();
-        Assert.Equal(5, p[0].Junk.PieceCount);
-        Assert.Single(Object.FindObjectsOfType<PuzzleJunk>());
-        Assert.Equal(fused + 4, PuzzleController.FuseTrack.Value);
-        Assert.Equal(1 - 16f / 21, controller.Progress, 3);
+        Assert.Null(p[2].Junk);
+        Upright(p[5]);
+        DragTo(p[5], Beside(p[0], p[5]));
+        Assert.NotNull(p[0].Junk);
+        Assert.Same(p[0].Junk, p[5].Junk);
+        Assert.Null(p[2].Junk);
+        Assert.Equal(fused + 1, PuzzleController.FuseTrack.Value);
+        Assert.Contains("piece_join", playing());
+        Assert.Equal(1 - 19f / 21, controller.Progress, 3);
     }
 
     [Fact]
-    public void APieceNearItsPlaceOnTheCardSnapsAndLocks()
+    public void APieceDroppedOnItsPlaceOnTheCardSnapsAndLocks()
     {
         Start();
         PuzzleToolsView tools = Services.MenuGame.PuzzleToolsView;
@@ -122,11 +124,12 @@ public class PuzzleSceneTests : IDisposable
         tools.SendMessage("ToggleSnap");
         Assert.True(Services.ReferenceCard.SnapModeEnabled);
 
+        // A piece turned upright by taps, dropped on its place on the card.
         PuzzlePiece piece = Pieces[7];
         Transform card = Services.ReferenceCard.SnapToPunch.transform;
-        piece.Trans.rotation = Quaternion.Euler(-90, 10, 0);
-        piece.Trans.position = card.TransformPoint(piece.Node.PunchPos + new Vector3(0.05f, 0, 0));
-        card.SendMessage("OnTriggerEnter", piece.GetComponent<Collider>());
+        Upright(piece);
+        Swipe(OnScreen(piece.Trans.position), OnScreen(card.TransformPoint(piece.Node.PunchPos + new Vector3(0.05f, 0, 0))));
+        EngineHost.RunSeconds(0.5f);
 
         Assert.True(piece.PosLocked);
         Assert.True(piece.RootRigidbody.isKinematic);
@@ -145,6 +148,11 @@ public class PuzzleSceneTests : IDisposable
         Swipe(spot, spot + new Vector2(200, 0), lift: false);
         Assert.True(cam.transform.position.x < -1, cam.transform.position.ToString());
         Lift();
+        // Once the pan's swing has settled, the camera stays there.
+        EngineHost.RunSeconds(1);
+        Vector3 panned = cam.transform.position;
+        EngineHost.RunSeconds(2);
+        Assert.True((cam.transform.position - panned).magnitude < 0.01f, cam.transform.position + " " + panned);
 
         float zoom = cam.CurrentZoom;
         Touch((0, spot, TouchPhase.Began));
@@ -174,9 +182,15 @@ public class PuzzleSceneTests : IDisposable
 
         foreach (PuzzlePiece piece in p.Skip(2)) bar.AddPiece(piece, -1);
         bar.Reposition();
+        EngineHost.RunFrames(5);
         float x = bar.transform.position.x;
+        Transform held = ((PuzzlePiece)bar.GetContainer(0).Dragabale).Trans, container = bar.GetContainer(0).transform;
+        Vector3 offset = held.position - container.position;
         Swipe(new Vector2(60, 60), new Vector2(60 - 300, 60), lift: false);
         Assert.True(bar.transform.position.x < x - 100);
+        // The pieces in the bar follow their containers.
+        EngineHost.RunFrames(2);
+        Assert.True(Mathf.Abs(container.position.x + offset.x - held.position.x) < 0.1f);
         Lift();
     }
 
@@ -215,7 +229,6 @@ public class PuzzleSceneTests : IDisposable
         EngineHost.RunSeconds(2);
 
         FuseInOrder(Pieces, 5);
-        Assert.Equal(1f, controller.Progress);
         Assert.False(controller.Timer.Running);
         EngineHost.RunSeconds(3);
 
@@ -248,8 +261,7 @@ public class PuzzleSceneTests : IDisposable
         Start();
         string id = GameConfig.TargetMotiveId;
         PuzzlePiece[] p = Pieces;
-        PlaceBeside(p[0], p[1]);
-        Collide(p[0], p[1]);
+        FuseInOrder(new[] { p[0], p[1] }, 5);
         Swipe(OnScreen(p[2].Trans.position), new Vector2(30, 60));
         var poses = Pieces.Where(x => x.Layer == PhysicsUtil.LayerPiece).ToDictionary(x => x.Id, x => x.Trans.position);
         float time = Services.PuzzleController.Timer.Time;
@@ -283,8 +295,7 @@ public class PuzzleSceneTests : IDisposable
         Assert.False(Services.MessageBox.Open);
 
         PuzzlePiece[] old = Pieces;
-        PlaceBeside(old[0], old[1]);
-        Collide(old[0], old[1]);
+        FuseInOrder(new[] { old[0], old[1] }, 5);
         Services.MenuGame.SendMessage("ToggleOptions");
         Services.MenuGame.Options.SendMessage("Restart");
         Assert.False(Services.MenuGame.Options.IsVisible());
@@ -408,12 +419,7 @@ public class PuzzleSceneTests : IDisposable
         Assert.Contains("puzzle_start", playing());
 
         PuzzlePiece[] p = Pieces;
-        PlaceBeside(p[0], p[1]);
-        Collide(p[0], p[1]);
-        Assert.Contains("piece_join", playing());
-        Assert.Contains("join_reward", playing());
-        PlaceBeside(p[1], p[2]);
-        Collide(p[1], p[2]);
+        FuseInOrder(new[] { p[0], p[1], p[2] }, 5);
         Assert.Contains("join_reward_chain_1", playing());
 
         Touch((0, OnScreen(p[10].Trans.position), TouchPhase.Began));

@@ -85,7 +85,7 @@ namespace UnityEngine
 		public float length { get; set; }
 	}
 
-	// Playback is bookkeeping only: a clip plays for its length, nothing is heard.
+	// Playback is bookkeeping only: a clip plays for its length, nothing is heard; each clip played writes a log line.
 	public class AudioSource : Behaviour
 	{
 		bool m_playing;
@@ -101,6 +101,7 @@ namespace UnityEngine
 		{
 			m_playing = true;
 			m_start = Time.time;
+			if (clip != null) Debug.Log("Audio: " + clip.name + (loop ? " (loop)" : "") + (mute ? " (muted)" : "") + " at volume " + volume);
 		}
 
 		public void Stop() { m_playing = false; }

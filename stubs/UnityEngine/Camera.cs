@@ -1,4 +1,5 @@
-// Part of the Unity engine stand-in: cameras with real projection maths (nothing is rendered).
+// Part of the Unity engine stand-in: cameras with real projection maths (nothing is rendered; the renderers they see get
+// OnWillRenderObject).
 using System;
 using System.Linq;
 
@@ -68,6 +69,24 @@ namespace UnityEngine
 
 		// Nothing is drawn.
 		public void Render() { }
+
+		// While the enabled cameras render, each renderer whose position one of them sees gets OnWillRenderObject, once for
+		// each such camera.
+		internal static void WillRenderObjects()
+		{
+			var renderers = FindObjectsOfType<Renderer>().Where(r => r.enabled).ToArray();
+			foreach (var cam in FindObjectsOfType<Camera>().Where(c => c.enabled))
+			{
+				Matrix4x4 view = cam.worldToCameraMatrix, projection = cam.projectionMatrix;
+				foreach (var r in renderers)
+				{
+					var v = view.MultiplyPoint3x4(r.transform.position);
+					var clip = projection * new Vector4(v.x, v.y, v.z, 1);
+					if (-v.z >= cam.nearClipPlane && -v.z <= cam.farClipPlane && Math.Abs(clip.x) <= clip.w && Math.Abs(clip.y) <= clip.w)
+						Engine.Send(new[] { r.gameObject }, "OnWillRenderObject", null, SendMessageOptions.DontRequireReceiver);
+				}
+			}
+		}
 
 	}
 }

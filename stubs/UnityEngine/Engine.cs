@@ -1,4 +1,5 @@
-// Part of the Unity engine stand-in: the engine's state and its frame loop (life cycle, coroutines, invokes, destruction).
+// Part of the Unity engine stand-in: the engine's state and its frame loop (life cycle, physics steps, coroutines, invokes,
+// rendering callbacks, destruction).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -180,6 +181,7 @@ namespace UnityEngine
 				Time.inFixedStep = true;
 				foreach (var b in behaviours.ToArray())
 					if (b.m_on && b.m_started) b.m_fixedUpdate?.Invoke();
+				Physics.Step(Time.fixedDeltaTime);
 				Time.inFixedStep = false;
 				Resume(Coroutine.Wait.Fixed);
 			}
@@ -195,6 +197,7 @@ namespace UnityEngine
 			Resume(Coroutine.Wait.Frame);
 			foreach (var b in behaviours.ToArray())
 				if (b.m_on && b.m_started) b.m_lateUpdate?.Invoke();
+			Camera.WillRenderObjects();
 			Resume(Coroutine.Wait.EndOfFrame);
 			foreach (var d in destroyQueue.ToArray())
 				if (d.time <= Time.time)
@@ -253,6 +256,7 @@ namespace UnityEngine
 			invokes.Clear();
 			destroyQueue.Clear();
 			s_fixedTime = 0;
+			Physics.Reset();
 		}
 	}
 }

@@ -12,8 +12,11 @@
 //   EngineHost.CreatePrefab(string name)    a game object kept outside the scene (never active, never found, kept across
 //       scene loads) to build prefabs on; Object.Instantiate copies it into the scene. Prefabs are not filled with blanks.
 //   EngineHost.RunFrame() / RunFrames(int n) / RunSeconds(float seconds)
-//       run frames of FrameDelta simulated seconds (default 1/60): fixed updates, Start, Update, invokes, coroutines,
-//       LateUpdate, end-of-frame coroutines, destruction, pending scene load. Nothing depends on the wall clock.
+//       run frames of FrameDelta simulated seconds (default 1/60): fixed updates, each with its physics step (joints carry
+//       their connected bodies, released bodies that use gravity fall onto the collider under them, box colliders that
+//       touch raise OnCollision/OnTrigger Enter, Stay and Exit; Physics.IgnoreLayerCollision sets the project's layer
+//       matrix), Start, Update, invokes, coroutines, LateUpdate, OnWillRenderObject for the renderers an enabled camera
+//       sees, end-of-frame coroutines, destruction, pending scene load. Nothing depends on the wall clock.
 //   EngineHost.SetTouches(params Touch[]), PressKey(KeyCode)
 //       input state for the following frames (a pressed key holds for one frame).
 //   EngineHost.Click(GameObject target)     a tap at the object's screen point: OnPointerDown, OnPointerUp, OnPointerClick,

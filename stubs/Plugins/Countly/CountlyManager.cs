@@ -1,5 +1,7 @@
-// Stand-in for the Countly analytics SDK's manager: keeps every event it is given; nothing goes over the network.
+// Stand-in for the Countly analytics SDK's manager: keeps every event and crash report it is given and writes a log line
+// for each; nothing goes over the network.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Countly
@@ -41,12 +43,19 @@ namespace Countly
 
 		public static void Emit(string key, long count, Dictionary<string, string> segmentation)
 		{
-			events.Add(new Event { key = key, count = count, segmentation = segmentation });
+			Take(new Event { key = key, count = count, segmentation = segmentation });
 		}
 
 		public static void Emit(string key, long count, double sum, Dictionary<string, string> segmentation)
 		{
-			events.Add(new Event { key = key, count = count, sum = sum, segmentation = segmentation });
+			Take(new Event { key = key, count = count, sum = sum, segmentation = segmentation });
+		}
+
+		static void Take(Event e)
+		{
+			events.Add(e);
+			UnityEngine.Debug.Log("Countly event " + e.key + " count " + e.count + (e.sum.HasValue ? " sum " + e.sum : "") +
+				(e.segmentation == null ? "" : " " + string.Join(", ", e.segmentation.Select(s => s.Key + "=" + s.Value))));
 		}
 
 		// Without a manager there is no session to send with, so the reports stay queued.
@@ -55,6 +64,10 @@ namespace Countly
 			if (Instance == null)
 			{
 				return;
+			}
+			foreach (CrashReporter.CountlyCrashReport report in CrashReporter.reports)
+			{
+				UnityEngine.Debug.Log("Countly crash report: " + report.message);
 			}
 			sentReports.AddRange(CrashReporter.reports);
 			CrashReporter.reports.Clear();

@@ -1,4 +1,5 @@
-// Stand-in for the Prime31 Google Play Game Services plug-in: a local player of this machine, signed out until authenticate(); calls are recorded.
+// Stand-in for the Prime31 Google Play Game Services plug-in: a local player of this machine, signed out until authenticate(); calls are
+// recorded, each with a log line.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -50,6 +51,7 @@ namespace Prime31
 				PlayerPrefs.Save();
 			}
 			s_player = new GPGPlayerInfo { playerId = id, name = Environment.UserName };
+			UnityEngine.Debug.Log("Google Play Games: signed in as " + s_player.name);
 			GPGManager.RaiseAuthenticationSucceeded(id);
 		}
 
@@ -66,11 +68,13 @@ namespace Prime31
 		public static void showAchievements()
 		{
 			achievementsShown++;
+			UnityEngine.Debug.Log("Google Play Games: achievements shown");
 		}
 
 		public static void showLeaderboards()
 		{
 			leaderboardsShown++;
+			UnityEngine.Debug.Log("Google Play Games: leaderboards shown");
 		}
 
 		public static void submitScore(string leaderboardId, long score, string scoreTag)
@@ -78,6 +82,7 @@ namespace Prime31
 			if (isSignedIn())
 			{
 				submittedScores.Add(new GPGScore { leaderboardId = leaderboardId, playerId = s_player.playerId, value = score });
+				UnityEngine.Debug.Log("Google Play Games: score " + score + " submitted to " + leaderboardId);
 			}
 		}
 
@@ -86,6 +91,7 @@ namespace Prime31
 			if (isSignedIn() && !unlockedAchievements.Contains(achievementId))
 			{
 				unlockedAchievements.Add(achievementId);
+				UnityEngine.Debug.Log("Google Play Games: achievement " + achievementId + " unlocked");
 			}
 		}
 
@@ -96,6 +102,7 @@ namespace Prime31
 				int steps;
 				achievementSteps.TryGetValue(achievementId, out steps);
 				achievementSteps[achievementId] = steps + numSteps;
+				UnityEngine.Debug.Log("Google Play Games: achievement " + achievementId + " at " + achievementSteps[achievementId] + " steps");
 			}
 		}
 
