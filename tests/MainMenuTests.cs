@@ -28,19 +28,12 @@ public class MainMenuTests
         string expansion = Path.Combine(Path.GetTempPath(), "main.1.com.example.puzzle.obb");
         File.WriteAllText(expansion, "expansion");
         Environment.SetEnvironmentVariable("PUZZLE_OBB_SOURCE", expansion);
-        // An Android 6 device; its Java side answers the permission request as a player granting it.
-        Assert.Null(MainMenuScene.Boot(device: () =>
-        {
-            EngineHost.Platform = RuntimePlatform.Android;
-            EngineHost.Java = (type, member, args) =>
-            {
-                if (member == "grantPermission") GameObject.Find("GarrozaPermissionRequester").SendMessage("PermissionRequestCallbackInternal", "PERMISSION_GRANTED");
-                return member == "SDK_INT" ? 23 : null;
-            };
-        }));
+        // An Android 6 device; the player grants the permission the app asks for.
+        Assert.Null(MainMenuScene.Boot(device: () => EngineHost.Platform = RuntimePlatform.Android));
         RequestPermissionView permission = Object.FindObjectOfType<RequestPermissionView>();
         Assert.Equal(InternationalizationManager.GetString("google_play_obb_permission_explanation"), PuzzleScene.Get<Text>(permission, "_text").text);
         MainMenuScene.Click(PuzzleScene.Get<Button>(permission, "_button"));
+        Assert.True(EngineHost.AnswerPermission(true));
         MainMenuScene.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
         Assert.True(File.Exists(Path.Combine(GooglePlayDownloader.GetExpansionFilePath(), "main.1.com.example.puzzle.obb")));
     }

@@ -26,12 +26,15 @@
 //       is raised for every message either way, exceptions thrown by scripts included.
 //   EngineHost.QuitRequested                set by Application.Quit.
 //   EngineHost.Platform                     the device the player runs on (null: this machine's editor); Application.platform
-//       and Application.isEditor follow it.
-//   EngineHost.Java                         Func<string className, string member, object[] args, object>: the device's Java
-//       side, asked by AndroidJavaObject's GetStatic and CallStatic (a Java object calls back with GameObject.SendMessage).
+//       and Application.isEditor follow it. On Android, AndroidJavaObject's GetStatic and CallStatic ask the device's Java
+//       side: the SDK level (PUZZLE_ANDROID_SDK, default 23), the activity, and the maker's permission helper, which logs
+//       the permission the app asks for and waits for the player.
+//   EngineHost.AnswerPermission(bool granted)  the player's answer to that request, sent back to the game as the helper
+//       does; false if no request waits.
 //   EngineHost.Reset()                      destroys every object, forgets the scene, invokes, coroutines, time, input,
 //       the random seed and the PlayerPrefs cache (the file stays).
-// Settings: PUZZLE_DATA_DIR (persistentDataPath and temporaryCachePath below it), PUZZLE_RESOURCES_DIR, PUZZLE_APP_VERSION.
+// Settings: PUZZLE_DATA_DIR (persistentDataPath and temporaryCachePath below it), PUZZLE_RESOURCES_DIR, PUZZLE_APP_VERSION,
+// PUZZLE_ANDROID_SDK.
 using System;
 using System.IO;
 using System.Linq;
@@ -45,7 +48,6 @@ namespace UnityEngine
 		public static TextWriter LogOutput;
 		public static bool QuitRequested { get; internal set; }
 		public static RuntimePlatform? Platform;
-		public static Func<string, string, object[], object> Java;
 
 		public static void RegisterScene(string name, Action builder) { SceneManagement.SceneManager.s_builders[name] = builder; }
 
@@ -77,6 +79,8 @@ namespace UnityEngine
 		public static void SetTouches(params Touch[] touches) { Input.s_touches = touches; }
 
 		public static void PressKey(KeyCode key) { Input.s_keysDown.Add(key); }
+
+		public static bool AnswerPermission(bool granted) => AndroidDevice.Answer(granted);
 
 		// A tap on the object: pointer down, up and click, each to the nearest object upwards that handles it.
 		public static bool Click(GameObject target)
@@ -121,7 +125,7 @@ namespace UnityEngine
 			Input.s_keysDown.Clear();
 			QuitRequested = false;
 			Platform = null;
-			Java = null;
+			AndroidDevice.s_permissionAsked = null;
 		}
 	}
 }
