@@ -36,6 +36,11 @@ public class MainMenuTests
         Assert.True(EngineHost.AnswerPermission(true));
         MainMenuScene.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
         Assert.True(File.Exists(Path.Combine(GooglePlayDownloader.GetExpansionFilePath(), "main.1.com.example.puzzle.obb")));
+
+        // A push notification reaches the device through Google Cloud Messaging and shows in the menu.
+        EngineHost.RunSeconds(2);
+        Program.Command("push New puzzles in the shop");
+        Assert.Equal("New puzzles in the shop", MainMenuScene.Answer("OK"));
     }
 
     [Fact]
