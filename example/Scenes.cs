@@ -134,6 +134,9 @@ public static class Scenes
         menu.SpotlightView = Spotlight(canvas);
         menu.DetailView = Detail(overlay.transform);
         menu.MessageView = Add<MessageView>("MessageView", overlay.transform);
+        menu.TutorialView = Add<TutorialView>("TutorialView", overlay.transform);
+        var bubble = menu.TutorialView.MessageView = Add<TutorialMessageView>("MessageView", menu.TutorialView.transform);
+        Set(bubble, "_paragraphsTexts", Enumerable.Range(0, 3).Select(i => Add<Text>("Paragraph" + i, bubble.transform)).ToList());
         foreach (string name in new[] { "_buttonYes", "_buttonNo", "_buttonOK" })
         {
             var button = UI(name, menu.MessageView.transform, typeof(Image)).AddComponent<Button>();
@@ -170,7 +173,17 @@ public static class Scenes
             var item = UI("Spotlight" + i, content, typeof(RawImage), typeof(Button)).AddComponent<SpotlightItemView>();
             Set(item, "_spotlightSubtitle", Add<Text>("Subtitle", UI("SubtitlePanel", item.transform).transform));
         }
+        // The offer's rows and the thumbnails are held by the children that the views hide while a news item shows.
+        var offer = view.OfferView = Add<SpotlightOfferView>("OfferView", view.transform);
+        offer.OfferViewChildGameObject = UI("Offer", offer.transform);
+        foreach (string name in new[] { "WhiteBottomBorderImage", "_numberOfPuzzles", "_offerDetails", "InformationRow1", "InformationRow2", "_buySpotlightButton", "_discountText", "_priceText", "_offerInformationText" })
+        {
+            GameObject row = UI(name, offer.OfferViewChildGameObject.transform);
+            Type type = Field(typeof(SpotlightOfferView), name).FieldType;
+            Set(offer, name, type == typeof(GameObject) ? row : (object)row.AddComponent(type));
+        }
         view.ThumbnailView = ScrollView<SpotlightThumbnailView>("ThumbnailView", view.transform, ThumbnailScrollViewType.SpotlightContent);
+        view.ThumbnailView.ThumbnailsChildGameObject = view.ThumbnailView.GetComponentInChildren<ScrollRect>().gameObject;
         foreach (string name in new[] { "HeaderNewsView", "BodyNewsView" })
         {
             var news = Add<SpotlightNewsView>(name, view.transform);
@@ -189,6 +202,10 @@ public static class Scenes
         Add<Text>("Text", view.PlayButton.transform);
         view.BrowseLeftButton = UI("BrowseLeft", view.transform, typeof(Animator)).AddComponent<Button>();
         view.BrowseRightButton = UI("BrowseRight", view.transform, typeof(Animator)).AddComponent<Button>();
+        // Only the discount button has a discount text.
+        var buy = Add<DetailViewBuyButton>("_buyButton", view.transform);
+        Set(view, "_buyButton", buy);
+        EngineHost.SetNone(buy, "DiscountText");
         var punches = view.PunchSelectionView = Add<PunchSelectionView>("PunchSelectionView", view.transform);
         Func<string, PunchSelectionItem> punch = id =>
         {
@@ -242,8 +259,11 @@ public static class Scenes
         containerProto.layer = gui;
         containerProto.GetComponent<BoxCollider>().size = new Vector3(120, 120, 1);
         Set(containerProto.GetComponent<ElementDropBarContainer>(), "m_joint", containerProto.GetComponent<FixedJoint>());
-        GameObject bar = Obj("DropBar", null, gui, typeof(BoxCollider));
-        bar.transform.position = new Vector3(-screen.x / 2, -screen.y / 2 + 60, 0);
+        // The drop bar sits at the screen's left edge under an anchor, as in its scene.
+        GameObject barAnchor = Obj("DropBarAnchor", null, gui);
+        Add<UIAnchor>(barAnchor, ("uiCamera", cam), ("relativeOffset", new Vector2(-0.5f, -0.5f)));
+        GameObject bar = Obj("DropBar", barAnchor.transform, gui, typeof(BoxCollider));
+        bar.transform.localPosition = new Vector3(0, 60, 0);
         bar.GetComponent<BoxCollider>().size = new Vector3(0, 120, 1);
         bar.GetComponent<BoxCollider>().center = new Vector3(0, 0, 1);
         GameObject lead = Obj("Lead", bar.transform, gui, typeof(FixedJoint), typeof(BoxCollider));
@@ -275,7 +295,9 @@ public static class Scenes
         Add<ReferenceCard>(card, ("m_guiCard", guiCard.GetComponent<Renderer>()), ("m_snapToPunch", tableCard.GetComponent<PuzzleSnapToPunch>()));
 
         GameObject controller = Obj("PuzzleController");
-        Add<PuzzleGenerator>(controller, ("m_protoJunk", Prefab("Junk", typeof(Rigidbody), typeof(PuzzleJunk))), ("m_pointGen", pointGen));
+        GameObject junk = Prefab("Junk", typeof(Rigidbody), typeof(PuzzleJunk));
+        junk.layer = PhysicsUtil.LayerPiece;
+        Add<PuzzleGenerator>(controller, ("m_protoJunk", junk), ("m_pointGen", pointGen));
         Add<PuzzleController>(controller, ("m_data", data), ("m_defaultMaterialPath", "Materials/puzzle_piece"), ("m_endAnimationLenght", 1f),
             ("m_lastPieceEffects", Enumerable.Range(0, 9).Select(i => Prefab("effect")).ToArray()),
             ("m_solvedEffect", Enumerable.Range(0, 9).Select(i => Prefab("effect")).ToArray()));
@@ -289,7 +311,12 @@ public static class Scenes
         var slider = Add<UISlider>(Obj("Alpha", options.transform, gui, typeof(BoxCollider)), ("eventReceiver", options), ("functionName", "OnReferenceCardAlphaChange"));
         var popUp = Add<PopUpOptions>(options, ("m_data", data), ("m_backgroundItem", item), ("m_panBackgroundSelect", select.GetComponent<UIPanel>()),
             ("m_backgroundPanel", select.GetComponent<UIDraggablePanel>()), ("m_slideAlpha", slider));
-        GameObject home = NguiButton("MenuGameHomeButton", null, new Vector3(-screen.x / 2 + 60, screen.y / 2 - 60, 0), menuGame, "GoHome");
+        // Home goes to the controller, which stays active on the score screen too; options and help beside it, restart
+        // inside the options.
+        GameObject home = NguiButton("MenuGameHomeButton", null, new Vector3(-screen.x / 2 + 60, screen.y / 2 - 60, 0), controller, "TryGoHome");
+        NguiButton("OptionsButton", menuGame.transform, new Vector3(-screen.x / 2 + 180, screen.y / 2 - 60, 0), menuGame, "ToggleOptions");
+        NguiButton("HelpButton", menuGame.transform, new Vector3(-screen.x / 2 + 300, screen.y / 2 - 60, 0), menuGame, "ToggleHelp");
+        NguiButton("Restart", options.transform, new Vector3(0, -300, 0), options, "Restart");
         var topBar = Add<TopBarView>(Obj("TopBar", menuGame.transform, gui), ("m_homeButton", home));
         // The helper tools: a toggle and the panel of tool buttons, each sending its tool's name.
         GameObject tools = Obj("PuzzleTools", menuGame.transform, gui, typeof(TutorialHidePanel));
@@ -298,16 +325,23 @@ public static class Scenes
         string[] toolNames = { "AlignPieces", "JoinRandom", "JoinEdge", "FilterEdge", "ToggleReferenceCard", "ToggleSnap" };
         for (int i = 0; i < toolNames.Length; i++)
             NguiButton(toolNames[i], panel.transform, new Vector3(screen.x / 2 - 60, screen.y / 2 - 180 - 120 * i, 0), tools, toolNames[i]);
+        panel.SetActive(false);
         Add<MenuGame>(menuGame, ("m_data", data), ("m_options", popUp), ("m_topBarView", topBar), ("m_puzzleToolsView", Add<PuzzleToolsView>(tools, ("m_panel", panel))));
         options.SetActive(false);
         Add<MenuGeneratePuzzle>(Obj("MenuGeneratePuzzle", null, gui, typeof(Menu)), ("m_data", data), ("m_generator", controller.GetComponent<PuzzleGenerator>()));
-        Obj("MenuScore", null, gui, typeof(Menu), typeof(Animation)).AddComponent<MenuScore>();
+        GameObject score = Obj("MenuScore", null, gui, typeof(Menu), typeof(Animation));
+        Add<MenuScore>(score, ("m_hideButton", NguiButton("HideButton", score.transform, new Vector3(0, -400, 0), score, "HideScore")));
         // The message box places itself at z -450 in its parent: the parent brings it in front of the touch catcher.
         GameObject messageBox = Obj("MessageBox", Obj("MessageBoxAnchor").transform, gui);
         messageBox.transform.parent.position = new Vector3(0, 0, 445);
         Add<UIMessageBox>(messageBox, ("m_yesButton", NguiButton("Yes", messageBox.transform, new Vector3(-150, 0, 0), messageBox, "OnYes")),
             ("m_noButton", NguiButton("No", messageBox.transform, new Vector3(150, 0, 0), messageBox, "OnNo")));
-        Obj("TutorialDisplay", null, gui, typeof(GenericTutorialDisplay));
+        // The tutorial's text panel, hidden until a step shows, holds its next and skip buttons.
+        GameObject display = Obj("TutorialDisplay", null, gui);
+        GameObject textPanel = Obj("TextPanel", display.transform, gui, typeof(UIPanel));
+        Add<GenericTutorialDisplay>(display, ("m_textPanel", textPanel.GetComponent<UIPanel>()), ("m_hideOnAwake", true),
+            ("m_tutorialNextObject", NguiButton("Next", textPanel.transform, new Vector3(150, -300, 0), menuGame, "NextTutorialStep")),
+            ("m_tutorialSkipObject", NguiButton("Skip", textPanel.transform, new Vector3(-150, -300, 0), menuGame, "SkipTutorial")));
         Obj("Child", Obj("LoadingView").transform).SetActive(false);
         Obj("Options", menuGame.transform, gui, typeof(TutorialHidePanel));
     }

@@ -6,6 +6,7 @@
 //       unset (public or [SerializeField] fields of the new scripts) gets what a scene file would give it: a blank object
 //       of the field's type named after the field (components on a new child object), empty arrays and lists, "" for
 //       strings; only then Awake/OnEnable run, Start in the next frame.
+//   EngineHost.SetNone(Component c, string field)  a reference the builder's scene file sets to None: it gets no blank.
 //   EngineHost.LoadScene(string name)       loads a scene at once (the same steps).
 //   EngineHost.AssetProvider                Func<string path, Type type, Object>: asked by Resources.Load for what is not
 //       a file under the resources folder (PUZZLE_RESOURCES_DIR, default the nearest 001_CydeRio/Resources upward).
@@ -50,6 +51,8 @@ namespace UnityEngine
 		public static RuntimePlatform? Platform;
 
 		public static void RegisterScene(string name, Action builder) { SceneManagement.SceneManager.s_builders[name] = builder; }
+
+		public static void SetNone(Component component, string field) { Cloner.s_none.Add((component, field)); }
 
 		public static void LoadScene(string name)
 		{

@@ -119,11 +119,14 @@ namespace UnityEngine
 
 		// A scene file gives every stored reference a value: unset object references get a blank of the field's
 		// type named after the field (a child object for components), lists and arrays start empty, strings "".
+		// References the scene file sets to None (EngineHost.SetNone) get no blank.
+		internal static readonly HashSet<(Component, string)> s_none = new HashSet<(Component, string)>();
+
 		internal static void FillUnset(Component owner, int depth)
 		{
 			foreach (var f in SerializedFields(owner.GetType()))
 			{
-				if (f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
+				if (f.DeclaringType.Assembly == typeof(Object).Assembly || s_none.Remove((owner, f.Name))) continue;
 				var t = f.FieldType;
 				var v = f.GetValue(owner);
 				if (typeof(Object).IsAssignableFrom(t))
