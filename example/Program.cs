@@ -157,16 +157,16 @@ public static class Program
         Console.WriteLine("buttons:");
         PrintButtons();
         if (Services.TableCamera == null) return;
-        Func<Component, string> at = c =>
+        Func<Component, Vector3, string> at = (c, world) =>
         {
             Camera camera = c.gameObject.layer == PhysicsUtil.LayerGUI ? UICamera.mainCamera : Services.TableCamera.GetComponent<Camera>();
-            Vector3 point = camera.WorldToScreenPoint(c.transform.position);
+            Vector3 point = camera.WorldToScreenPoint(world);
             return " at " + Mathf.RoundToInt(point.x) + " " + Mathf.RoundToInt(point.y);
         };
         foreach (PuzzleJunk junk in UnityEngine.Object.FindObjectsOfType<PuzzleJunk>())
-            Console.WriteLine("  junk " + junk.Ident + at(junk) + ": pieces " + string.Join(" ", junk.Pieces.Select(p => p.Id)));
+            Console.WriteLine("  junk " + junk.Ident + at(junk, junk.WorldCenter) + ": pieces " + string.Join(" ", junk.Pieces.Select(p => p.Id)));
         foreach (PuzzlePiece piece in UnityEngine.Object.FindObjectsOfType<PuzzlePiece>().OrderBy(p => p.Id))
-            Console.WriteLine("  piece " + piece.Id + at(piece) + " turned " + Mathf.RoundToInt(piece.Angle) + (piece.Junk != null ? " in junk " + piece.Junk.Ident : ""));
+            Console.WriteLine("  piece " + piece.Id + at(piece, piece.transform.position) + " turned " + Mathf.RoundToInt(piece.Angle) + (piece.Junk != null ? " in junk " + piece.Junk.Ident : ""));
     }
 
     // The first active object on the path, children in their order (a path can name several objects).

@@ -339,7 +339,7 @@ public static class Scenes
         // The tutorial's text panel, hidden until a step shows, holds its next and skip buttons.
         GameObject display = Obj("TutorialDisplay", null, gui);
         GameObject textPanel = Obj("TextPanel", display.transform, gui, typeof(UIPanel));
-        Add<GenericTutorialDisplay>(display, ("m_textPanel", textPanel.GetComponent<UIPanel>()), ("m_hideOnAwake", true),
+        Add<GenericTutorialDisplay>(display, ("m_textPanel", textPanel.GetComponent<UIPanel>()), ("m_hideOnAwake", true), ("m_openScale", Vector2.one), ("m_animTime", 4f),
             ("m_tutorialNextObject", NguiButton("Next", textPanel.transform, new Vector3(150, -300, 0), menuGame, "NextTutorialStep")),
             ("m_tutorialSkipObject", NguiButton("Skip", textPanel.transform, new Vector3(-150, -300, 0), menuGame, "SkipTutorial")));
         Obj("Child", Obj("LoadingView").transform).SetActive(false);

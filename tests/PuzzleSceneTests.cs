@@ -237,6 +237,12 @@ public class PuzzleSceneTests : IDisposable
         Assert.Equal(before + 1, completed.Value);
         Assert.Equal(3, PuzzleRatingManager.Instance.GetPunchRatingForPuzzleAndPunch(GameConfig.TargetMotiveId, 20).stars);
         Assert.Empty(Pieces);
+
+        // The score hides, and home leaves from the score screen without asking.
+        Assert.True(Program.Click("MenuScore/HideButton"));
+        Assert.True(Program.Click("MenuGameHomeButton"));
+        EngineHost.RunFrames(5);
+        Assert.Equal(NextScene.MainMenu, SceneLoader.NextScene);
     }
 
     [Fact]
@@ -296,8 +302,8 @@ public class PuzzleSceneTests : IDisposable
 
         PuzzlePiece[] old = Pieces;
         FuseInOrder(new[] { old[0], old[1] }, 5);
-        Services.MenuGame.SendMessage("ToggleOptions");
-        Services.MenuGame.Options.SendMessage("Restart");
+        Assert.True(Program.Click("MenuGame/OptionsButton"));
+        Assert.True(Program.Click("MenuGame/Options/Restart"));
         Assert.False(Services.MenuGame.Options.IsVisible());
         Services.MessageBox.SendMessage("OnNo");
         EngineHost.RunFrame();
@@ -403,7 +409,7 @@ public class PuzzleSceneTests : IDisposable
         EngineHost.RunFrames(3);
         Assert.Equal(InternationalizationManager.GetString("tutorial_intro_step_6"), display.Text);
 
-        Services.MenuGame.SendMessage("SkipTutorial");
+        Assert.True(Program.Click("TutorialDisplay/TextPanel/Skip"));
         Assert.False(tutorial.IsTutorialRunning);
         Assert.True(MenuGame.TutorialDone);
         Assert.True(tools.activeSelf);

@@ -24,6 +24,16 @@ public class StartTests
         }
     }
 
+    // Typed commands other than clicks, each with the frames it takes.
+    static void Type(params string[] commands)
+    {
+        foreach (string command in commands)
+        {
+            Program.Command(command);
+            do Program.Frame(); while (Program.Moving);
+        }
+    }
+
     [Fact]
     public void BootBuyWithCoinsPlayAndBackWithTheSessionSaved()
     {
@@ -38,12 +48,19 @@ public class StartTests
         Assert.True(PersistenceManager.Instance.HasTempUserCredentials);
         Click(Detail + "BrowseLeft", Detail + "_buyButton/Button", "OverlayCanvas/MessageView/_buttonYes");
         MainMenuScene.RunUntil(() => PersistenceManager.Instance.Coins == 70);
+        MainMenuScene.RunUntil(() => menu.CoinsView.CoinsText.text == "70");
 
         Click(Detail + "PlayButton");
         MainMenuScene.RunUntil(() => SceneManager.GetActiveScene().name == "Puzzle" && Object.FindObjectsOfType<PuzzlePiece>().Length == 20);
         Assert.Equal("harbour", GameConfig.TargetMotiveId);
 
-        Click("MenuGame/PuzzleTools/Toggle", "MenuGame/PuzzleTools/Panel/JoinEdge", "MenuGameHomeButton", "MessageBoxAnchor/MessageBox/Yes");
+        // Two fingers pinched apart zoom in; back asks before leaving.
+        Click("MenuGame/PuzzleTools/Toggle", "MenuGame/PuzzleTools/Panel/JoinEdge", "MenuGame/PuzzleTools/Toggle");
+        float height = Services.TableCamera.transform.position.y;
+        Type("down 0 300 200 1 400 200", "move 0 200 200 1 600 200", "up 0 1");
+        Assert.True(Services.TableCamera.transform.position.y < height);
+        Type("back");
+        Click("MessageBoxAnchor/MessageBox/Yes");
         MainMenuScene.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && SceneLoader.Instance == null);
         Assert.True(PuzzleSessionService.HasSession("harbour"));
     }
