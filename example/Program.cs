@@ -159,7 +159,7 @@ public static class Program
         if (Services.TableCamera == null) return;
         Func<Component, Vector3, string> at = (c, world) =>
         {
-            Camera camera = c.gameObject.layer == PhysicsUtil.LayerGUI ? UICamera.mainCamera : Services.TableCamera.GetComponent<Camera>();
+            Camera camera = c.gameObject.layer == PhysicsUtil.LayerGUI || c.gameObject.layer == PhysicsUtil.LayerGUIIgnoreCol ? UICamera.mainCamera : Services.TableCamera.GetComponent<Camera>();
             Vector3 point = camera.WorldToScreenPoint(world);
             return " at " + Mathf.RoundToInt(point.x) + " " + Mathf.RoundToInt(point.y);
         };
