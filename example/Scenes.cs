@@ -151,8 +151,11 @@ public static class Scenes
     {
         var view = UI(name, parent, typeof(Image)).AddComponent<T>();
         view.Type = type;
-        Set(view, "_expandContractButton", UI("ExpandContract", view.transform, typeof(Image)).AddComponent<Button>());
-        RectTransform content = ScrollRect(view.transform);
+        // The spotlight's strip holds its title, button and thumbnails in the child its view hides while a news item shows.
+        Transform holder = view is SpotlightThumbnailView strip ? (strip.ThumbnailsChildGameObject = UI("Thumbnails", view.transform)).transform : view.transform;
+        Set(view, "_title", Add<Text>("_title", holder));
+        Set(view, "_expandContractButton", UI("ExpandContract", holder, typeof(Image)).AddComponent<Button>());
+        RectTransform content = ScrollRect(holder);
         Set(view, "_pages", Enumerable.Range(0, 3).Select(i => UI("Page" + i, content, typeof(GridLayoutGroup)).AddComponent<ThumbnailPageView>()).ToArray());
         return view;
     }
@@ -183,7 +186,6 @@ public static class Scenes
             Set(offer, name, type == typeof(GameObject) ? row : (object)row.AddComponent(type));
         }
         view.ThumbnailView = ScrollView<SpotlightThumbnailView>("ThumbnailView", view.transform, ThumbnailScrollViewType.SpotlightContent);
-        view.ThumbnailView.ThumbnailsChildGameObject = view.ThumbnailView.GetComponentInChildren<ScrollRect>().gameObject;
         foreach (string name in new[] { "HeaderNewsView", "BodyNewsView" })
         {
             var news = Add<SpotlightNewsView>(name, view.transform);
