@@ -230,14 +230,15 @@ public static class Scenes
     {
         Vector2 screen = new Vector2(Screen.width, Screen.height);
         int gui = PhysicsUtil.LayerGUI;
-        // The project's physics settings: a dragged piece passes over the others.
+        // The project's physics settings: a dragged piece passes over the others; what lies in the drop bar touches nothing.
         Physics.IgnoreLayerCollision(PhysicsUtil.LayerPieceDrag, PhysicsUtil.LayerPiece);
+        for (int layer = 0; layer < 32; layer++) Physics.IgnoreLayerCollision(PhysicsUtil.LayerGUIIgnoreCol, layer);
         Localisation();
         var data = Add<DataComponent>(Obj("Data"), ("m_dataPath", "Data/puzzle_data"));
 
         GameObject tableCam = Obj("TableCamera", null, 0, typeof(Camera));
         tableCam.transform.position = new Vector3(0, 10, 0);
-        Add<TableCamera>(tableCam, ("m_zoomMax", 19f), ("m_tableLimit", new Vector2(20, 20)), ("m_boundsZoom", new AnimationCurve()));
+        Add<TableCamera>(tableCam, ("m_zoomMax", 19f), ("m_zoomSensitivity", 0.02f), ("m_tableLimit", new Vector2(20, 20)), ("m_boundsZoom", new AnimationCurve()));
         Add<RegisterServiceComponent>(tableCam, ("m_ident", "TabelCamera"));
 
         GameObject uiCam = Obj("UICamera", null, 0, typeof(Camera));
