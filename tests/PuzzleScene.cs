@@ -92,6 +92,9 @@ static class PuzzleScene
 
     public static PuzzlePiece[] Pieces => Object.FindObjectsOfType<PuzzlePiece>().OrderBy(p => p.Id).ToArray();
 
+    /// <summary>The clips the game's audio plays now.</summary>
+    public static string[] Playing() => AudioPlayer.Instance.GetComponents<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name).ToArray();
+
     /// <summary>Where b lies beside a as in the punch, at a's turn.</summary>
     public static Vector3 Beside(PuzzlePiece a, PuzzlePiece b)
     {

@@ -97,7 +97,6 @@ public class PuzzleSceneTests : IDisposable
         PuzzleController controller = Start();
         PuzzlePiece[] p = Pieces;
         long fused = PuzzleController.FuseTrack.Value;
-        Func<string[]> playing = () => AudioPlayer.Instance.GetComponents<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name).ToArray();
         FuseInOrder(new[] { p[0] }, 5);
 
         // Piece 2 where piece 1 belongs does not fit; piece 5 below piece 0 does (and touches piece 2 at a corner).
@@ -111,7 +110,7 @@ public class PuzzleSceneTests : IDisposable
         Assert.Same(p[0].Junk, p[5].Junk);
         Assert.Null(p[2].Junk);
         Assert.Equal(fused + 1, PuzzleController.FuseTrack.Value);
-        Assert.Contains("piece_join", playing());
+        Assert.Contains("piece_join", Playing());
         Assert.Equal(1 - 19f / 21, controller.Progress, 3);
     }
 
@@ -420,17 +419,16 @@ public class PuzzleSceneTests : IDisposable
     public void PuzzleEventsPlayTheirSounds()
     {
         Start();
-        Func<string[]> playing = () => AudioPlayer.Instance.GetComponents<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name).ToArray();
-        Assert.Contains(playing(), c => c.StartsWith("music_game_"));
-        Assert.Contains("puzzle_start", playing());
+        Assert.Contains(Playing(), c => c.StartsWith("music_game_"));
+        Assert.Contains("puzzle_start", Playing());
 
         PuzzlePiece[] p = Pieces;
         FuseInOrder(new[] { p[0], p[1], p[2] }, 5);
-        Assert.Contains("join_reward_chain_1", playing());
+        Assert.Contains("join_reward_chain_1", Playing());
 
         Touch((0, OnScreen(p[10].Trans.position), TouchPhase.Began));
-        Assert.Contains("pick_up_single", playing());
+        Assert.Contains("pick_up_single", Playing());
         Lift();
-        Assert.Contains("drop_to_table_single", playing());
+        Assert.Contains("drop_to_table_single", Playing());
     }
 }
