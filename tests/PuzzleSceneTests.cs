@@ -56,6 +56,26 @@ public class PuzzleSceneTests : IDisposable
     }
 
     [Fact]
+    public void InGermanThePiecesLieAndFuseAsInEnglish()
+    {
+        Start();
+        Vector2[] english = Pieces.Select(p => OnScreen(p.Trans.position)).ToArray();
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Start();
+            Assert.Equal(english, Pieces.Select(p => OnScreen(p.Trans.position)));
+            FuseInOrder(Pieces.Take(2).ToArray(), 5);
+            Assert.Same(Pieces[0].Junk, Pieces[1].Junk);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public void TouchesTurnDragAndDropAPiece()
     {
         Start();

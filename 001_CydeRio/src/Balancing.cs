@@ -101,9 +101,9 @@ public class Balancing
 	/// <param name="key">Key.</param>
 	private float GetValue(JSONNode node, string key)
 	{
-		// float.Parse uses the current culture, and ToJSON also writes with the current culture. A
-		// missing key throws instead of defaulting.
-		return float.Parse(node[key]);
+		// The bundled data is written with a decimal point in every language, so it is read with the
+		// invariant culture. A missing key throws instead of defaulting.
+		return float.Parse(node[key], System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	/// <summary>

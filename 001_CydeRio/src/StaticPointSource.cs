@@ -70,8 +70,8 @@ public class StaticPointSource : MonoBehaviour
 				{
 					Vector2	pos	= new Vector2();
 
-					pos.x	= Single.Parse(entries[0]);
-					pos.y	= Single.Parse(entries[1]);
+					pos.x	= Single.Parse(entries[0], System.Globalization.CultureInfo.InvariantCulture);
+					pos.y	= Single.Parse(entries[1], System.Globalization.CultureInfo.InvariantCulture);
 
 					m_grid.AddPoint(pos);
 
