@@ -287,8 +287,11 @@ public static class Scenes
         GameObject tableCard = Obj("TableCard", card.transform, PhysicsUtil.LayerTable, typeof(BoxCollider));
         tableCard.GetComponent<BoxCollider>().isTrigger = true;
         // The card lies on the table beside the scattered pieces, a thin trigger over the places of the largest punch's
-        // pieces (24 by 17): a piece lying on it touches it, a dragged one passes above.
-        tableCard.transform.position = new Vector3(5, 0, -3);
+        // pieces (24 by 17): a piece lying on it touches it, a dragged one passes above. It lies at the turn the game takes
+        // as solved (AlignPieces' 180), turned about the vertical with the frame its places are measured in, left of the
+        // pieces: its first places (a small punch's) in sight.
+        tableCard.transform.position = new Vector3(-5, 0, 3);
+        tableCard.transform.rotation = Quaternion.Euler(0, 180, 0);
         tableCard.GetComponent<BoxCollider>().center = new Vector3(11.5f, -0.02f, 8);
         tableCard.GetComponent<BoxCollider>().size = new Vector3(24, 0.06f, 17);
         Rendered(guiCard);

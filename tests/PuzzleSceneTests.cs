@@ -143,18 +143,24 @@ public class PuzzleSceneTests : IDisposable
         tools.SendMessage("ToggleSnap");
         Assert.True(Services.ReferenceCard.SnapModeEnabled);
 
-        // A piece turned upright by taps, dropped on its place on the card.
+        // A piece turned by the align tool to the solved turn (180, as the card lies), dropped on its place on the card.
+        tools.SendMessage("AlignPieces");
         PuzzlePiece piece = Pieces[7];
         Transform card = Services.ReferenceCard.SnapToPunch.transform;
-        Upright(piece);
         Swipe(OnScreen(piece.Trans.position), OnScreen(card.TransformPoint(piece.Node.PunchPos + new Vector3(0.05f, 0, 0))));
         EngineHost.RunSeconds(0.5f);
 
         Assert.True(piece.PosLocked);
         Assert.True(piece.RootRigidbody.isKinematic);
         Assert.Equal(card.TransformPoint(piece.Node.PunchPos), piece.Trans.position);
+        Assert.Equal(180, Mathf.RoundToInt(piece.Angle));
         var used = GameConfig.Interactions;
         Assert.Equal((1, 1, 1), (used.ToolPlacePreviewOnTable, used.ToolSnapToPreview, used.ToolSnapToPreviewUsed));
+
+        // With the card and snap on, JoinEdge locks the border in its places, at the same turn.
+        tools.SendMessage("JoinEdge");
+        Assert.All(Pieces.Where(p => p.IsBorder), p => Assert.Equal((true, 180), (p.PosLocked, Mathf.RoundToInt(p.Angle))));
+        Assert.All(Pieces.Where(p => p.IsBorder), p => Assert.True((card.TransformPoint(p.Node.PunchPos) - p.Trans.position).magnitude < 0.01f));
     }
 
     [Fact]
