@@ -157,12 +157,27 @@ public static class Program
         Console.WriteLine("buttons:");
         PrintButtons();
         if (Services.TableCamera == null) return;
-        Func<Component, Vector3, string> at = (c, world) =>
+        Func<Component, Vector3, string> point = (c, world) =>
         {
             Camera camera = c.gameObject.layer == PhysicsUtil.LayerGUI || c.gameObject.layer == PhysicsUtil.LayerGUIIgnoreCol ? UICamera.mainCamera : Services.TableCamera.GetComponent<Camera>();
-            Vector3 point = camera.WorldToScreenPoint(world);
-            return " at " + Mathf.RoundToInt(point.x) + " " + Mathf.RoundToInt(point.y);
+            Vector3 onScreen = camera.WorldToScreenPoint(world);
+            return Mathf.RoundToInt(onScreen.x) + " " + Mathf.RoundToInt(onScreen.y);
         };
+        Func<Component, Vector3, string> at = (c, world) => " at " + point(c, world);
+        // The in-game options' table backgrounds and the card's transparency slider, to tap; the table and the card.
+        foreach (DisplayTableData table in UnityEngine.Object.FindObjectsOfType<DisplayTableData>())
+            Console.WriteLine("  " + PathOf(table) + " " + Scenes.Get<UISprite>(table, "m_preview").spriteName + at(table, table.transform.position));
+        foreach (UISlider slider in UnityEngine.Object.FindObjectsOfType<UISlider>())
+        {
+            BoxCollider box = slider.GetComponent<BoxCollider>();
+            Console.WriteLine("  " + PathOf(slider) + " " + slider.sliderValue.ToString("0.00", CultureInfo.InvariantCulture) + " from " +
+                point(slider, slider.transform.TransformPoint(box.center - new Vector3(box.size.x / 2, 0, 0))) + " to " + point(slider, slider.transform.TransformPoint(box.center + new Vector3(box.size.x / 2, 0, 0))));
+        }
+        Texture background = Services.Table.GetComponent<Renderer>().material.mainTexture;
+        Console.WriteLine("  table " + (background != null ? background.name : "blank"));
+        if (Services.ReferenceCard.OnTable)
+            Console.WriteLine("  reference card" + at(Services.ReferenceCard.SnapToPunch, Services.ReferenceCard.SnapToPunch.transform.position) + " transparency " +
+                Services.ReferenceCard.TableColor.a.ToString("0.00", CultureInfo.InvariantCulture) + (Services.ReferenceCard.SnapModeEnabled ? ", snap on" : ""));
         foreach (PuzzleJunk junk in UnityEngine.Object.FindObjectsOfType<PuzzleJunk>())
             Console.WriteLine("  junk " + junk.Ident + at(junk, junk.WorldCenter) + ": pieces " + string.Join(" ", junk.Pieces.Select(p => p.Id)));
         foreach (PuzzlePiece piece in UnityEngine.Object.FindObjectsOfType<PuzzlePiece>().OrderBy(p => p.Id))

@@ -311,12 +311,22 @@ public static class Scenes
         GameObject menuGame = Obj("MenuGame", null, gui);
         Add<Menu>(menuGame);
         GameObject options = Obj("Options", menuGame.transform, gui);
+        // The table backgrounds: items (a unit collider each, scaled by 100 in the grid) in a grid inside the clipped
+        // panel above; the card's transparency slider below, 500 wide.
         GameObject item = Prefab("Background", typeof(BoxCollider), typeof(DisplayTableData));
+        item.layer = gui;
         Set(item.GetComponent<DisplayTableData>(), "m_preview", Obj("Preview", item.transform, gui, typeof(UISprite)).GetComponent<UISprite>());
         GameObject select = Obj("BackgroundSelect", options.transform, gui, typeof(UIPanel), typeof(UIDraggablePanel));
-        var slider = Add<UISlider>(Obj("Alpha", options.transform, gui, typeof(BoxCollider)), ("eventReceiver", options), ("functionName", "OnReferenceCardAlphaChange"));
+        select.transform.localPosition = new Vector3(-100, 150, 0);
+        select.GetComponent<UIPanel>().clipRange = new Vector4(200, 0, 400, 120);
+        GameObject grid = Obj("Grid", select.transform, gui, typeof(UIGrid));
+        GameObject alpha = Obj("Alpha", options.transform, gui, typeof(BoxCollider));
+        alpha.transform.localPosition = new Vector3(-250, -150, 0);
+        alpha.GetComponent<BoxCollider>().center = new Vector3(250, 0, 0);
+        alpha.GetComponent<BoxCollider>().size = new Vector3(500, 50, 1);
+        var slider = Add<UISlider>(alpha, ("eventReceiver", options), ("functionName", "OnReferenceCardAlphaChange"));
         var popUp = Add<PopUpOptions>(options, ("m_data", data), ("m_backgroundItem", item), ("m_panBackgroundSelect", select.GetComponent<UIPanel>()),
-            ("m_backgroundPanel", select.GetComponent<UIDraggablePanel>()), ("m_slideAlpha", slider));
+            ("m_backgroundPanel", select.GetComponent<UIDraggablePanel>()), ("m_slideAlpha", slider), ("m_backgroundGrid", grid.GetComponent<UIGrid>()));
         // Home goes to the controller, which stays active on the score screen too; options and help beside it, restart
         // inside the options.
         GameObject home = NguiButton("MenuGameHomeButton", null, new Vector3(-screen.x / 2 + 60, screen.y / 2 - 60, 0), controller, "TryGoHome");

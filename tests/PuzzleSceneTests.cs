@@ -343,21 +343,29 @@ public class PuzzleSceneTests : IDisposable
     public void OptionsChangeTheTableBackgroundAndTheCardAlpha()
     {
         PuzzleController controller = Start();
-        Services.MenuGame.SendMessage("ToggleOptions");
+        Assert.True(Program.Click("MenuGame/OptionsButton"));
         PopUpOptions options = Services.MenuGame.Options;
         Assert.True(options.IsVisible());
         Assert.False(controller.Timer.Running);
 
+        // Each table and the card's transparency are chosen with taps.
+        Func<Vector3, Vector2> onUi = world => UICamera.mainCamera.WorldToScreenPoint(world);
         DisplayTableData[] items = options.GetComponentsInChildren<DisplayTableData>();
         Assert.Equal(2, items.Length);
-        items[0].SendMessage("OnClick");
-        items[1].SendMessage("OnClick");
+        foreach (DisplayTableData item in items)
+        {
+            Touch((0, onUi(item.transform.position), TouchPhase.Began));
+            Lift();
+            Assert.Same(Get<TableData>(item, "m_data").GetTexture(), Services.Table.GetComponent<Renderer>().material.mainTexture);
+        }
         TableData felt = Get<TableData>(items[1], "m_data");
-        Assert.Same(felt.GetTexture(), Services.Table.GetComponent<Renderer>().material.mainTexture);
-        options.GetComponentInChildren<UISlider>().sliderValue = 0.3f;
-        Assert.Equal(0.3f, Services.ReferenceCard.TableColor.a, 3);
+        UISlider slider = options.GetComponentInChildren<UISlider>();
+        BoxCollider box = slider.GetComponent<BoxCollider>();
+        Touch((0, onUi(slider.transform.TransformPoint(box.center + new Vector3(box.size.x * -0.2f, 0, 0))), TouchPhase.Began));
+        Lift();
+        Assert.Equal(0.3f, Services.ReferenceCard.TableColor.a, 2);
 
-        Services.MenuGame.SendMessage("ToggleOptions");
+        Assert.True(Program.Click("MenuGame/OptionsButton"));
         Assert.True(controller.Timer.Running);
         Assert.False(Get<TableData>(items[0], "m_data").IsLoaded);
         Assert.True(felt.IsLoaded);
