@@ -23,6 +23,33 @@ public class MainMenuTests
     }
 
     [Fact]
+    public void OfflineBootTellsThereIsNoInternetConnection()
+    {
+        _ = Backend.BackendServer.Shared;
+        string host = Environment.GetEnvironmentVariable(Backend.BackendServer.HostVariable), port = Environment.GetEnvironmentVariable(Backend.BackendServer.PortVariable);
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        string closed = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port.ToString();
+        listener.Stop();
+        try
+        {
+            // A refused connection, and a host that is not known.
+            foreach ((string h, string p) in new[] { ("localhost", closed), ("offline.invalid", port) })
+            {
+                Environment.SetEnvironmentVariable(Backend.BackendServer.HostVariable, h);
+                Environment.SetEnvironmentVariable(Backend.BackendServer.PortVariable, p);
+                MainMenuScene.Boot();
+                Assert.Equal(InternationalizationManager.GetString("communication_error_no_internet_connection"), MainMenuScene.Answer("OK"));
+            }
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable(Backend.BackendServer.HostVariable, host);
+            Environment.SetEnvironmentVariable(Backend.BackendServer.PortVariable, port);
+        }
+    }
+
+    [Fact]
     public void GooglePlayDeviceBootsOnceItsExpansionFileIsThere()
     {
         string expansion = Path.Combine(Path.GetTempPath(), "main.1.com.example.puzzle.obb");

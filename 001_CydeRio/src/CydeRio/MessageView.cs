@@ -456,7 +456,7 @@ namespace CydeRio
             {
                 key = "communication_error_timeout";
             }
-            else if (Contains(message, WebExceptionStatus.NameResolutionFailure, WebExceptionStatus.ConnectFailure))
+            else if (Contains(message, WebExceptionStatus.NameResolutionFailure, WebExceptionStatus.ConnectFailure, "Connection refused", "Name or service not known"))
             {
                 key = "communication_error_no_internet_connection";
             }
