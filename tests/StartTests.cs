@@ -34,14 +34,6 @@ public class StartTests
         }
     }
 
-    // One finger drags the piece to the screen point.
-    static void Drag(PuzzlePiece piece, Vector2 to)
-    {
-        Vector2 from = PuzzleScene.OnScreen(piece.Trans.position);
-        Type($"down 0 {Mathf.RoundToInt(from.x)} {Mathf.RoundToInt(from.y)}", $"move 0 {Mathf.RoundToInt(to.x)} {Mathf.RoundToInt(to.y)}", "up 0");
-        EngineHost.RunSeconds(1);
-    }
-
     [Fact]
     public void BootBuyWithCoinsPlayAndBackWithTheSessionSaved()
     {
@@ -65,14 +57,16 @@ public class StartTests
         // A piece dragged to a free spot and its neighbour dragged beside it fuse; two fingers pinched apart zoom in; back
         // asks before leaving.
         Click("MenuGame/PuzzleTools/Toggle", "MenuGame/PuzzleTools/Panel/JoinEdge", "MenuGame/PuzzleTools/Toggle");
-        // (Two loose neighbours that a drag turns alike, to the nearest quarter.)
-        PuzzlePiece[] loose = PuzzleScene.Pieces.Where(p => !p.HasJunk).ToArray();
-        var (a, b) = loose.SelectMany(x => loose.Where(y => x.Node.TryGetLink(y.Id, out _) &&
-            PuzzleDragSystem.AlignAngle(x.Angle) == PuzzleDragSystem.AlignAngle(y.Angle)).Select(y => (x, y))).First();
-        Drag(a, PuzzleScene.EmptySpot());
-        Drag(b, PuzzleScene.OnScreen(PuzzleScene.Beside(a, b)));
-        Assert.NotNull(a.Junk);
-        Assert.Same(a.Junk, b.Junk);
+        // The README's points: piece 8 turned a quarter by a tap and dragged to a free spot, piece 13 dragged beside it.
+        Type("down 0 1269 443", "up 0");
+        EngineHost.RunSeconds(1);
+        Type("down 0 1269 443", "move 0 1400 700", "up 0");
+        EngineHost.RunSeconds(1);
+        Type("down 0 758 786", "move 0 1494 700", "up 0");
+        EngineHost.RunSeconds(1);
+        PuzzlePiece[] pieces = PuzzleScene.Pieces;
+        Assert.NotNull(pieces[8].Junk);
+        Assert.Same(pieces[8].Junk, pieces[13].Junk);
         float height = Services.TableCamera.transform.position.y;
         Type("down 0 300 200 1 400 200", "move 0 200 200 1 600 200", "up 0 1");
         Assert.True(Services.TableCamera.transform.position.y < height);

@@ -5,7 +5,7 @@
 //       the frame, after destroying the objects not kept by DontDestroyOnLoad; then every serialized field the builder left
 //       unset (public or [SerializeField] fields of the new scripts) gets what a scene file would give it: a blank object
 //       of the field's type named after the field (components on a new child object), empty arrays and lists, "" for
-//       strings; only then Awake/OnEnable run, Start in the next frame.
+//       strings; only then Awake/OnEnable run, Start in the next frame. Random's sequence starts anew with each scene.
 //   EngineHost.SetNone(Component c, string field)  a reference the builder's scene file sets to None: it gets no blank.
 //   EngineHost.LoadScene(string name)       loads a scene at once (the same steps).
 //   EngineHost.AssetProvider                Func<string path, Type type, Object>: asked by Resources.Load for what is not

@@ -33,6 +33,9 @@ namespace UnityEngine.SceneManagement
 				return;
 			}
 			s_active = name;
+			// The random sequence starts anew with each scene, as at the engine's start, so that what a scene lays out does
+			// not hang on how many draws the frames before it took.
+			Random.Reset();
 			Engine.suspended++;
 			var created = Engine.createdDuringLoad = new List<GameObject>();
 			try
