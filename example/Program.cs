@@ -170,14 +170,16 @@ public static class Program
         foreach (UISlider slider in UnityEngine.Object.FindObjectsOfType<UISlider>())
         {
             BoxCollider box = slider.GetComponent<BoxCollider>();
+            Vector3 half = new Vector3(box.size.x / 2, 0, 0);
             Console.WriteLine("  " + PathOf(slider) + " " + slider.sliderValue.ToString("0.00", CultureInfo.InvariantCulture) + " from " +
-                point(slider, slider.transform.TransformPoint(box.center - new Vector3(box.size.x / 2, 0, 0))) + " to " + point(slider, slider.transform.TransformPoint(box.center + new Vector3(box.size.x / 2, 0, 0))));
+                point(slider, slider.transform.TransformPoint(box.center - half)) + " to " + point(slider, slider.transform.TransformPoint(box.center + half)));
         }
         Texture background = Services.Table.GetComponent<Renderer>().material.mainTexture;
         Console.WriteLine("  table " + (background != null ? background.name : "blank"));
-        if (Services.ReferenceCard.OnTable)
-            Console.WriteLine("  reference card" + at(Services.ReferenceCard.SnapToPunch, Services.ReferenceCard.SnapToPunch.transform.position) + " transparency " +
-                Services.ReferenceCard.TableColor.a.ToString("0.00", CultureInfo.InvariantCulture) + (Services.ReferenceCard.SnapModeEnabled ? ", snap on" : ""));
+        ReferenceCard card = Services.ReferenceCard;
+        if (card.OnTable)
+            Console.WriteLine("  reference card" + at(card.SnapToPunch, card.SnapToPunch.transform.position) + " transparency " +
+                card.TableColor.a.ToString("0.00", CultureInfo.InvariantCulture) + (card.SnapModeEnabled ? ", snap on" : ""));
         foreach (PuzzleJunk junk in UnityEngine.Object.FindObjectsOfType<PuzzleJunk>())
             Console.WriteLine("  junk " + junk.Ident + at(junk, junk.WorldCenter) + ": pieces " + string.Join(" ", junk.Pieces.Select(p => p.Id)));
         foreach (PuzzlePiece piece in UnityEngine.Object.FindObjectsOfType<PuzzlePiece>().OrderBy(p => p.Id))

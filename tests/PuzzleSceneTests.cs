@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using CydeRio;
 using Prime31;
@@ -60,8 +61,8 @@ public class PuzzleSceneTests : IDisposable
     {
         Start();
         Vector2[] english = Pieces.Select(p => OnScreen(p.Trans.position)).ToArray();
-        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
-        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         try
         {
             Start();
@@ -71,7 +72,7 @@ public class PuzzleSceneTests : IDisposable
         }
         finally
         {
-            System.Globalization.CultureInfo.CurrentCulture = culture;
+            CultureInfo.CurrentCulture = culture;
         }
     }
 
