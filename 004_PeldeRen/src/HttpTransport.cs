@@ -98,7 +98,7 @@ namespace PeldeRen
                 // Each request opens its own connection, which is closed after the response.
                 client.KeepAlive = false;
                 client.ProtocolVersion = HttpVersion.Version11;
-                client.ContentType = "application/x-www-form-urlencoded; charset: UTF-8";
+                client.ContentType = "application/x-www-form-urlencoded; charset=UTF-8";
 
                 byte[] payload = Encoding.UTF8.GetBytes(requestString);
 
@@ -113,9 +113,10 @@ namespace PeldeRen
 
                 // The body must be fully written and the stream closed before GetResponse is
                 // called.
-                Stream stream = client.GetRequestStream();
-                stream.Write(payload, 0, payload.Length);
-                stream.Close();
+                using (Stream stream = client.GetRequestStream())
+                {
+                    stream.Write(payload, 0, payload.Length);
+                }
             }
             else if (requestMethod.Equals("GET", StringComparison.OrdinalIgnoreCase))
             {
@@ -131,7 +132,7 @@ namespace PeldeRen
                 client.Method = "GET";
                 client.KeepAlive = false;
                 client.ProtocolVersion = HttpVersion.Version11;
-                client.ContentType = "application/x-www-form-urlencoded; charset: UTF-8";
+                client.ContentType = "application/x-www-form-urlencoded; charset=UTF-8";
 
                 if (credentials != null)
                 {
@@ -153,8 +154,15 @@ namespace PeldeRen
             // Buffered into a seekable MemoryStream at position 0, so callers can rewind and parse
             // the body a second time.
             MemoryStream targetStream = new MemoryStream();
-            StreamHelper.copyStream(responseStream, targetStream);
-            responseStream.Close();
+            try
+            {
+                StreamHelper.copyStream(responseStream, targetStream);
+            }
+            finally
+            {
+                // Closing the response closes its stream and releases the connection, on a failed read too.
+                response.Close();
+            }
 
             return targetStream;
         }
@@ -182,15 +190,15 @@ namespace PeldeRen
         /// <returns>The string</returns>
         private string createRequestString(Dictionary<String, String> data)
         {
-            // Example: {"a":"1","b":"2"} becomes "a=1&b=2"; an empty map gives "", and a null
-            // value gives "key=".
+            // Example: {"a":"1","b":"2"} becomes "a=1&b=2"; keys and values are URL-encoded ("a+b" becomes
+            // "a%2Bb"), an empty map gives "", and a null value gives "key=".
             StringBuilder results = new StringBuilder();
 
             // count rises only when a separator is written, so no '&' follows the last pair.
             int count = 1;
             foreach (var entry in data)
             {
-                results.Append(entry.Key).Append("=").Append(entry.Value);
+                results.Append(WebUtility.UrlEncode(entry.Key)).Append("=").Append(WebUtility.UrlEncode(entry.Value));
                 if (count != data.Count)
                 {
                     results.Append("&");

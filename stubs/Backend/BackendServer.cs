@@ -121,8 +121,8 @@ namespace Backend
         }
 
         /// <summary>
-        /// Parameters come unencoded as 004 sends them (a '+' in base64 stays a '+'), so the raw body or
-        /// query is split here instead of by a form decoder. A failure is answered as an ErrorMessage.
+        /// Parameters come URL-encoded as 004 sends them (a '+' in base64 as "%2B"); the raw body or query is
+        /// split at '&' and '=' and each key and value decoded. A failure is answered as an ErrorMessage.
         /// </summary>
         static async Task Answer(HttpContext context, GameState state)
         {
@@ -134,7 +134,7 @@ namespace Backend
             foreach (string pair in raw.Split('&', StringSplitOptions.RemoveEmptyEntries))
             {
                 int i = pair.IndexOf('=');
-                call.Parameters[i < 0 ? pair : pair.Substring(0, i)] = i < 0 ? "" : pair.Substring(i + 1);
+                call.Parameters[WebUtility.UrlDecode(i < 0 ? pair : pair.Substring(0, i))] = i < 0 ? "" : WebUtility.UrlDecode(pair.Substring(i + 1));
             }
             call.AuthId = request.Headers["authId"];
             call.AuthIdType = request.Headers["authIdType"];
