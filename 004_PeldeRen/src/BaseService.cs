@@ -95,15 +95,13 @@ namespace PeldeRen
             {
                 if (pair.key.Equals("reason"))
                 {
-                    // Parsing ignores letter case but throws ArgumentException for a name that is
-                    // not a member of the enum.
-                    r = (UserBlockedReason)Enum.Parse(typeof(UserBlockedReason), pair.value, true);
-                    haveReason = true;
+                    // Parsing ignores letter case; a name that is not a member of the enum counts as
+                    // missing.
+                    haveReason = Enum.TryParse(pair.value, true, out r);
                 }
                 else if (pair.key.Equals("authIdType"))
                 {
-                    a = (AuthIdType)Enum.Parse(typeof(AuthIdType), pair.value, true);
-                    haveA = true;
+                    haveA = Enum.TryParse(pair.value, true, out a);
                 }
                 else if (pair.key.Equals("authId"))
                 {

@@ -198,7 +198,8 @@ namespace PeldeRen
                 responseStream.Close();
             }
 
-            return developerPayloadMessage.payload;
+            // Null when handleError met an error type it does not map.
+            return developerPayloadMessage != null ? developerPayloadMessage.payload : null;
         }
 
         /// <summary>
