@@ -38,6 +38,15 @@ public class SerializerImplTests
         Assert.Equal(reference.ToArray(), stream.ToArray());
     }
 
+    // A redemption that leaves the user no coins reads back as 0, not as a missing balance.
+    [Fact]
+    public void ZeroCoinsBalanceRoundTrips()
+    {
+        SerializerImpl serializer = new SerializerImpl();
+        string written = serializer.serializeToBase64(new RedemptionResponseMessage { redeemedProduct = new StoreProductMessage(), newCoinsBalance = 0 });
+        Assert.Equal(0, serializer.deserializeFromBase64<RedemptionResponseMessage>(written).newCoinsBalance);
+    }
+
     static object Deserialize(SerializerImpl serializer, string method, Type type, object input)
     {
         return typeof(SerializerImpl).GetMethod(method).MakeGenericMethod(type).Invoke(serializer, new[] { input });

@@ -11,9 +11,9 @@ namespace ProtoDataModel
 
         private StoreProductMessage _redeemedProduct;
         /// <summary>
-        /// Starts at -1. If this optional field is absent when decoding, the value stays -1.
+        /// Starts at 0, the default that is not written, so a zero balance decodes as 0.
         /// </summary>
-        private int _newCoinsBalance = -1;
+        private int _newCoinsBalance;
         private StoreProductsMessage _newStoreProducts;
 
         [ProtoMember(1, IsRequired = true)]
