@@ -29,12 +29,12 @@ namespace ProtoDataModel
 		}
 
         /// <summary>
-        /// A null puzzles list appends nothing here.
+        /// A null puzzles list appends nothing here; otherwise the puzzles' ids, as "id1, id2".
         /// </summary>
         public override string ToString()
         {
             StringBuilder sb = new StringBuilder();
-            sb.Append("purchased puzzle: '").Append(puzzles).
+            sb.Append("purchased puzzle: '").Append(puzzles != null ? string.Join(", ", puzzles.ConvertAll(p => p.id)) : null).
                     Append("', newCoinsBalance: '").Append(newCoinsBalance).
                     Append("'");
             return sb.ToString();

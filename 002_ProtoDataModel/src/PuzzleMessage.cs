@@ -145,14 +145,14 @@ namespace ProtoDataModel
                     Append("', thumbnailImage: '").Append(thumbnailImage).
                     Append("', previewImage: '").Append(previewImage).
                     Append("', fullImage: '").Append(fullImage).
-                    Append("', categories: '").Append(categories[0]).
-                    Append("', isLandscape: '").Append(isLandscape);
+                    Append("', categories: '").Append(categories[0]);
             // Starts at 1 because element 0 was appended above; later entries are comma separated.
             for (int i = 1; i < categories.Count; i++)
             {
                 sb.Append(", ").Append(categories[i]);
             }
-            sb.Append("', releaseDate: '").Append(releaseDate).
+            sb.Append("', isLandscape: '").Append(isLandscape).
+                    Append("', releaseDate: '").Append(releaseDate).
                     Append("', popularity: '").Append(popularity).
                     Append("', copyright: '").Append(copyright).
                     Append("', names: '").Append(names[0]);
