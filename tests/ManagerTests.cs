@@ -104,6 +104,19 @@ public class ManagerTests
         Assert.IsType<ReceiptAlreadyRedeemedException>(redeem().Exception);
     }
 
+    // A callback that throws runs once; the answer after it still arrives, once.
+    [Fact]
+    public void AnAnswerArrivesAfterACallbackThatThrows()
+    {
+        int failed = 0, arrived = 0;
+        CommunicationManager.RequestGoogleDeveloperPayload(m => { failed++; throw new InvalidOperationException("callback fails"); });
+        RunUntil(() => failed > 0);
+        CommunicationManager.RequestGoogleDeveloperPayload(m => arrived++);
+        RunUntil(() => arrived > 0);
+        EngineHost.RunSeconds(0.5f);
+        Assert.Equal((1, 1), (failed, arrived));
+    }
+
     [Fact]
     public void SaveRatingsWithStarsAndBestTimesAndMergeThemIntoAnAccount()
     {

@@ -152,11 +152,14 @@ namespace SolbeVan.Fenvitia.Helpa.Helpers
 				if(_messages.Count > 0)
 				{
 					// Callbacks run while the lock is held, so a worker that finishes meanwhile
-					// waits until they all return.
-					_messages.ForEach(delegate(AsyncMessage message) {
+					// waits until they all return. Each message leaves the list before its callback
+					// runs, so one that throws runs once and the later ones run at the next Update.
+					while(_messages.Count > 0)
+					{
+						AsyncMessage message = _messages[0];
+						_messages.RemoveAt(0);
 						message.ExecuteMainThreadCallback();
-					});
-					_messages.Clear();
+					}
 				}
 			}
 		}
