@@ -76,6 +76,7 @@ public class ManagerTests
         // The anonymous user owns no puzzle, so there is nothing to offer for download.
         Assert.Null(Store.LastUserMessage.puzzles);
         Assert.Null(DownloadManager.GetPuzzlesThatShouldBeDownloaded());
+        Assert.Empty(Store.LoadPuzzlesByCategoryAndSortOrder(PuzzleSource.PurchasedPuzzles, null, null, new List<string> { "sunset" }));
 
         Store.DataSource = DataSource.LocalResources;
         Assert.Equal(PersistenceManager.LoadCombinedInfoMessageFromResources().shopInfo.puzzles.Count, Store.LastShopInfoMessage.puzzles.Count);

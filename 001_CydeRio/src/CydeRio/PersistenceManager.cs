@@ -1085,11 +1085,14 @@ namespace  CydeRio
                     validPuzzlesIDsDict.Add(puzzleID, true);
                 }
 
-                foreach (var puzzle in allPuzzles)
+                if (allPuzzles != null)
                 {
-                    if (validPuzzlesIDsDict.ContainsKey(puzzle.id))
+                    foreach (var puzzle in allPuzzles)
                     {
-                        validPuzzles.Add(puzzle);
+                        if (validPuzzlesIDsDict.ContainsKey(puzzle.id))
+                        {
+                            validPuzzles.Add(puzzle);
+                        }
                     }
                 }
             }
