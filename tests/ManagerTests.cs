@@ -235,6 +235,16 @@ public class ManagerTests
         App.Instance.StartCoroutine(ImageManager.Instance.DownloadImage(castle, ImageCacheType.Puzzle, p => { }, (e, c, t) => error = e));
         RunUntil(() => error != null);
         Assert.Null(ImageManager.Instance.LoadTextureFromCache(castle, ImageCacheType.Puzzle));
+
+        // Two views load the same image at once: the pool keeps one entry that counts both uses, in one pool.
+        TexturePoolManager pool = new TexturePoolManager();
+        pool.RegisterTexture(castle, texture, null);
+        pool.RegisterTexture(castle, ImageManager.Instance.LoadTextureFromCache(castle, ImageCacheType.Preview), null);
+        pool.DeactivateTexture(castle);
+        Assert.Equal((1, 0), (pool.ActivePoolSize, pool.InactivePoolSize));
+        pool.DeactivateTexture(castle);
+        pool.RegisterTexture(castle, texture, null);
+        Assert.Equal((1, 0), (pool.ActivePoolSize, pool.InactivePoolSize));
     }
 
     [Fact]

@@ -165,8 +165,18 @@ namespace CydeRio
             info.Url = imageUrl;
             info.LastAccess = System.DateTime.Now;
             info.PuzzleContainer = puzzleContainer;
-            // Overwrites any existing entry for the url without destroying its texture or keeping
-            // its reference count; the count restarts at 1.
+            // An entry already held for the url is replaced: its uses are counted on, and an
+            // inactive one, which no view shows, leaves its pool with its texture destroyed.
+            TextureInfo held;
+            if (ActivePool.TryGetValue(imageUrl, out held))
+            {
+                info.ReferenceCount += held.ReferenceCount;
+            }
+            else if (InactivePool.TryGetValue(imageUrl, out held))
+            {
+                InactivePool.Remove(imageUrl);
+                ImageCache.DestroyTexture(held.Texture, true);
+            }
             ActivePool[imageUrl] = info;
             CleanUpTexturePool();
         }
