@@ -348,7 +348,9 @@ public class PurchaseTests
         Assert.Equal("Temp ID: " + PersistenceManager.Instance.TempAuthID, PuzzleScene.Get<Text>(menu.OptionsView, "_userIdText").text);
         MainMenuScene.Click(PuzzleScene.Get<Button>(menu.OptionsView, "_closeButton"));
         MainMenuScene.Click(menu.CoinsView.Button);
-        Assert.Equal(InternationalizationManager.GetString("message_unredeemed_iap_receipt"), MainMenuScene.Answer("OK"));
+        // Back on the message goes on to the redemption as its OK does.
+        Assert.Equal(InternationalizationManager.GetString("message_unredeemed_iap_receipt"), MainMenuScene.Answer(null));
+        EngineHost.PressKey(KeyCode.Escape);
         MainMenuScene.RunUntil(() => menu.CoinsView.CoinsText.text == "350");
     }
 

@@ -90,8 +90,8 @@ namespace CydeRio
         }
 
         /// <summary>
-        /// Back button acts as "No" only for styles that have a No or dismiss path; UpdateApp and
-        /// CheckAgain stay open.
+        /// Back button acts as "OK" for the OK style and as "No" for the other styles that have a No
+        /// or dismiss path; UpdateApp and CheckAgain stay open.
         /// </summary>
         public void CloseByBackButton()
         {
@@ -103,7 +103,14 @@ namespace CydeRio
 
             if (shouldCloseByBackButton)
             {
-                OnTappedNo();
+                if (_currentMessageViewData.MessageStyle == MessageStyle.OK)
+                {
+                    OnTappedOK();
+                }
+                else
+                {
+                    OnTappedNo();
+                }
             }
         }
 
@@ -151,10 +158,6 @@ namespace CydeRio
             SetVisible(false);
         }
 
-        /// <summary>
-        /// The sound argument is never copied into the data, so every info message plays the
-        /// default sound unless the data is set elsewhere.
-        /// </summary>
         public void ShowInfo(String information, Action callback = null, MessageStyle messageStyle = MessageStyle.OK, SoundStyle sound = SoundStyle.Default, String title = null)
         {
             MessageViewData messageViewData = new MessageViewData();
@@ -162,6 +165,7 @@ namespace CydeRio
             messageViewData.Text = information;
             messageViewData.Title = title;
             messageViewData.CallbackOK = callback;
+            messageViewData.SoundStyle = sound;
 
             QueueMessageViewData(messageViewData);
         }
@@ -175,6 +179,7 @@ namespace CydeRio
             messageViewData.CallbackYes = callbackYes;
             messageViewData.CallbackNo = callbackNo;
             messageViewData.CallbackOK = callbackOK;
+            messageViewData.SoundStyle = sound;
 
             QueueMessageViewData(messageViewData);
         }
