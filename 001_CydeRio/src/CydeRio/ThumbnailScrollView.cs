@@ -230,7 +230,7 @@ namespace CydeRio
 		{
 			if (State == ThumbnailScrollViewState.Maximized)
 			{
-				if (this.SortingAndCategoryView.PopoverSelectionView.IsVisible)
+				if (this.SortingAndCategoryView != null && this.SortingAndCategoryView.PopoverSelectionView.IsVisible)
 					this.SortingAndCategoryView.PopoverSelectionView.SetVisible(false, true);
 				else
 					SetVisibilityState(false);
@@ -408,12 +408,13 @@ namespace CydeRio
 
 		/// <summary>
 		/// With fewer than 3 pages, the three page views already cover everything, so no recycling
-		/// is needed.
+		/// is needed; the Ken Burns animation still follows the visible page.
 		/// </summary>
 		private void UpdatePageVisibility()
 		{
 			if (_totalPages < 3)
 			{
+				EnableKenBurns(Mathf.RoundToInt(-_scrollRect.content.anchoredPosition.x/_pageWidth));
 				return;
 			}
 
