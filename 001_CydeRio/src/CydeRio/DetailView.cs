@@ -256,7 +256,11 @@ namespace CydeRio
                 PunchSelectionView.SetCurrentPunchItem(punchID);
 
                 UpdateMetaData(true);
-                _thumbnail.ShowPuzzleMessage(_puzzleContainer);
+                // After browsing, the thumbnail that was clicked shows another puzzle.
+                if (_thumbnail.PuzzleContainer == _puzzleContainer)
+                {
+                    _thumbnail.ShowPuzzleMessage(_puzzleContainer);
+                }
             };
 
             Action questionDenied = () => { /* We don't care. */ };

@@ -21,6 +21,8 @@ namespace CydeRio
         [SerializeField]
         private Image _loadingIndicatorImage = null;
 
+        private System.Action<bool> _permissionRequestCallback;
+
         private void Awake ()
         {
             _requestPermissionView.Initialize ();
@@ -30,8 +32,9 @@ namespace CydeRio
             // straight to the main menu.
             if (SolbeVan.Fenvitia.Helpa.Helpers.HardwareHelper.IsGooglePlay && SolbeVan.Fenvitia.Helpa.Helpers.HardwareHelper.IsAndroidDevice) {
                 // The handler is added before LoadOBB, so a permission result that arrives after
-                // the view's button is pressed always reaches this scene.
-                GarrozaPermissionRequester.PermissionRequestCallback += (success) => {
+                // the view's button is pressed always reaches this scene; it is removed when the
+                // scene goes.
+                _permissionRequestCallback = (success) => {
                     Debug.Log ("InitializeScene PermissionRequestCallback success=" + success);
                     if (success) {
                         // Once permission is granted, the download check runs again and opens the
@@ -42,6 +45,7 @@ namespace CydeRio
                         ShowError (InternationalizationManager.GetString ("google_play_obb_request_permission_denied"));
                     }
                 };
+                GarrozaPermissionRequester.PermissionRequestCallback += _permissionRequestCallback;
                 
                 // The first check runs here; LoadOBB retries every 2 seconds while the expansion
                 // path is still null.
@@ -50,6 +54,11 @@ namespace CydeRio
             } else {
                 LoadMainMenu ();
             }
+        }
+
+        private void OnDestroy ()
+        {
+            GarrozaPermissionRequester.PermissionRequestCallback -= _permissionRequestCallback;
         }
 
         private void LoadMainMenu ()

@@ -109,7 +109,15 @@ namespace CydeRio
 
         public void SetVisible(bool visible, bool animated = true)
         {
-            SetVisibleWithPosition(visible, new Vector2(0, -1400), Vector2.zero);
+            if (animated)
+            {
+                SetVisibleWithPosition(visible, new Vector2(0, -1400), Vector2.zero);
+            }
+            else
+            {
+                gameObject.SetActive(visible);
+                transform.localPosition = Vector2.zero;
+            }
 
             if (visible)
             {

@@ -176,8 +176,8 @@ namespace CydeRio {
             _rectTransform.sizeDelta = new Vector2(currentWidth, initialHeight);
 
 
-            // Highlights the label matching the current value; if none matches no item is selected
-            // and _lastItem keeps its old value.
+            // Highlights the label matching the current value; if none matches no item is selected.
+            _lastItem = null;
             foreach (Text text in _textItems) {
                 if (text.text.Equals(currentItem)) {
                     SetSelection(text);
@@ -208,7 +208,7 @@ namespace CydeRio {
             // A click or the end of a drag confirms the hovered item; a non-accepted item leaves
             // the popover open.
             if (type == EventTriggerType.PointerClick || type == EventTriggerType.EndDrag) {
-                if (CanAcceptItem(_lastItem)) {
+                if (_lastItem != null && CanAcceptItem(_lastItem)) {
                     _opened = false;
 
                     StartCoroutine(CloseView());

@@ -146,9 +146,8 @@ namespace CydeRio
 			}
 			else
 			{
-				MetricService.Instance.LoadedScores += delegate() {
-					SyncRatingsToGameCenter();
-				};
+				MetricService.Instance.LoadedScores -= SyncRatingsToGameCenter;
+				MetricService.Instance.LoadedScores += SyncRatingsToGameCenter;
 			}
 		}
 		
