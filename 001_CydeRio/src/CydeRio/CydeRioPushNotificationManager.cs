@@ -242,6 +242,13 @@ namespace CydeRio
 			{
 				CommunicationManager.UnregisterFromPushNotification(deviceToken);
 			}
+			else
+			{
+				// Without a token nothing is registered at the server, so push is only switched off here.
+				MainMenu.Instance.LoadingIndicatorView.SetVisible(false);
+				PersistenceManager.Instance.IsPushEnabled = false;
+				MainMenu.Instance.OptionsView.UpdateView();
+			}
 		}
 
 		public static bool CheckForPushNotifications()

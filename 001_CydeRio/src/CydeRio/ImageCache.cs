@@ -54,10 +54,11 @@ namespace CydeRio
 
       try
       {
-        Stream fs = File.Open(filePath, FileMode.Create);
-        fs.Write(imageData, 0, imageData.Length);
-        fs.Flush();
-        fs.Close();
+        using (Stream fs = File.Open(filePath, FileMode.Create))
+        {
+          fs.Write(imageData, 0, imageData.Length);
+          fs.Flush();
+        }
       }
       catch (IOException e)
       {
