@@ -221,6 +221,33 @@ public class PuzzleSceneTests : IDisposable
     }
 
     [Fact]
+    public void TheDropBarKeepsItsSlotsFilledAndHeld()
+    {
+        Start();
+        ElementDropBar bar = Services.DropBar;
+        PuzzlePiece inner = Pieces.First(p => !p.IsBorder), border = Pieces.First(p => p.IsBorder);
+
+        // A piece taken out of a group in the bar leaves the rest held on the slot.
+        Swipe(OnScreen(inner.Trans.position), new Vector2(30, 60));
+        Swipe(OnScreen(border.Trans.position), new Vector2(60, 60));
+        ElementDropBarContainer slot = bar.GetContainer(0);
+        Services.PuzzleController.UnlockPiece(border);
+        Assert.Same(slot.Dragabale.RootRigidbody, slot.GetComponent<Joint>().connectedBody);
+        Vector2 onBar = UICamera.mainCamera.WorldToScreenPoint(inner.Trans.position), onSlot = UICamera.mainCamera.WorldToScreenPoint(slot.transform.position);
+        Assert.True((onBar - onSlot).magnitude < 60, onBar + " " + onSlot);
+
+        // A piece let go over the empty bar itself takes a slot; empty slots side by side all go.
+        Services.PuzzleController.UnlockPiece(inner);
+        var drag = Get<IPuzzleDragSystem>(Services.PuzzleTouchControler, "m_dragControler");
+        bar.Hover(new[] { new UICamera.MouseOrTouch { hoveredObject = bar.gameObject, pos = new Vector2(30, 60) } }, border, drag, false);
+        bar.DropPiece(border, null, false);
+        Assert.Equal(0, bar.GetDropBarIndex(border));
+        bar.AddPiece(inner, 3);
+        bar.Cleanup();
+        Assert.Equal(1, bar.GetDropBarIndex(inner));
+    }
+
+    [Fact]
     public void TheToolsViewRunsEachHelperTool()
     {
         PuzzleController controller = Start();

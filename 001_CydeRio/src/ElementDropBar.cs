@@ -117,7 +117,7 @@ public class ElementDropBar : MonoBehaviour, IPuzzleDropLocation
 	}
 
 	float LocalPosX {
-		get { return m_trans.position.x; }
+		get { return m_trans.localPosition.x; }
 		set{
 			Debug.Log("LocalPosX:" + value);
 			Vector3 pos = m_trans.localPosition;
@@ -285,7 +285,7 @@ public class ElementDropBar : MonoBehaviour, IPuzzleDropLocation
 	{
 		bool changed = false;
 		// Empty containers hand their width to the previous gap so the strip closes smoothly.
-		// Removing inside a forward loop skips the element that shifts into slot i.
+		// After a removal slot i is looked at again, as the next container has shifted into it.
 		for(int i = 0; i < m_containers.Count; i++) {
 			ElementDropBarContainer c = m_containers[i];
 			if (c.Dragabale == null) {
@@ -296,6 +296,7 @@ public class ElementDropBar : MonoBehaviour, IPuzzleDropLocation
 				m_pieceCountValid = false;
 				c.Destroy();
 				changed = true;
+				i--;
 			}
 		}
 
@@ -357,7 +358,7 @@ public class ElementDropBar : MonoBehaviour, IPuzzleDropLocation
 		if (container == null || container == m_lead || !container.AllowDrop(piece)) { 
 			// Create a new one
 			container = CreateContainer();
-			if (m_lastHoverIndex <= -1) {
+			if (m_lastHoverIndex <= -1 || m_lastHoverIndex >= m_containers.Count) {
 				m_containers.Add(container);
 				m_pieceCountValid = false;
 			} else if(m_lastHoverIndex >= 0 && m_lastHoverIndex < m_containers.Count) {

@@ -332,8 +332,8 @@ public class ElementDropBarContainer : MonoBehaviour
 
         if(m_dragable != null)
         {
-            // Here the width is passed in local units and the result becomes the local position.
-            m_dragable.DragTransfrom.localPosition = m_dragable.ScaleIntoSpace(this.Width*0.85f);
+            // The remaining content is fitted onto the anchor again and held by the joint.
+            ScaleIntoSpace();
         }
 
         if(m_dragable == null)
