@@ -432,6 +432,14 @@ public class PuzzleSceneTests : IDisposable
         Assert.Equal("MenuGame", menus.ActiveMenu);
         Assert.True(Services.MenuGame.gameObject.activeSelf);
         Assert.False(menus.GetMenu("MenuScore").gameObject.activeSelf);
+
+        // Back walks the history back through three menus.
+        menus.ActiveMenu = "MenuScore";
+        menus.ActiveMenu = "MenuGeneratePuzzle";
+        menus.NavigateBack();
+        Assert.Equal("MenuScore", menus.ActiveMenu);
+        menus.NavigateBack();
+        Assert.Equal("MenuGame", menus.ActiveMenu);
     }
 
     [Fact]

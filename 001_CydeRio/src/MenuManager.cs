@@ -132,7 +132,10 @@ public class MenuManager
 		if(m_backStack.Count > 0)
 		{
 			string target = m_backStack.Pop();
+			int count = m_backStack.Count;
 			ActiveMenu = target;
+			// Going back does not push the menu being left, so older history stays reachable.
+			if(m_backStack.Count > count) m_backStack.Pop();
 		}
 	}
 }
