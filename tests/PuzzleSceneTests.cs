@@ -57,6 +57,32 @@ public class PuzzleSceneTests : IDisposable
     }
 
     [Fact]
+    public void SpawnPointsEndWhereTheirRingsAndCellsEnd()
+    {
+        Start();
+        PatterPointGenerator rings = Services.PointGenerator;
+        int held = Get<int[][,]>(rings, "m_preCalcBulk").Sum(ring => ring.GetLength(0));
+
+        // Asked for more points than they hold, the rings and the source's 61 cells give what they have.
+        Assert.Equal(held, rings.GetPoints(5000).Length);
+        Assert.Equal(61, rings.GetComponent<StaticPointSource>().GetPoints(5000).Length);
+        // The points of each ring in random order, the last ring ending the enumeration.
+        Scenes.Set(rings, "m_sortPointsRandom", true);
+        for (int i = 0; i < 20; i++)
+        {
+            var points = new List<Vector2>();
+            for (IEnumerator<Vector2> all = rings.GetPointEnumerator(); all.MoveNext();) points.Add(all.Current);
+            Assert.Equal(points.Count, points.Distinct().Count());
+        }
+
+        // The tree of generated points keeps equal points in one leaf.
+        var tree = new QuadTree(new Bounds(Vector3.zero, Vector3.one));
+        tree.Clear();
+        for (int i = 0; i < 5; i++) tree.AddPoint(new Vector2(0.1f, 0.2f));
+        Assert.Equal(5, tree.GetPointCount(tree.Bounds));
+    }
+
+    [Fact]
     public void InGermanThePiecesLieAndFuseAsInEnglish()
     {
         Start();

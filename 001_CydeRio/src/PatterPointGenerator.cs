@@ -57,8 +57,8 @@ public class PatterPointGenerator : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Keeps pulling rings until targetCount points are filled; GetPreCalcBulk has no bound check,
-	/// so too few points in reach ends in an index error.
+	/// Keeps pulling rings until targetCount points are filled or the rings run out; then only the
+	/// points found are returned.
 	/// </summary>
 	public Vector2[] GetPoints(int targetCount)
 	{
@@ -74,7 +74,7 @@ public class PatterPointGenerator : MonoBehaviour
 
 		int	i	= 0;
 		int	j	= 0;
-		while (i < targetCount)
+		while (i < targetCount && j < m_preCalcBulk.Length)
 		{
 			// The ring index j advances here; the j++ inside BulkGenPoints changes only its own
 			// copy.
@@ -82,6 +82,7 @@ public class PatterPointGenerator : MonoBehaviour
 			j++;
 		}
 
+		Array.Resize(ref points, i);
 		return points;
 	}
 
@@ -105,9 +106,7 @@ public class PatterPointGenerator : MonoBehaviour
 
 		if (m_sortPointsRandom)
 		{
-			// Random comparer results break the consistency List.Sort expects, so the order is
-			// only loosely shuffled.
-			tempPoints.Sort(ScramblePoints);
+			ScramblePoints(tempPoints);
 		}
 		else
 		{
@@ -151,7 +150,7 @@ public class PatterPointGenerator : MonoBehaviour
 		Vector2 root		= Vector2.zero;
 
 		int bulkLayer		= 0;
-		while (true)
+		while (bulkLayer < m_preCalcBulk.Length)
 		{
 			int[,] cellBulk				= GetPreCalcBulk(bulkLayer);
 			List<Vector2> tempPoints	= new List<Vector2>();
@@ -174,7 +173,7 @@ public class PatterPointGenerator : MonoBehaviour
 			// Sort points (nearest first)
 			if (m_sortPointsRandom)
 			{
-				tempPoints.Sort(ScramblePoints);
+				ScramblePoints(tempPoints);
 			}
 			else
 			{
@@ -209,11 +208,17 @@ public class PatterPointGenerator : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Not a valid ordering: the result ignores both points and can differ on repeated calls.
+	/// Shuffles the points into a random order.
 	/// </summary>
-	private int ScramblePoints(Vector2 left, Vector2 right)
+	private void ScramblePoints(List<Vector2> points)
 	{
-		return UnityEngine.Random.Range(Int32.MinValue, Int32.MaxValue);
+		for (int n = points.Count - 1; n > 0; n--)
+		{
+			int		k		= UnityEngine.Random.Range(0, n + 1);
+			Vector2	swap	= points[n];
+			points[n]	= points[k];
+			points[k]	= swap;
+		}
 	}
 
 	private class SortByDist : IComparer<Vector2>
@@ -230,12 +235,11 @@ public class PatterPointGenerator : MonoBehaviour
 			float	mag1	= (m_center - p1).sqrMagnitude;
 			float	mag2	= (m_center - p2).sqrMagnitude;
 
-			// Squared distances scaled by 1e7 to ints; a squared distance above about 214
-			// overflows, and the difference below can overflow too.
-			int	intMag1	= Mathf.CeilToInt(mag1 * 10000000.0f);
-			int	intMag2	= Mathf.CeilToInt(mag2 * 10000000.0f);
+			// Squared distances scaled by 1e7 to whole numbers, held in longs so that none overflows.
+			long	intMag1	= (long)Mathf.Ceil(mag1 * 10000000.0f);
+			long	intMag2	= (long)Mathf.Ceil(mag2 * 10000000.0f);
 
-			return intMag1 - intMag2;
+			return intMag1.CompareTo(intMag2);
 		}
 	}
 
@@ -291,7 +295,7 @@ public class PatterPointGenerator : MonoBehaviour
 	};
 
 	/// <summary>
-	/// No bounds check: any j past the last ring throws.
+	/// No bounds check: callers stop at the last ring.
 	/// </summary>
 	private int[,] GetPreCalcBulk(int j)
 	{

@@ -222,15 +222,13 @@ public class QuadTree
 		public override Node AddPoint(Vector2 point)
 		{
 			// Leaves hold up to four points; the fifth splits it into a TreeNode and re-adds all
-			// five.
-			if (m_points.Count < MaxLeafPoints)
+			// five, unless all are equal, which no split can part.
+			if (m_points.Count < MaxLeafPoints || m_points.TrueForAll(p => p == point))
 			{
 				m_points.Add(point);
 				return this;
 			}
 
-			// Identical points keep landing in one quadrant, so more than four equal points split
-			// without end.
 			TreeNode	node	= new TreeNode(m_bounds);
 
 			for (int index = 0; index < m_points.Count; ++index)

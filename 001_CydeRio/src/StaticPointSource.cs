@@ -105,14 +105,15 @@ public class StaticPointSource : MonoBehaviour
 
 		int	i	= 0;
 		int	j	= 0;
-		while (i < targetCount)
+		while (i < targetCount && j < m_preCalcX.Length)
 		{
-			// Visits one cell per step; running past the end of the offset tables throws before
-			// targetCount is reached if points are sparse.
+			// Visits one cell per step until targetCount points are found or the offset tables
+			// end; then only the points found are returned.
 			LinearGenPoints(j, ref i, ref points, ref root, startCellX, startCellY, ref firstPoint, targetCount);
 			j++;
 		}
 
+		Array.Resize(ref points, i);
 		return points;
 	}
 
