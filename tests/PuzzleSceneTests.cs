@@ -469,6 +469,28 @@ public class PuzzleSceneTests : IDisposable
     }
 
     [Fact]
+    public void TheTopBarClosesAndOpensAtItsAnchor()
+    {
+        Start();
+        GameObject bar = new GameObject("TopBar");
+        UIAnchor anchor = bar.AddComponent<UIAnchor>();
+        anchor.relativeOffset = new Vector2(0, 0.45f);
+        TopBarAnimation top = bar.AddComponent<TopBarAnimation>();
+        Scenes.Set(top, "m_trans", bar.transform);
+        Scenes.Set(top, "m_ancor", anchor);
+        Scenes.Set(top, "m_hiddenPos", new Vector3(0, 0.6f, 0));
+        Scenes.Set(top, "m_speedCurve", new AnimationCurve(new Keyframe { value = 1 }));
+        EngineHost.RunFrame();
+
+        top.Open = false;
+        EngineHost.RunSeconds(1);
+        Assert.Equal(new Vector2(0, 0.6f), anchor.relativeOffset);
+        top.Open = true;
+        EngineHost.RunSeconds(1);
+        Assert.Equal(new Vector2(0, 0.45f), anchor.relativeOffset);
+    }
+
+    [Fact]
     public void MessagesShowTheSheetTextsInTheChosenLanguage()
     {
         Start();

@@ -72,9 +72,9 @@ public class TopBarAnimation : MonoBehaviour
             pos = m_ancor.relativeOffset;
         }
 
-        // When both anchor and transform are set, the transform position becomes the open
-        // position.
-        if (m_trans != null)
+        // When both anchor and transform are set, the anchor moves the bar, so its offset is the
+        // open position.
+        if (m_trans != null && m_ancor == null)
         {
             pos = m_trans.position;
         }
