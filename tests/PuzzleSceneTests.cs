@@ -531,6 +531,11 @@ public class PuzzleSceneTests : IDisposable
         Assert.True(MenuGame.TutorialDone);
         Assert.True(tools.activeSelf);
         Assert.True(tutorial.CheckCommandState(TutorialCommand.ViewDrag));
+
+        // The display animates to half its scale and stops there.
+        display.AnimateTo(0.5f);
+        EngineHost.RunSeconds(1);
+        Assert.Equal((0.5f, false), (display.transform.localScale.x, Get<bool>(display, "m_animRunning")));
     }
 
     [Fact]

@@ -491,9 +491,9 @@ public class GenericTutorialDisplay : MonoBehaviour, ITutorialDisplay
                 float diff = m_animTarget - m_currentAnim;
                 float sig = Mathf.Sign(diff);
                 float fillSpeed = sig * Time.deltaTime * m_animTime;
-                // Progress is m_animTime per second, capped to [0,1]; it ends when the target is
-                // hit exactly, so a target outside [0,1] never ends.
-                float filled = Mathf.Clamp(m_currentAnim + fillSpeed, 0, 1);
+                // Progress is m_animTime per second, capped to [0,1]; a step that would pass the
+                // target lands on it and ends the worker, so only a target outside [0,1] never ends.
+                float filled = Mathf.Abs(diff) <= Mathf.Abs(fillSpeed) ? m_animTarget : Mathf.Clamp(m_currentAnim + fillSpeed, 0, 1);
                 SetAnimValue(filled, trans);
                 if (m_animTarget == m_currentAnim)
                 {
@@ -503,8 +503,8 @@ public class GenericTutorialDisplay : MonoBehaviour, ITutorialDisplay
             }
             yield return null;
         }
-        // The panel is disabled after closing, since the scale at 0 is tiny but not zero.
-        if(trans.localScale.x <= 0)
+        // The panel is disabled after closing to 0, where its scale is tiny but not zero.
+        if(m_currentAnim <= 0)
         {
             gameObject.SetActive(false);
         }
