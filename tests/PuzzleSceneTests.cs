@@ -508,6 +508,19 @@ public class PuzzleSceneTests : IDisposable
     }
 
     [Fact]
+    public void AnAnswerMayAskTheNextQuestion()
+    {
+        Start();
+        UIMessageBox box = Services.MessageBox;
+        UIMessageBox.Result? second = null;
+        box.ShowMessage("first", UIMessageBox.DisplayOption.None, r => box.ShowMessage("second", UIMessageBox.DisplayOption.None, r2 => second = r2));
+        Assert.True(Program.Click("MessageBoxAnchor/MessageBox/Yes"));
+        Assert.True(box.Open);
+        Assert.True(Program.Click("MessageBoxAnchor/MessageBox/No"));
+        Assert.Equal(UIMessageBox.Result.No, second);
+    }
+
+    [Fact]
     public void TheCoreTutorialGoesStepByStepAndEndsWhenSkipped()
     {
         Start(mode: PuzzleMode.CoreTutorial);

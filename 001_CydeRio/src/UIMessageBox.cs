@@ -156,10 +156,11 @@ public class UIMessageBox : MonoBehaviour
 
 		if (m_callback != null)
 		{
-			// The callback is cleared after it runs, so each ShowMessage call reports at most one
-			// answer.
-			m_callback(res);
+			// The callback is cleared before it runs, so each ShowMessage call reports at most one
+			// answer, and a message the callback shows keeps its own callback.
+			Action<Result> callback = m_callback;
 			m_callback = null;
+			callback(res);
 		}
 	}
 }
