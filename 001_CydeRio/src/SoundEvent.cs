@@ -28,8 +28,16 @@ public class SoundEvent
 		// Does nothing before Play.
 		if( _audioSource != null )
 		{
-			// Fades from current volume to zero over 0.5 seconds, then stops the source.
-			LeanTween.value(AudioPlayer.Instance.gameObject, _audioSource.volume, 0f, 0.5f).setOnUpdate(SetVolume).setOnComplete(Stop);
+			// Fades from current volume to zero over 0.5 seconds, then stops the source; without
+			// fade out it stops at once.
+			if( fadeOut )
+			{
+				LeanTween.value(AudioPlayer.Instance.gameObject, _audioSource.volume, 0f, 0.5f).setOnUpdate(SetVolume).setOnComplete(Stop);
+			}
+			else
+			{
+				Stop();
+			}
 		}
 	}
 	
