@@ -566,5 +566,13 @@ public class PuzzleSceneTests : IDisposable
         Assert.Contains("pick_up_single", Playing());
         Lift();
         Assert.Contains("drop_to_table_single", Playing());
+
+        // A second finger turning a held piece plays the turn's sound once, not on channel after channel.
+        Vector2 at = OnScreen(p[10].Trans.position);
+        Touch((0, at, TouchPhase.Began));
+        for (int i = 0; i <= 5; i++)
+            Touch((0, at, TouchPhase.Stationary), (1, at + new Vector2(200 * (float)Math.Sin(i * 0.1), 200 * (float)Math.Cos(i * 0.1)), i == 0 ? TouchPhase.Began : TouchPhase.Moved));
+        Assert.Single(Playing(), c => c == "rotate_single");
+        Lift();
     }
 }

@@ -14,7 +14,7 @@ public class SoundEvent
 	{
 		get
 		{
-			return false;
+			return _audioSource != null && _audioSource.isPlaying;
 		}
 	}
 	
