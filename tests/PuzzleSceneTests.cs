@@ -54,6 +54,12 @@ public class PuzzleSceneTests : IDisposable
             Assert.Equal(count, Services.PuzzleController.TotalPieceCount);
             Assert.Equal(count, Pieces.Select(p => p.transform.position).Distinct().Count());
         }
+
+        // A piece made without a rigidbody gets one at Bind, and it can be locked.
+        PuzzlePiece bare = new GameObject("bare", typeof(PuzzlePiece)).GetComponent<PuzzlePiece>();
+        bare.Bind();
+        bare.PosLocked = true;
+        Assert.True(bare.RootRigidbody.isKinematic);
     }
 
     [Fact]
@@ -159,6 +165,16 @@ public class PuzzleSceneTests : IDisposable
         Assert.Equal(fused + 1, PuzzleController.FuseTrack.Value);
         Assert.Contains("piece_join", Playing());
         Assert.Equal(1 - 19f / 21, controller.Progress, 3);
+
+        // A loose piece touched by a falling junk it fits joins it, and the junk stops.
+        PuzzleJunk junk = p[0].Junk;
+        Upright(p[1]);
+        p[1].Trans.rotation = p[0].Trans.rotation;
+        p[1].Trans.position = Beside(p[0], p[1]);
+        junk.Rigidbody.velocity = new Vector3(0, -1, 0);
+        p[1].SendMessage("OnCollisionEnter", new Collision { collider = p[0].GetComponent<Collider>() });
+        Assert.Same(junk, p[1].Junk);
+        Assert.Equal(Vector3.zero, junk.Rigidbody.velocity);
     }
 
     [Fact]
@@ -271,6 +287,23 @@ public class PuzzleSceneTests : IDisposable
         bar.AddPiece(inner, 3);
         bar.Cleanup();
         Assert.Equal(1, bar.GetDropBarIndex(inner));
+    }
+
+    [Fact]
+    public void AJunkTakenBackFromTheBarKeepsItsModelsScale()
+    {
+        Start();
+        PuzzlePiece[] p = Pieces;
+        FuseInOrder(new[] { p[0], p[1] }, 5);
+        Transform model = new GameObject("model", typeof(MeshFilter)).transform;
+        model.parent = p[0].Trans;
+        model.localScale = new Vector3(0.5f, 0.5f, 0.5f);
+
+        Swipe(OnScreen(p[0].Trans.position), new Vector2(30, 60));
+        Swipe(new Vector2(30, 60), EmptySpot());
+        Assert.Equal(Vector3.one, p[0].Junk.transform.localScale);
+        Assert.Equal(Services.PuzzleGenerator.PiceLocalScale, p[0].Trans.localScale);
+        Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), model.localScale);
     }
 
     [Fact]

@@ -144,10 +144,9 @@ public class PuzzlePiece : MonoBehaviour, IPuzzleDraggable
             m_body = GetComponent<Rigidbody>();
         }
 
-        // This adds a rigidbody if none exists but leaves m_body null in that case, so
-        // RootRigidbody stays null until ForceRiggedbodyEnabled or another Bind runs.
+        // This adds a rigidbody if none exists and keeps it as m_body.
         if (GetComponent<Rigidbody>() == null) {
-            gameObject.AddComponent<Rigidbody>();
+            m_body = gameObject.AddComponent<Rigidbody>();
         }
     }
 
@@ -230,8 +229,8 @@ public class PuzzlePiece : MonoBehaviour, IPuzzleDraggable
 
                         // The collision is resolved, so leftover impulse is cleared to stop the
                         // freshly joined cluster from bouncing or spinning apart.
-                        GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
-                        GetComponent<Rigidbody>().velocity = Vector3.zero;
+                        RootRigidbody.angularVelocity = Vector3.zero;
+                        RootRigidbody.velocity = Vector3.zero;
 
                         Services.PuzzleController.UpdateProgress();
                         Services.TutorialManager.SignalCommand(CydeRio.TutorialCommand.PieceFuse, Ident);
@@ -465,10 +464,8 @@ public class PuzzlePiece : MonoBehaviour, IPuzzleDraggable
             if (HasJunk) {
                 Transform trans = RootTransfrom;
                 trans.localScale = Vector3.one;
-                foreach(Transform t in trans.GetComponentsInChildren<Transform>()) {
-                    if(t != trans) {
-                        t.localScale = Services.PuzzleGenerator.PiceLocalScale;
-                    }
+                foreach(PuzzlePiece p in m_junk.Pieces) {
+                    p.m_trans.localScale = Services.PuzzleGenerator.PiceLocalScale;
                 }
             }
             else {
@@ -528,7 +525,7 @@ public class PuzzlePiece : MonoBehaviour, IPuzzleDraggable
 
     public void ForceRiggedbodyEnabled(bool state) 
     {
-        // Only m_body is tracked. A rigidbody added by Bind without m_body set is not found here.
+        // Only m_body is tracked.
         if (m_body == null && state) {
             m_body = gameObject.AddComponent<Rigidbody>();
         } else if(m_body != null && !state) {
