@@ -131,4 +131,14 @@ static class PuzzleScene
             DragTo(pieces[i], i == 0 ? new Vector3(4.8f, 0, -2) : Beside(pieces[i % width == 0 ? i - width : i - 1], pieces[i]));
         }
     }
+
+    /// <summary>Pieces 0 and 1 fused where FuseInOrder lays them, 2 and 3 fused apart from them: two junks that fit.</summary>
+    public static void TwoJunksApart(PuzzlePiece[] p)
+    {
+        FuseInOrder(new[] { p[0], p[1] }, 5);
+        Upright(p[2]);
+        Upright(p[3]);
+        DragTo(p[2], new Vector3(4.8f, 0, 2));
+        DragTo(p[3], Beside(p[2], p[3]));
+    }
 }

@@ -178,6 +178,21 @@ public class PuzzleSceneTests : IDisposable
     }
 
     [Fact]
+    public void TwoJunksFuseIntoOneThatSpansThemBoth()
+    {
+        Start();
+        PuzzlePiece[] p = Pieces;
+        TwoJunksApart(p);
+        Assert.True((p[0].Junk.WorldCenter - p[2].Junk.WorldCenter).magnitude > 2);
+
+        DragTo(p[2], Beside(p[1], p[2]));
+        PuzzleJunk junk = p[0].Junk;
+        Assert.All(p.Take(4), x => Assert.Same(junk, x.Junk));
+        Vector3 middle = p.Take(4).Aggregate(Vector3.zero, (sum, x) => sum + x.Trans.TransformPoint(x.GetComponent<BoxCollider>().center)) / 4;
+        Assert.True((junk.WorldCenter - middle).magnitude < 0.01f, junk.WorldCenter + " " + middle);
+    }
+
+    [Fact]
     public void APieceDroppedOnItsPlaceOnTheCardSnapsAndLocks()
     {
         Start();

@@ -262,6 +262,7 @@ public class PuzzleJunk : MonoBehaviour {
 
 		m_connectionCacheValid = false;
 		m_collidersValid = false;
+		m_validBounds = false;
 
 		foreach(PuzzlePiece piece in junk.m_pieces.Values){
 
