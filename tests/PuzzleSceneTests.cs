@@ -222,6 +222,22 @@ public class PuzzleSceneTests : IDisposable
     }
 
     [Fact]
+    public void EveryPieceSnappedOnTheCardFinishesThePuzzle()
+    {
+        Start();
+        PuzzleToolsView tools = Services.MenuGame.PuzzleToolsView;
+        tools.SendMessage("ToggleReferenceCard");
+        tools.SendMessage("ToggleSnap");
+        tools.SendMessage("AlignPieces");
+        Transform card = Services.ReferenceCard.SnapToPunch.transform;
+        foreach (PuzzlePiece piece in Pieces) Swipe(OnScreen(piece.Trans.position), OnScreen(card.TransformPoint(piece.Node.PunchPos)), 3);
+        EngineHost.RunSeconds(3);
+
+        Assert.Equal("MenuScore", MenuManager.Instance.ActiveMenu);
+        Assert.Empty(Pieces);
+    }
+
+    [Fact]
     public void FingersOnTheTablePanAndZoomTheCamera()
     {
         Start();
@@ -345,6 +361,26 @@ public class PuzzleSceneTests : IDisposable
         var used = GameConfig.Interactions;
         Assert.Equal((1, 1, 1), (used.ToolSolvePiecesRotation, used.ToolMoveInnerPiecesToDropBar, used.ToolSolveBorderPieces));
         Assert.Equal((4, 1), (controller.SaveSession().HelpsUsed, controller.HelpJoinEdgeUsed));
+    }
+
+    [Fact]
+    public void ARandomJoinJoinsOnceAndAJunkLeavesAGroupOfTheBarWhole()
+    {
+        Start();
+        PuzzlePiece[] p = Pieces;
+        TwoJunksApart(p);
+        // The pieces beside the two junks wait in a group of the drop bar: the help joins two loose pieces.
+        foreach (int i in new[] { 4, 5, 6, 7, 8 }) Services.DropBar.AddPiece(p[i], 0);
+        Func<int> free = () => Pieces.Count(x => !x.HasJunk) + Object.FindObjectsOfType<PuzzleJunk>().Length;
+        int before = free();
+        Services.MenuGame.PuzzleToolsView.SendMessage("JoinRandom");
+        EngineHost.RunFrame();
+        Assert.Equal(before - 1, free());
+
+        // A junk put into the group, taken out, leaves it whole.
+        Services.DropBar.AddPiece(p[0], 0);
+        Services.PuzzleController.UnlockPiece(p[0]);
+        Assert.Equal((p[0].Junk.transform, (Transform)null), (p[0].Trans.parent, p[0].Junk.transform.parent));
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 using ProtoDataModel;
@@ -442,14 +443,14 @@ public class PuzzleController : MonoBehaviour {
         // aninamtion stuff
         var junkEnum = m_junks.Values.GetEnumerator(); junkEnum.MoveNext();
         PuzzleJunk junk = junkEnum.Current;
-        var junkTrans = junk.transform;
+        var junkTrans = junk != null ? junk.transform : m_pieces.Values.First().transform;
         Vector3 euler = junkTrans.localEulerAngles;
         euler.x = 270;
         junkTrans.localEulerAngles = euler;
         
         var lastPiece = m_lastPieceTarget;
         if(lastPiece == null) {
-            lastPiece = junk.FirstPiece;    
+            lastPiece = junk != null ? junk.FirstPiece : m_pieces.Values.First();
         }
 
         var puzzleMat = lastPiece.GetComponent<Renderer>().sharedMaterial;
@@ -477,19 +478,18 @@ public class PuzzleController : MonoBehaviour {
         while(t < 1) {
             t += Time.deltaTime;
 
-            // t rises from 0 to 1 over about one second, so alpha passes 1 after the first frames
-            // and the fade is nearly instant.
-            matColor.a = t*255.0f;
+            // t rises from 0 to 1 over about one second, and alpha with it.
+            matColor.a = t;
             m_boxMat.color = matColor;
             yield return null;
         }
 
         if(junk != null) {
             Destroy(junk.gameObject);
-            foreach( var piece in m_pieces.Values )
-                if( piece != null)
-                    Destroy(piece.gameObject);
         }
+        foreach( var piece in m_pieces.Values )
+            if( piece != null)
+                Destroy(piece.gameObject);
         m_pieces.Clear();
         junk = null;
 
@@ -585,8 +585,13 @@ public class PuzzleController : MonoBehaviour {
 
     public Bounds GetPieceTableBounds() {
         var ret = new Bounds();
+        bool found = false;
         foreach(var piece in m_pieces.Values) {
             if(piece.Layer == PhysicsUtil.LayerPiece) {
+                if(!found) {
+                    ret.center = piece.transform.position;
+                    found = true;
+                }
                 ret.Encapsulate(piece.transform.position);
             }
         }
@@ -599,9 +604,7 @@ public class PuzzleController : MonoBehaviour {
             return null;
         }
         if(m_pieces.Count == 1) {
-            // This looks up the key 0, not the first entry, so it throws when the only registered
-            // piece has another id.
-            return m_pieces[0];
+            return m_pieces.Values.First();
         }
         PuzzlePiece closes = null;
         float closesDistance = Single.MaxValue;
@@ -877,7 +880,7 @@ public class PuzzleController : MonoBehaviour {
         } else if(first.TryJoin(second, false, false) == JoinResult.NotJoined) {
             return second.TryJoin(first, false, false);
         }
-        return JoinResult.NotJoined;
+        return JoinResult.Joined;
     }
 
     public static float CalculateBoundsScale(float space, Bounds bounds) {

@@ -109,9 +109,8 @@ public class PuzzlePieceGroup : MonoBehaviour, IPuzzleDraggable
         m_validBounds = false;
         m_pieces.Remove(piece);
         m_pieceCountValid = false;
-        // This detaches only the piece transform. A junked piece is parented through its junk
-        // root, so that root stays in the group.
-        piece.Trans.parent = null;
+        // A junked piece is parented through its junk root, so that root is detached.
+        piece.RootTransfrom.parent = null;
     }
 
     public static PuzzlePieceGroup CreateGroup() {
