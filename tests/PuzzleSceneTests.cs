@@ -400,6 +400,13 @@ public class PuzzleSceneTests : IDisposable
         Assert.Equal(before + 1, completed.Value);
         Assert.Equal(3, PuzzleRatingManager.Instance.GetPunchRatingForPuzzleAndPunch(GameConfig.TargetMotiveId, 20).stars);
         Assert.Empty(Pieces);
+        // The finish turns the box's body about the vertical through a point, as a transform turns.
+        Transform turned = new GameObject("turned").transform;
+        Rigidbody box = new GameObject("box", typeof(Rigidbody)).GetComponent<Rigidbody>();
+        turned.rotation = box.rotation = Quaternion.Euler(270, 0, 0);
+        turned.RotateAround(Vector3.right, Vector3.up, 90);
+        box.RotateAround(Vector3.right, Vector3.up, 90);
+        Assert.True(Quaternion.Angle(turned.rotation, box.rotation) < 0.01f && (turned.position - box.position).magnitude < 1e-4f);
 
         // The score hides, and home leaves from the score screen without asking.
         Assert.True(Program.Click("MenuScore/HideButton"));

@@ -8,7 +8,7 @@ public static class PhysicsUtil
 {
     public static int LayerDefault = LayerMask.NameToLayer("Default");
     public static int LayerTransparentFX = LayerMask.NameToLayer("TransparentFX");
-    public static int LayerIgnroreRaycast = LayerMask.NameToLayer("IgnoreRaycast");
+    public static int LayerIgnroreRaycast = LayerMask.NameToLayer("Ignore Raycast");
     public static int LayerWater = LayerMask.NameToLayer("Water");
     public static int LayerTable = LayerMask.NameToLayer("Table");
     public static int LayerPiece = LayerMask.NameToLayer("Piece");
@@ -48,8 +48,8 @@ public static class PhysicsUtil
     public static void RotateAround(this Rigidbody body, Vector3 axis, float angle)
     {
         Quaternion rot = body.rotation;
-        // The angle is applied in the body's local frame, after its current rotation.
-        rot *= Quaternion.AngleAxis(angle, axis);
+        // The angle is applied about the world axis, before its current rotation.
+        rot = Quaternion.AngleAxis(angle, axis) * rot;
 
         body.rotation = rot;
     }
