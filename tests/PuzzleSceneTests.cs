@@ -630,6 +630,21 @@ public class PuzzleSceneTests : IDisposable
         EngineHost.RunFrames(3);
         Assert.Equal(InternationalizationManager.GetString("tutorial_intro_step_6"), display.Text);
 
+        // Turning, fusing and a pan lead to the zoom step; it ends where the pinch turns back.
+        Touch((0, OnScreen(Pieces[0].Trans.position), TouchPhase.Began));
+        Lift();
+        FuseInOrder(Pieces.Take(2).ToArray(), 5);
+        Swipe(spot, spot + new Vector2(200, 0));
+        EngineHost.RunFrames(3);
+        Assert.Equal(InternationalizationManager.GetString("tutorial_intro_step_9"), display.Text);
+        Touch((0, spot, TouchPhase.Began));
+        for (int i = 0; i <= 5; i++) Touch((0, spot, TouchPhase.Stationary), (1, spot + new Vector2(100 + 20 * i, 0), i == 0 ? TouchPhase.Began : TouchPhase.Moved));
+        Assert.Equal(InternationalizationManager.GetString("tutorial_intro_step_9"), display.Text);
+        Touch((0, spot, TouchPhase.Stationary), (1, spot + new Vector2(180, 0), TouchPhase.Moved));
+        EngineHost.RunFrames(3);
+        Assert.Equal(InternationalizationManager.GetString("tutorial_intro_step_10"), display.Text);
+        Lift();
+
         Assert.True(Program.Click("TutorialDisplay/TextPanel/Skip"));
         Assert.False(tutorial.IsTutorialRunning);
         Assert.True(MenuGame.TutorialDone);

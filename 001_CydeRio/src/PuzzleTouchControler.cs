@@ -349,14 +349,14 @@ public class PuzzleTouchControler : MonoBehaviour
             float difference = (difFromStart - m_lastZoomDif);
             if(m_lastZoomDif != 0)
             {
-                if(difference > 0 && difFromStart > 0)
+                if(difference > 0 && difFromStart < 0)
                 {
                     Services.TutorialManager.SignalCommand(CydeRio.TutorialCommand.ViewDragZoom, m_lastZoomDif);
                     m_zoomStart = m_cam.CurrentZoom - difference;
                     m_lastZoomDif = 0;
                 }
 
-                if(difference < 0 && difFromStart < 0)
+                if(difference < 0 && difFromStart > 0)
                 {
                     Services.TutorialManager.SignalCommand(CydeRio.TutorialCommand.ViewDragZoom, m_lastZoomDif);
                     m_zoomStart = m_cam.CurrentZoom - difference;
@@ -556,7 +556,7 @@ public class PuzzleTouchControler : MonoBehaviour
                 SetActiveAction(Action.DragPiece, touch);
             }
 
-            if(!m_dragSound.IsPlaying && angle > 2f)
+            if(!m_dragSound.IsPlaying && Mathf.Abs(angle) > 2f)
             {
                 m_dragSound.Play();
             }
