@@ -89,6 +89,29 @@ public class PuzzleSceneTests : IDisposable
     }
 
     [Fact]
+    public void APunchTakesNewMeshesByTheirNames()
+    {
+        var punch = new GameObject("punch", typeof(PuzzlePunch)).GetComponent<PuzzlePunch>();
+        var meshes = new GameObject("meshes");
+        for (int i = 0; i < 2; i++)
+        {
+            Transform piece = new GameObject("p", typeof(MeshFilter)).transform, model = new GameObject("m", typeof(MeshFilter)).transform;
+            piece.parent = punch.transform;
+            model.parent = meshes.transform;
+            model.localPosition = new Vector3(2 * i, 0, 0);
+            piece.GetComponent<MeshFilter>().sharedMesh = new Mesh { name = "piece" + i };
+            model.GetComponent<MeshFilter>().sharedMesh = new Mesh { name = "piece" + i };
+        }
+        punch.FillNodes();
+        punch.UpdateLinksAndMesh(meshes);
+        for (int i = 0; i < 2; i++)
+        {
+            Transform piece = punch.transform.GetChild(i), model = meshes.transform.GetChild(i);
+            Assert.Equal((model.GetComponent<MeshFilter>().sharedMesh, model.localPosition), (piece.GetComponent<MeshFilter>().sharedMesh, piece.localPosition));
+        }
+    }
+
+    [Fact]
     public void InGermanThePiecesLieAndFuseAsInEnglish()
     {
         Start();

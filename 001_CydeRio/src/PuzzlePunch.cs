@@ -68,14 +68,14 @@ public class PuzzlePunch : MonoBehaviour
 
     public void UpdateLinksAndMesh(GameObject meshRoot)
     {
-        // Meshes are matched by instance id, so replacements must come from the same mesh assets.
+        // Meshes are matched by name, so a replacement must carry the name of the mesh it replaces.
         Dictionary<string, MeshFilter> meshMap = new Dictionary<string, MeshFilter>();
 
         // Distroys the sharedMesh (Frees up memeory) if we dont disable auto mesh unloading 
 
         if (meshRoot != null) {
             foreach (MeshFilter mfROld in meshRoot.GetComponentsInChildren<MeshFilter>()) {
-                string iD = mfROld.sharedMesh.GetInstanceID().ToString();
+                string iD = mfROld.sharedMesh.name;
                 if (!meshMap.ContainsKey(iD)) {
                     meshMap.Add(iD, mfROld);
                 } else {
@@ -90,7 +90,7 @@ public class PuzzlePunch : MonoBehaviour
             MeshFilter otherMf = n.GetComponent<MeshFilter>();
             MeshFilter getMf = null;
             Mesh otherMesh = otherMf.sharedMesh;
-            string otherID = otherMesh.GetInstanceID().ToString();
+            string otherID = otherMesh.name;
             if (meshMap.TryGetValue(otherID, out getMf)) {
                 Debug.Log("Updated Mesh for " + n.name + " with mesh name " + otherMesh.name);
                 otherMf.sharedMesh = getMf.sharedMesh;
