@@ -18,6 +18,7 @@ public class PuzzleSnapToPunch : MonoBehaviour
     private bool m_snapModeEnabled = false;
     private bool m_checkStay = false;
     private float initialFrameCount;
+    private Coroutine m_worker;
 
     private List<int> m_locked = new List<int>();
     private List<PuzzlePiece> m_pieces = new List<PuzzlePiece>();
@@ -54,15 +55,11 @@ public class PuzzleSnapToPunch : MonoBehaviour
                 m_checkStay = value;
 
                 if(value)
-                    StartCoroutine(Worker());
+                    m_worker = StartCoroutine(Worker());
                 else
                 {
                     StopCoroutine("ToggleLockSolve");
-                    // StopCoroutine by name only stops coroutines started with the string
-                    // overload; Worker is started from the IEnumerator here, so this call does not
-                    // stop that loop, which instead ends when it sees m_snapModeEnabled false
-                    // after its next wait.
-                    StopCoroutine("Worker");
+                    StopCoroutine(m_worker);
                 }
             }
         }

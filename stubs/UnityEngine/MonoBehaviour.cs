@@ -29,6 +29,8 @@ namespace UnityEngine
 		// By name Unity stops only the coroutines started by name, and none are started so here.
 		public void StopCoroutine(string methodName) { }
 
+		public void StopCoroutine(Coroutine routine) => routine?.Stop();
+
 		public void StopAllCoroutines()
 		{
 			foreach (var c in Engine.coroutines.Where(c => c.m_owner == this).ToArray()) c.Stop();
