@@ -108,9 +108,9 @@ public class DragJoint : MonoBehaviour
 		pos -= q * m_rotationOffset;
 		Vector3 delta = pos - m_tragetTrans.position;
 		// Keeps a smoothed velocity of the steered point so UnBind can hand it to the body on
-		// release. The lerp factor is scaled by 60 over the fixed step, so at a 0.02 step a 0.05
-		// setting gives 150 and Lerp clamps it to 1.
-		m_velocity = Vector3.Lerp(m_velocity, delta * m_unBindVelocityScale / Time.fixedDeltaTime, m_unBindVelovityLerp * 60.0f / Time.fixedDeltaTime);
+		// release. The lerp factor is scaled by 60 times the frame time, so a 0.05 setting blends
+		// 5% a frame at 60 frames a second.
+		m_velocity = Vector3.Lerp(m_velocity, delta * m_unBindVelocityScale / Time.fixedDeltaTime, m_unBindVelovityLerp * 60.0f * Time.deltaTime);
 		if (m_targetBody == null) {
 			m_tragetTrans.position = pos;
 		} else {
