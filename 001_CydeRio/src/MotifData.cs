@@ -92,6 +92,6 @@ public class MotifData : ScriptableObject
 	public void Destroy()
 	{
 		Resources.UnloadAsset(this.m_motif);
-		Resources.UnloadAsset(this.m_material);
+		Destroy(this.m_material);
 	}
 }

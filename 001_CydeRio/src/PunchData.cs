@@ -132,6 +132,6 @@ public class PunchData : ScriptableObject
 	public void Destroy()
 	{
 		Resources.UnloadAsset(this.m_normal);
-		Resources.UnloadAsset(this.m_mesh);
+		this.m_mesh = null;
 	}
 }
