@@ -224,8 +224,7 @@ public class TableCamera : MonoBehaviour
     }
 
     /// <summary>
-    /// Turns two screen points into a pan; a ray that misses the table leaves that point at
-    /// (1,1,1), so a single miss gives a false delta.
+    /// Turns two screen points into a pan; a point whose ray misses the table gives no pan.
     /// </summary>
     public void Drag(Vector2 p0, Vector2 p1)
     {
@@ -234,16 +233,18 @@ public class TableCamera : MonoBehaviour
         RaycastHit hit;
         Ray ray;
         ray = m_cam.ScreenPointToRay(new Vector3(p0.x, p0.y));
-        if (Physics.Raycast(ray, out hit, 1000, PhysicsUtil.MaskTable))
+        if (!Physics.Raycast(ray, out hit, 1000, PhysicsUtil.MaskTable))
         {
-            wp1 = hit.point;
+            return;
         }
+        wp1 = hit.point;
 
         ray = m_cam.ScreenPointToRay(new Vector3(p1.x, p1.y));
-        if (Physics.Raycast(ray, out hit, 1000, PhysicsUtil.MaskTable))
+        if (!Physics.Raycast(ray, out hit, 1000, PhysicsUtil.MaskTable))
         {
-            wp2 = hit.point;
+            return;
         }
+        wp2 = hit.point;
 
         Vector3 cur = m_trans.position;
         Vector3 delta = wp2 - wp1;
