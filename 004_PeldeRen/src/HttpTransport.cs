@@ -98,7 +98,7 @@ namespace PeldeRen
                 // Each request opens its own connection, which is closed after the response.
                 client.KeepAlive = false;
                 client.ProtocolVersion = HttpVersion.Version11;
-                client.ContentType = "application/x-www-form-urlencoded; charset=UTF-8";
+                client.ContentType = "application/x-www-form-urlencoded; charset: UTF-8";
 
                 byte[] payload = Encoding.UTF8.GetBytes(requestString);
 
@@ -113,10 +113,9 @@ namespace PeldeRen
 
                 // The body must be fully written and the stream closed before GetResponse is
                 // called.
-                using (Stream stream = client.GetRequestStream())
-                {
-                    stream.Write(payload, 0, payload.Length);
-                }
+                Stream stream = client.GetRequestStream();
+                stream.Write(payload, 0, payload.Length);
+                stream.Close();
             }
             else if (requestMethod.Equals("GET", StringComparison.OrdinalIgnoreCase))
             {
@@ -132,7 +131,7 @@ namespace PeldeRen
                 client.Method = "GET";
                 client.KeepAlive = false;
                 client.ProtocolVersion = HttpVersion.Version11;
-                client.ContentType = "application/x-www-form-urlencoded; charset=UTF-8";
+                client.ContentType = "application/x-www-form-urlencoded; charset: UTF-8";
 
                 if (credentials != null)
                 {
@@ -154,15 +153,8 @@ namespace PeldeRen
             // Buffered into a seekable MemoryStream at position 0, so callers can rewind and parse
             // the body a second time.
             MemoryStream targetStream = new MemoryStream();
-            try
-            {
-                StreamHelper.copyStream(responseStream, targetStream);
-            }
-            finally
-            {
-                // Closing the response closes its stream and releases the connection, on a failed read too.
-                response.Close();
-            }
+            StreamHelper.copyStream(responseStream, targetStream);
+            responseStream.Close();
 
             return targetStream;
         }
