@@ -58,11 +58,11 @@ public class StartTests
         // asks before leaving.
         Click("MenuGame/PuzzleTools/Toggle", "MenuGame/PuzzleTools/Panel/JoinEdge", "MenuGame/PuzzleTools/Toggle");
         // The README's points: piece 8 turned a quarter by a tap and dragged to a free spot, piece 13 dragged beside it.
-        Type("down 0 1269 443", "up 0");
+        Type("down 0 1127 253", "up 0");
         EngineHost.RunSeconds(1);
-        Type("down 0 1269 443", "move 0 1400 700", "up 0");
+        Type("down 0 1127 253", "move 0 1400 700", "up 0");
         EngineHost.RunSeconds(1);
-        Type("down 0 758 786", "move 0 1494 700", "up 0");
+        Type("down 0 925 867", "move 0 1494 700", "up 0");
         EngineHost.RunSeconds(1);
         PuzzlePiece[] pieces = PuzzleScene.Pieces;
         Assert.NotNull(pieces[8].Junk);

@@ -142,8 +142,7 @@ public class PatterPointGenerator : MonoBehaviour
 	// Enumerator version
 	public IEnumerator<Vector2> GetPointEnumerator()
 	{
-		// Uses a fixed border of 10, ignoring any border computed from a pattern file.
-		int border			= 10;
+		int border			= m_border;
 		int startCellX		= UnityEngine.Random.Range(border, m_source.GridX - border);
 		int startCellY		= UnityEngine.Random.Range(border, m_source.GridY - border);
 		bool firstPoint		= true;
