@@ -211,13 +211,7 @@ public class PatterPointGenerator : MonoBehaviour
 	/// </summary>
 	private void ScramblePoints(List<Vector2> points)
 	{
-		for (int n = points.Count - 1; n > 0; n--)
-		{
-			int		k		= UnityEngine.Random.Range(0, n + 1);
-			Vector2	swap	= points[n];
-			points[n]	= points[k];
-			points[k]	= swap;
-		}
+		PuzzleGenerator.ScramblePieces(points);
 	}
 
 	private class SortByDist : IComparer<Vector2>

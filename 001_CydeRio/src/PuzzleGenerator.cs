@@ -243,10 +243,10 @@ public class PuzzleGenerator : MonoBehaviour {
 
 	} 
 
-	public static void ScramblePieces(List<PuzzlePiece> pieces){
+	public static void ScramblePieces<T>(List<T> pieces){
 		for(int n = pieces.Count - 1; n > 0; n--){
 			int k = UnityEngine.Random.Range(0,n + 1);
-			PuzzlePiece swap = pieces[n];
+			T swap = pieces[n];
 			pieces[n] = pieces[k];
 			pieces[k] = swap;
 		}
