@@ -9,7 +9,7 @@
 //   EngineHost.SetNone(Component c, string field)  a reference the builder's scene file sets to None: it gets no blank.
 //   EngineHost.LoadScene(string name)       loads a scene at once (the same steps).
 //   EngineHost.AssetProvider                Func<string path, Type type, Object>: asked by Resources.Load for what is not
-//       a file under the resources folder (PUZZLE_RESOURCES_DIR, default the nearest 001_CydeRio/Resources upward).
+//       a file under the resources folder (PUZZLE_RESOURCES_DIR, default the nearest CydeRio/Resources upward).
 //   EngineHost.CreatePrefab(string name)    a game object kept outside the scene (never active, never found, kept across
 //       scene loads) to build prefabs on; Object.Instantiate copies it into the scene. Prefabs are not filled with blanks.
 //   EngineHost.RunFrame() / RunFrames(int n) / RunSeconds(float seconds)

@@ -1,4 +1,4 @@
-// Part of the Unity engine stand-in: assets loaded by path from 001_CydeRio/Resources (or the host's asset provider).
+// Part of the Unity engine stand-in: assets loaded by path from CydeRio/Resources (or the host's asset provider).
 using System;
 using System.IO;
 using System.Linq;
@@ -45,7 +45,7 @@ namespace UnityEngine
 				if (!string.IsNullOrEmpty(env)) return s_root = env;
 				for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
 				{
-					var candidate = Path.Combine(dir.FullName, "001_CydeRio", "Resources");
+					var candidate = Path.Combine(dir.FullName, "CydeRio", "Resources");
 					if (Directory.Exists(candidate)) return s_root = candidate;
 				}
 				return s_root = "";
