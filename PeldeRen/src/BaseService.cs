@@ -80,13 +80,13 @@ namespace PeldeRen
         /// </summary>
         private UserBlockedException createUserBlockedException(ErrorMessage message)
         {
-            UserBlockedReason r = UserBlockedReason.DEACTIVATED;
-            AuthIdType a = AuthIdType.TEMP;
-            String s = "";
+            UserBlockedReason reason = UserBlockedReason.DEACTIVATED;
+            AuthIdType authIdType = AuthIdType.TEMP;
+            String authId = "";
 
             bool haveReason = false;
-            bool haveA = false;
-            bool haveS = false;
+            bool haveAuthIdType = false;
+            bool haveAuthId = false;
 
             // Keys are compared case-sensitively; if a key repeats, its last value wins. data is
             // optional and null when the error carried none.
@@ -97,22 +97,22 @@ namespace PeldeRen
                 {
                     // Parsing ignores letter case; a name that is not a member of the enum counts as
                     // missing.
-                    haveReason = Enum.TryParse(pair.value, true, out r);
+                    haveReason = Enum.TryParse(pair.value, true, out reason);
                 }
                 else if (pair.key.Equals("authIdType"))
                 {
-                    haveA = Enum.TryParse(pair.value, true, out a);
+                    haveAuthIdType = Enum.TryParse(pair.value, true, out authIdType);
                 }
                 else if (pair.key.Equals("authId"))
                 {
-                    s = pair.value;
-                    haveS = true;
+                    authId = pair.value;
+                    haveAuthId = true;
                 }
             }
 
-            if (haveReason && haveA && haveS)
+            if (haveReason && haveAuthIdType && haveAuthId)
             {
-                return new UserBlockedException(message.message, r, a, s);
+                return new UserBlockedException(message.message, reason, authIdType, authId);
             }
 
             // You know it was wrong somehow, but we have not enough data to give you our top class exception.
