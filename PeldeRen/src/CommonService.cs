@@ -31,7 +31,7 @@ namespace PeldeRen
         public CommonService(String hostname, int port, ClientDeviceType clientDevice, ClientVersion clientVersion)
         {
             this.serializer = new SerializerImpl();
-            this.transport = new HttpTransport(hostname, port, true, AcceptAllCertificates);
+            this.transport = new HttpTransport(hostname, port, true, AcceptValidCertificates);
 
             this.clientDevice = clientDevice;
             this.clientVersion = clientVersion;

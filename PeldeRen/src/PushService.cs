@@ -34,7 +34,7 @@ namespace PeldeRen
             this.serializer = new SerializerImpl();
             // Always HTTPS. Constructing any service replaces the process-wide certificate
             // callback.
-            this.transport = new HttpTransport(hostname, port, true, AcceptAllCertificates);
+            this.transport = new HttpTransport(hostname, port, true, AcceptValidCertificates);
 
             this.clientDevice = clientDevice;
             this.clientVersion = clientVersion;
