@@ -50,10 +50,10 @@ namespace PeldeRen
 
         public string serializeToBase64(Object input)
         {
-            MemoryStream s = serializeToStream(input);
+            MemoryStream stream = serializeToStream(input);
             // ToArray copies the whole buffer regardless of the stream position.
-            string retVal = Convert.ToBase64String(s.ToArray());
-            s.Close();
+            string retVal = Convert.ToBase64String(stream.ToArray());
+            stream.Close();
             return retVal;
         }
 
@@ -81,8 +81,8 @@ namespace PeldeRen
             {
                 T res = new T();
                 // Malformed base64 throws FormatException, which is not translated.
-                byte[] c = Convert.FromBase64String(serialized);
-                Stream stream = new MemoryStream(c);
+                byte[] bytes = Convert.FromBase64String(serialized);
+                Stream stream = new MemoryStream(bytes);
                 protoSerializer.Deserialize(stream, res, typeof(T));
                 return res;
             }
