@@ -165,12 +165,12 @@ namespace PeldeRen
         /// </summary>
         private void addCredentials(HttpWebRequest request, Object credentials)
         {
-            UserCredentials c = credentials as UserCredentials;
-            if (c != null)
+            UserCredentials userCredentials = credentials as UserCredentials;
+            if (userCredentials != null)
             {
-                request.Headers.Add("authId", c.AuthId);
-                request.Headers.Add("authIdType", c.AuthIdType.ToString());
-                request.Headers.Add("accessToken", c.AccessToken);
+                request.Headers.Add("authId", userCredentials.AuthId);
+                request.Headers.Add("authIdType", userCredentials.AuthIdType.ToString());
+                request.Headers.Add("accessToken", userCredentials.AccessToken);
             }
         }
 
