@@ -62,15 +62,13 @@ namespace ProtoDataModel
 		/// </summary>
 		private string VectorToString(float[] vec) {
 			string str = string.Empty;
-			float f;
 			bool first = true;
 			foreach (var item in vec)
 			{
-			    f = item;
 				if (!first) {
 					str += ",";
 				}
-				str += f.ToString();
+				str += item.ToString();
 				first = false;	
 			}
 			return str;
