@@ -152,8 +152,7 @@ namespace ProtoDataModel {
 
         public override string ToString()
         {
-            var s = $"PuzzleSessionInteractions [ DropBarPiece={DropBarPiece} DropBarChunk={DropBarChunk} DropBarPieceGroup={DropBarPieceGroup} DropBarMaxWidth={DropBarMaxWidth} ToolSolvePiecesRotation={ToolSolvePiecesRotation} ToolSolveBorderPieces={ToolSolveBorderPieces} ToolMoveInnerPiecesToDropBar={ToolMoveInnerPiecesToDropBar} ToolPlacePreviewOnTable={ToolPlacePreviewOnTable} ToolSnapToPreview={ToolSnapToPreview} ToolSnapToPreviewUsed={ToolSnapToPreviewUsed}]";
-            return s;
+            return $"PuzzleSessionInteractions [ DropBarPiece={DropBarPiece} DropBarChunk={DropBarChunk} DropBarPieceGroup={DropBarPieceGroup} DropBarMaxWidth={DropBarMaxWidth} ToolSolvePiecesRotation={ToolSolvePiecesRotation} ToolSolveBorderPieces={ToolSolveBorderPieces} ToolMoveInnerPiecesToDropBar={ToolMoveInnerPiecesToDropBar} ToolPlacePreviewOnTable={ToolPlacePreviewOnTable} ToolSnapToPreview={ToolSnapToPreview} ToolSnapToPreviewUsed={ToolSnapToPreviewUsed}]";
         }
     }
 }
