@@ -218,15 +218,15 @@ namespace CydeRio
             // Yes/No rows gives 40 + 190 + 190 = 420.
             float buttonHeight = 40.0f;
             // if one button
-            Boolean haveSecondButton = _currentMessageViewData.MessageStyle.IsEqualToOneOfThose(MessageStyle.OK, MessageStyle.AskForGameNetworkLogin, MessageStyle.RateGame, MessageStyle.CheckAgain, MessageStyle.UpdateApp);
+            Boolean haveOKButton = _currentMessageViewData.MessageStyle.IsEqualToOneOfThose(MessageStyle.OK, MessageStyle.AskForGameNetworkLogin, MessageStyle.RateGame, MessageStyle.CheckAgain, MessageStyle.UpdateApp);
 
             // if two buttons
             Boolean haveTwoButtons = _currentMessageViewData.MessageStyle.IsEqualToOneOfThose(MessageStyle.YesNo, MessageStyle.DeleteAbort, MessageStyle.AskForGameNetworkLogin, MessageStyle.AskToOpenInAppPurchaseView, MessageStyle.RateGame,
                                                                                               MessageStyle.PushNotificationMessageLink);
 
-            // Despite its name this flag means the OK button is shown; AskForGameNetworkLogin and
+            // This flag means the OK button is shown; AskForGameNetworkLogin and
             // RateGame set both flags and get three buttons in two rows.
-            if (haveSecondButton)
+            if (haveOKButton)
             {
                 buttonHeight += 190.0f;
             }
@@ -271,7 +271,7 @@ namespace CydeRio
             _buttonNo.SetAnchoredPosition(rightButtonPositionX, buttonPositionY);
 
             // hide or show buttons
-            _buttonOK.gameObject.SetActive(haveSecondButton);
+            _buttonOK.gameObject.SetActive(haveOKButton);
             _buttonYes.gameObject.SetActive(haveTwoButtons);
             _buttonNo.gameObject.SetActive(haveTwoButtons);
 
