@@ -134,10 +134,10 @@ namespace CydeRio
             // Reposition and resize of MainMenu areas
             var tutorialsPositionX = innerContainerWidth - innerTutorialsWidth;
             // Tutorials take the height left over above My puzzles and the space between areas.
-            var tutorialPositionY = innerContainerHeight - spaceBetweenAreas - defaultMenuInnerHeight;
+            var tutorialsHeight = innerContainerHeight - spaceBetweenAreas - defaultMenuInnerHeight;
 
             SetPosition (_tutorials, tutorialsPositionX, 0);
-            SetSize (_tutorials, innerTutorialsWidth, tutorialPositionY);
+            SetSize (_tutorials, innerTutorialsWidth, tutorialsHeight);
             ConfigureGrid (_tutorials, viewRowNumberTutorials, thumbnailSizeInPx);
 
             // Update tutorials horizontal spacing
