@@ -157,9 +157,9 @@ namespace CydeRio
 		    // Set shop minimized layout
             MainMenu.Instance.ShopView.SetInitialLayout (0.0f, -shopPositionY, innerNewsWidth, buttonsAreaHeight, spotlightSpaceInPx, buttonsAreaSpaceBigSpace, 5, viewRowNumberNews);
 		    // Set shop full screen layout
-            var maximumMainMenuColumn = viewRowNumberMyPuzzles + viewRowNumberTutorials;
-            var maximumMainMenuRow = 5 + viewColumnNumber;
-            MainMenu.Instance.ShopView.SetMaximizedLayout (maximumMainMenuColumn, maximumMainMenuRow, innerContainerWidth, innerContainerHeight, buttonsAreaSpaceBigSpace + 100);
+            var maximumMainMenuRow = viewRowNumberMyPuzzles + viewRowNumberTutorials;
+            var maximumMainMenuColumn = 5 + viewColumnNumber;
+            MainMenu.Instance.ShopView.SetMaximizedLayout (maximumMainMenuRow, maximumMainMenuColumn, innerContainerWidth, innerContainerHeight, buttonsAreaSpaceBigSpace + 100);
             MainMenu.Instance.ShopView.InitializeThumbnails (true);
             ConfigureGrid (_shop, viewRowNumberNews, thumbnailSizeInPx);
             
@@ -168,7 +168,7 @@ namespace CydeRio
 		    // Set myPuzzles minimized layout
             MainMenu.Instance.MyPuzzlesView.SetInitialLayout (tutorialsPositionX, -_tutorials.sizeDelta.y - spaceBetweenAreas, myPuzzlesInnerWidth, myPuzzlesInnerHeight, spotlightSpaceInPx, buttonsAreaSpaceBigSpace, viewColumnNumber, viewRowNumberMyPuzzles);
 		    // Set myPuzzles full screen layout
-            MainMenu.Instance.MyPuzzlesView.SetMaximizedLayout (maximumMainMenuColumn, maximumMainMenuRow, innerContainerWidth, innerContainerHeight, buttonsAreaSpaceBigSpace + 100);
+            MainMenu.Instance.MyPuzzlesView.SetMaximizedLayout (maximumMainMenuRow, maximumMainMenuColumn, innerContainerWidth, innerContainerHeight, buttonsAreaSpaceBigSpace + 100);
             MainMenu.Instance.MyPuzzlesView.InitializeThumbnails (true);
             ConfigureGrid (_myPuzzles, viewRowNumberMyPuzzles, thumbnailSizeInPx);
 
