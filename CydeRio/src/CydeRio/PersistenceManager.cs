@@ -585,8 +585,7 @@ namespace  CydeRio
     {
         if (!string.IsNullOrEmpty(base64))
         {
-            T obj = _serializer.deserializeFromBase64<T>(base64);
-            return obj;
+            return _serializer.deserializeFromBase64<T>(base64);
         }
         // An empty or missing stored string gives default(T), which is null for class types.
         return default(T);
@@ -619,8 +618,7 @@ namespace  CydeRio
             string base64 = File.ReadAllText(path, Encoding.UTF8);
             if (!string.IsNullOrEmpty(base64))
             {
-                T obj = _serializer.deserializeFromBase64<T>(base64);
-                return obj;
+                return _serializer.deserializeFromBase64<T>(base64);
             }
         }
 
