@@ -1149,9 +1149,9 @@ namespace  CydeRio
 
         // Pinned puzzles are taken out of the main list so they are not shown twice. List.Remove
         // drops only the first equal entry.
-        foreach (PuzzleMessage t in recentPuzzles)
+        foreach (PuzzleMessage recentPuzzle in recentPuzzles)
         {
-            validPuzzles.Remove(t);
+            validPuzzles.Remove(recentPuzzle);
         }
 
         // For purchased puzzles the stored order is reversed. This reversed order is the final
@@ -1193,14 +1193,14 @@ namespace  CydeRio
 
     void PrintPuzzles(string prefix, List<PuzzleMessage> list)
     {
-        string tmp = "List<PuzzleMessage> = [";
+        string listText = "List<PuzzleMessage> = [";
         foreach (PuzzleMessage puzzleMessage in list)
         {
-            tmp += puzzleMessage.id;
-            tmp += " ";
+            listText += puzzleMessage.id;
+            listText += " ";
         }
-        tmp += "]";
-        Debug.Log(prefix + tmp);
+        listText += "]";
+        Debug.Log(prefix + listText);
     }
 
     List<PuzzleMessage> SortPuzzlesBySaveGameTimeStamp(List<PuzzleMessage> input)
