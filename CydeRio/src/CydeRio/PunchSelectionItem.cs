@@ -94,7 +94,7 @@ namespace CydeRio
 			LeanTween.cancel(gameObject);
 			if (animated)
 			{
-				LTDescr tween = LeanTween.value(gameObject, _layoutElement.preferredHeight, (float)_preferredHeightTweenTarget, 0.3f).setOnUpdate(delegate(float height)
+				LTDescr tween = LeanTween.value(gameObject, _layoutElement.preferredHeight, _preferredHeightTweenTarget, 0.3f).setOnUpdate(delegate(float height)
 				{
 					UpdatePreferredHeight(height);
 				});
@@ -109,7 +109,7 @@ namespace CydeRio
 			}
 			else
 			{
-				UpdatePreferredHeight((float)_preferredHeightTweenTarget);
+				UpdatePreferredHeight(_preferredHeightTweenTarget);
 				bool isHidden = _preferredHeightTweenTarget == 0;
 				if (isHidden)
 				{

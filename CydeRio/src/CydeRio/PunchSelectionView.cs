@@ -191,7 +191,7 @@ namespace CydeRio
 					float bottom = 90f;
 					// Each step down the list moves the bounds by 4, e.g. index 3 gives top 156
 					// and bottom 102.
-					float offset = (float)(index * 4);
+					float offset = index * 4;
 					top -= offset;
 					bottom += offset;
 					if (animated)
