@@ -139,9 +139,7 @@ namespace CydeRio
 					button.transition = Selectable.Transition.Animation;
 					button.onClick.AddListener(()=>{
 						Application.OpenURL(viewItem.Link);
-						string url = viewItem.Link;
-						string puzzleTrackingID = puzzleContainer.TrackingID;
-						AnalyticsManager.LogEvent("Opened external Link","URL",url,"Puzzle",puzzleTrackingID);
+						AnalyticsManager.LogEvent("Opened external Link","URL",viewItem.Link,"Puzzle",puzzleContainer.TrackingID);
 					});
 				}
 			}

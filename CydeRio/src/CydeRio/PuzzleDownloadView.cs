@@ -146,8 +146,7 @@ namespace CydeRio
             float downloadProgress = percent / 100f;
             float newPercentValue = _downloadCount;
             newPercentValue += downloadProgress;
-            float downloadSum = _downloadImages;
-            float progress = newPercentValue / downloadSum;
+            float progress = newPercentValue / _downloadImages;
 
             _loadingBarImage.SetSizeDeltaWidth(700f * progress);
         }
