@@ -144,13 +144,13 @@ public class InternationalizationManager : MonoBehaviour
         
         // Column 1 holds the key and translations start at column 3; columns 0 and 2 are never
         // read.
-        int keyRow = 1;
-        int translationRow = 3;
+        int keyColumn = 1;
+        int firstTranslationColumn = 3;
 
         const char c_splitter = '\t'; // tab-separated
 
         string[] headerCells = lines[0].Split(c_splitter);
-        for (int i = translationRow; i < headerCells.Length; i++)
+        for (int i = firstTranslationColumn; i < headerCells.Length; i++)
         {
             var language = headerCells[i];
             // A trailing "\r" from Windows line endings would otherwise become an empty language
@@ -169,11 +169,11 @@ public class InternationalizationManager : MonoBehaviour
             string line = lines[j];
             string[] cells = line.Split(c_splitter);
 
-            for (int i = translationRow; i < cells.Length; i++)
+            for (int i = firstTranslationColumn; i < cells.Length; i++)
             {
                 // A row with fewer than two cells throws here, as does a row longer than the
                 // header at the lookup below.
-                string key = cells[keyRow];
+                string key = cells[keyColumn];
                 
                 if (string.IsNullOrEmpty(key))
                 {
