@@ -87,9 +87,9 @@ public class MenuManager
 
 	private void FinishChangeMenu()
 	{
-		Menu tmp = GetMenu(nextMenu);
+		Menu menu = GetMenu(nextMenu);
 		activeMenu = nextMenu;
-		m_activeMenuObject = tmp;
+		m_activeMenuObject = menu;
 		m_activeMenuObject.Show();
 		nextMenu = String.Empty;
 		
