@@ -165,9 +165,9 @@ public class MenuScore : MonoBehaviour
         animationConfigAchievedStars = result.stars;
         animationConfigPreviousStars = previousStars;
 
-        Track tracker = MetricService.Instance.Tracker.GetTrack(MetricService.LEADERBOARD_STARS);
+        Track track = MetricService.Instance.Tracker.GetTrack(MetricService.LEADERBOARD_STARS);
         int totalStarsAmount = CydeRio.PuzzleRatingManager.Instance.GetTotalAmountOfStars();
-        tracker.TrackValue(totalStarsAmount);
+        track.TrackValue(totalStarsAmount);
 
         // Only the first two thresholds are used: the times for two and three stars.
         int[] thresholds = CydeRio.PuzzleRatingManager.GetStarRatingThresholdForPunch(selectedPunch);
@@ -218,10 +218,10 @@ public class MenuScore : MonoBehaviour
         m_labTimeMsec.text = timeMsecString;
         m_labPieces.text = pieces;
 
-        bool isBetterStarRating = result.improvedTime;
-        m_labIsRecord.enabled = isBetterStarRating;
+        bool isNewBestTime = result.improvedTime;
+        m_labIsRecord.enabled = isNewBestTime;
         // Both labels follow improvedTime; usedHelp only chooses which text the help label shows.
-        m_labUsedHelp.enabled = isBetterStarRating;
+        m_labUsedHelp.enabled = isNewBestTime;
 
         if (usedHelp == true)
         {
