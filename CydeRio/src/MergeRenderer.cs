@@ -47,7 +47,7 @@ public class MergeRenderer : MonoBehaviour
         // up under its own transform.
         Matrix4x4 baseMatrix = this.transform.worldToLocalMatrix;
 
-        int vertexBuffer = 0;
+        int vertexCount = 0;
 
         foreach (MeshFilter filter in GetComponentsInChildren<MeshFilter>())
         {
@@ -56,11 +56,11 @@ public class MergeRenderer : MonoBehaviour
                 CombineInstance instance = new CombineInstance();
                 Renderer renderer = filter.GetComponent<Renderer>();
 
-                vertexBuffer += filter.sharedMesh.vertexCount;
+                vertexCount += filter.sharedMesh.vertexCount;
 
                 // Keeps the 16-bit index limit of 65535 vertices; children past it keep their own
                 // renderers enabled.
-                if (vertexBuffer <= 65535)
+                if (vertexCount <= 65535)
                 {
                     instance.mesh = filter.sharedMesh;
 
