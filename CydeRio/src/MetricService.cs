@@ -58,8 +58,7 @@ public class MetricService
                 // left as it is. If several rows match, the last one wins.
                 if (!string.IsNullOrEmpty(score.playerId) && score.playerId.Equals(GameNetworkManager.GetUserID()))
                 {
-                    long? scoreValuelong = score.value;
-                    UpdateTracker(scoreValuelong);
+                    UpdateTracker(score.value);
                 }
             }
 
