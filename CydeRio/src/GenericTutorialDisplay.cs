@@ -294,14 +294,14 @@ public class GenericTutorialDisplay : MonoBehaviour, ITutorialDisplay
         text = text.Replace(checkB, sep + checkB);
         string[] seperator = new string[] { sep };
         string[] parts = text.Split(seperator, System.StringSplitOptions.RemoveEmptyEntries);
-        int num = 0;
+        int partIndex = 0;
         ButtonContainer[] containers = _buttonContainers;
         int count = containers.Length;
         for (int i = 0; i < count; ++i)
         {
             ButtonContainer container = containers[i];
-            string s = (num < parts.Length) ? parts[num].Trim() : null;
-            ++num;
+            string s = (partIndex < parts.Length) ? parts[partIndex].Trim() : null;
+            ++partIndex;
             if (s == null)
             {
                 container.gameObject.SetActive(false);
@@ -410,9 +410,9 @@ public class GenericTutorialDisplay : MonoBehaviour, ITutorialDisplay
         GameObject go = new GameObject();
         go.layer = LayerMask.NameToLayer("GUI");
         Transform t = go.transform;
-        UISprite text = go.AddComponent<UISprite>();
+        UISprite symbolSprite = go.AddComponent<UISprite>();
         go.name = "Symbol:" + sprite;
-        text.pivot = UIWidget.Pivot.Top;
+        symbolSprite.pivot = UIWidget.Pivot.Top;
 
         t.parent = m_symbolRoot;
         Vector3 pos = Vector3.zero;
@@ -421,11 +421,11 @@ public class GenericTutorialDisplay : MonoBehaviour, ITutorialDisplay
         t.localPosition = pos;
         t.localEulerAngles = Vector3.zero;
         // Uses the atlas of element 0, so m_elements must not be empty.
-        text.atlas = m_elements[0].atlas;
-        text.spriteName = sprite;
-        text.MakePixelPerfect();
-        text.type = UISprite.Type.Sliced;
-        m_symbolSprites.Add(text);
+        symbolSprite.atlas = m_elements[0].atlas;
+        symbolSprite.spriteName = sprite;
+        symbolSprite.MakePixelPerfect();
+        symbolSprite.type = UISprite.Type.Sliced;
+        m_symbolSprites.Add(symbolSprite);
     }
 
     private void ClearSymbols()
