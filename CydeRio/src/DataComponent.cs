@@ -31,15 +31,15 @@ public class DataComponent : MonoBehaviour
 
 	private void LoadFile()
 	{
-		UnityEngine.Object @object = Resources.Load(this.m_dataPath);
+		UnityEngine.Object asset = Resources.Load(this.m_dataPath);
 
-		if(@object == null)
+		if(asset == null)
 		{
 			Debug.LogError("Data File not found " + this.m_dataPath);
 			return;
 		}
 
-		TextAsset textAsset = @object as TextAsset;
+		TextAsset textAsset = asset as TextAsset;
 
 		if(textAsset == null)
 		{
@@ -72,8 +72,7 @@ public class DataComponent : MonoBehaviour
 					this.m_tables.Add(tableData.Ident, tableData);
 					break;
 				case "balancing":
-					Balancing item = new Balancing(entry);
-					this.m_balancing.Add(item);
+					this.m_balancing.Add(new Balancing(entry));
 					break;
 			}
 		}
