@@ -48,12 +48,12 @@ public class GarrozaPermissionRequester : MonoBehaviour
     private static void Initialize ()
     {
         if (_instance == null) {
-            var obj = new GameObject ();
-            obj.name = GAMEOBJECT_NAME;
+            var go = new GameObject ();
+            go.name = GAMEOBJECT_NAME;
             // Kept across scene loads so that a permission result arriving after a scene change
             // still has a receiver.
-            DontDestroyOnLoad (obj);
-            _instance = obj.AddComponent<GarrozaPermissionRequester> ();
+            DontDestroyOnLoad (go);
+            _instance = go.AddComponent<GarrozaPermissionRequester> ();
         }
 
         _androidPermissionRequester = new AndroidJavaClass ("com.solbevan.fenvitia.GarrozaPermissionRequester");
