@@ -382,7 +382,7 @@ namespace RenmeRia {
 				// and sessionLength is non-negative. At the threshold a popup is scheduled after
 				// sessionLength seconds, truncated by the int cast, e.g. 2.9 becomes 2.
 				if( appStartsThreshold != null && appStartPopupDelay != null && appStartPopupDelay >= 0 ) {
-					int appStartsAmount = (int) GetPlayerPrefsInteger( 0, new string[]{"usage","usageEvents", "appStarts" } );
+					int appStartsAmount = GetPlayerPrefsInteger( 0, new string[]{"usage","usageEvents", "appStarts" } );
 					appStartsAmount++;
 					SetPlayerPrefsInteger(appStartsAmount, new string[]{"usage","usageEvents", "appStarts" } );
 					RDDataManager.Log("RegisterAppStart: NotifyAboutAppStart() appStarts=" + appStartsAmount + " appStartsThreshold= " + appStartsThreshold + " sessionLength=" + appStartPopupDelay );
@@ -442,7 +442,7 @@ namespace RenmeRia {
 			
 			float result = -1;
 			if( PlayerPrefs.HasKey( key )) {
-			    result = (float) PlayerPrefs.GetFloat( key );
+			    result = PlayerPrefs.GetFloat( key );
 			}
 			return result;
 		}

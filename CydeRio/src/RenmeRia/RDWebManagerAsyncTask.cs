@@ -101,7 +101,7 @@ namespace RenmeRia {
 				RDDataManager.Log( "RDWebManagerAsyncTask.ShowPopupWithDelay("+ seconds+")");
 				isPopupScheduled = true;
 		    	// Invoke finds the method by its name string, so ShowPopup must keep that name.
-		    	Invoke("ShowPopup", (float) seconds);
+		    	Invoke("ShowPopup", seconds);
 			} else {
 				RDDataManager.Log( "RDWebManagerAsyncTask.ShowPopupWithDelay(x) is IGNORED because popup is ALREADY SCHEDULED");
 			}
