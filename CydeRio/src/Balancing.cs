@@ -81,11 +81,11 @@ public class Balancing
 		}
 
 		Balancing.currentConfig = cfg;
-		Object[] array = Object.FindObjectsOfType(typeof(Transform));
+		Object[] transforms = Object.FindObjectsOfType(typeof(Transform));
 
-		for(int i = 0; i < array.Length; i++)
+		for(int i = 0; i < transforms.Length; i++)
 		{
-			Transform transform = (Transform)array[i];
+			Transform transform = (Transform)transforms[i];
 
 			if(transform.parent == null)
 			{
