@@ -43,8 +43,7 @@ namespace CydeRio
 		/// </summary>
 		public void OnApplicationPause(bool pause)
 		{
-			bool flag = !pause;
-			if (flag)
+			if (!pause)
 			{
 				CydeRio.MainMenu.Instance.OnMainMenuStarted(false);
 			}

@@ -111,8 +111,7 @@ namespace CydeRio
       get
       {
         // Uses physical height in inches, not pixels: anything under 3 inches counts as a phone.
-        bool result = (HardwareHelper.DisplayHeightInInch < 3f);
-        return result;
+        return (HardwareHelper.DisplayHeightInInch < 3f);
       }
     }
 
