@@ -16,10 +16,10 @@ namespace CydeRio
 		{
 			AudioEventConfig audioEventConfig = new AudioEventConfig();
 			audioEventConfig.Loop = node["loop"].AsBool;
-			JSONNode jSONNode = node["clips"];
-			if (jSONNode != null)
+			JSONNode clips = node["clips"];
+			if (clips != null)
 			{
-				foreach (JSONNode item in jSONNode.AsArray)
+				foreach (JSONNode item in clips.AsArray)
 				{
 					audioEventConfig.Clips.Add(item.Value);
 				}

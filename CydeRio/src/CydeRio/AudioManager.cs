@@ -26,18 +26,18 @@ namespace CydeRio
 		/// </summary>
 		public static bool ToggleMusic()
 		{
-			bool flag = AudioPlayer.MuteMusic;
-			AudioPlayer.MuteMusic = !flag;
-			PersistenceManager.Instance.IsMusicOn = flag;
-			return flag;
+			bool wasMuted = AudioPlayer.MuteMusic;
+			AudioPlayer.MuteMusic = !wasMuted;
+			PersistenceManager.Instance.IsMusicOn = wasMuted;
+			return wasMuted;
 		}
 
 		public static bool ToggleSoundEffects()
 		{
-			bool flag = AudioPlayer.MuteSounds;
-			AudioPlayer.MuteSounds = !flag;
-			PersistenceManager.Instance.IsSoundEffectsOn = flag;
-			return flag;
+			bool wasMuted = AudioPlayer.MuteSounds;
+			AudioPlayer.MuteSounds = !wasMuted;
+			PersistenceManager.Instance.IsSoundEffectsOn = wasMuted;
+			return wasMuted;
 		}
 
 		private static void LoadSoundConfig()
@@ -47,14 +47,14 @@ namespace CydeRio
 			{
 				return;
 			}
-			JSONNode jSONNode = JSON.Parse(textAsset.text);
-			JSONArray asArray = jSONNode["eventConfig"].AsArray;
+			JSONNode root = JSON.Parse(textAsset.text);
+			JSONArray eventConfigs = root["eventConfig"].AsArray;
 			// Duplicate event names keep the last entry in the file.
-			foreach (JSONNode item in asArray)
+			foreach (JSONNode item in eventConfigs)
 			{
-				string value = item["name"].Value;
+				string eventName = item["name"].Value;
 				AudioEventConfig audioEventConfig = AudioEventConfig.ReadJSON(item);
-				_eventConfig[value] = audioEventConfig;
+				_eventConfig[eventName] = audioEventConfig;
 			}
 			Resources.UnloadAsset(textAsset);
 		}
