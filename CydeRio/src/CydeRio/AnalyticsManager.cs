@@ -83,7 +83,7 @@ namespace CydeRio
 
 		public static void LogInAppPurchase(StoreProductMessage iap)
 		{
-			string stringFromLocalizedStringMessages = PuzzleContainer.GetStringFromLocalizedStringMessages(iap.names, string.Empty, true);
+			string name = PuzzleContainer.GetStringFromLocalizedStringMessages(iap.names, string.Empty, true);
 			string coins = BackendMessageHelper.GetCoins(iap);
 			DateTime? firstAppStartDate = PersistenceManager.Instance.FirstAppStartDate;
 			// Without a recorded first start date no purchase event is sent at all, not even the
@@ -93,18 +93,18 @@ namespace CydeRio
 				TimeSpan timeSpan = DateTime.Now.Subtract(firstAppStartDate.Value);
 				// Truncating casts: 50 days 13 hours gives Hours 1213, Days 50, Months 1 (using
 				// 30-day months).
-				long num = (long)timeSpan.TotalHours;
-				long num2 = (long)timeSpan.TotalDays;
-				long num3 = num2 / 30;
-				string[] array = new string[12] { "ID", iap.appleProductId, "Coins", coins, "Name", stringFromLocalizedStringMessages, "Months", num3.ToString(), "Days", num2.ToString(), "Hours", num.ToString() };
+				long hours = (long)timeSpan.TotalHours;
+				long days = (long)timeSpan.TotalDays;
+				long months = days / 30;
+				string[] parameters = new string[12] { "ID", iap.appleProductId, "Coins", coins, "Name", name, "Months", months.ToString(), "Days", days.ToString(), "Hours", hours.ToString() };
 				float coinsAsInteger = BackendMessageHelper.GetCoinsAsInteger(iap, 0);
-				LogEventWithSum("Bought IAP", coinsAsInteger, array);
+				LogEventWithSum("Bought IAP", coinsAsInteger, parameters);
 				if (PersistenceManager.Instance.IsFirstInAppPurchase)
 				{
 					// The flag is cleared before sending so the first-purchase event is emitted at
 					// most once per persisted state.
 					PersistenceManager.Instance.IsFirstInAppPurchase = false;
-					LogEventWithSum("Bought first IAP", coinsAsInteger, array);
+					LogEventWithSum("Bought first IAP", coinsAsInteger, parameters);
 				}
 			}
 		}
@@ -218,8 +218,7 @@ namespace CydeRio
 		/// </summary>
 		public static void LogTutorialStep(int step)
 		{
-			string text = "Step " + step.ToString("00");
-			LogTutorialEvent(text);
+			LogTutorialEvent("Step " + step.ToString("00"));
 		}
 
 		public static void LogTutorialRestart(string tutorial)
