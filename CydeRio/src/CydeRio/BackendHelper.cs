@@ -13,18 +13,18 @@ namespace CydeRio
 		/// </summary>
 		public static void AnalyzeSpotlight(PromoItemMessage promoItem, List<PuzzleMessage> puzzles, out bool containsNewPuzzles, out bool badDeal, out bool offerAvailable)
 		{
-			int num = 0;
-			int num2 = 0;
+			int newPuzzleCount = 0;
+			int newPuzzlesPrice = 0;
 			foreach (PuzzleMessage puzzle in puzzles)
 			{
 				if (string.IsNullOrEmpty(puzzle.fullImage))
 				{
-					num++;
-					num2 += puzzle.price;
+					newPuzzleCount++;
+					newPuzzlesPrice += puzzle.price;
 				}
 			}
-			containsNewPuzzles = num > 0;
-			badDeal = promoItem.price > num2;
+			containsNewPuzzles = newPuzzleCount > 0;
+			badDeal = promoItem.price > newPuzzlesPrice;
 			offerAvailable = containsNewPuzzles && !badDeal;
 			// A price of int.MaxValue forces the offer to be available regardless of contents.
 			if (promoItem.price == int.MaxValue)
@@ -39,14 +39,14 @@ namespace CydeRio
 			// default colour.
 			if (colorString != null && colorString.Length == 7 && colorString.StartsWith("#"))
 			{
-				string text = colorString.Substring(1, 2);
-				string text2 = colorString.Substring(3, 2);
-				string text3 = colorString.Substring(5, 2);
+				string redHex = colorString.Substring(1, 2);
+				string greenHex = colorString.Substring(3, 2);
+				string blueHex = colorString.Substring(5, 2);
 				try
 				{
-					byte red = ConvertHex(text);
-					byte green = ConvertHex(text2);
-					byte blue = ConvertHex(text3);
+					byte red = ConvertHex(redHex);
+					byte green = ConvertHex(greenHex);
+					byte blue = ConvertHex(blueHex);
 					return ColorHelper.CreateColor(red, green, blue, 1f);
 				}
 				catch (System.FormatException)
@@ -57,12 +57,11 @@ namespace CydeRio
 			return defaultColor;
 		}
 
-		private static byte ConvertHex(string colorString)
+		private static byte ConvertHex(string hex)
 		{
 			// Parsed as a 16-bit value then narrowed; two hex digits always fit in a byte, e.g.
 			// "ff" gives 255.
-			short value = System.Convert.ToInt16(colorString, 16);
-			return (byte)value;
+			return (byte)System.Convert.ToInt16(hex, 16);
 		}
 	}
 }
