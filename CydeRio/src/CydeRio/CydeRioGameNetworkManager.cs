@@ -92,12 +92,12 @@ namespace CydeRio {
 			MainMenu.Instance.ReloadMainMenuContent ();
 
 			var newUserName = GameNetworkManager.GetUserName ();
-            string str = string.Format (InternationalizationManager.GetString ("message_game_center_user_changed"), newUserName);
+            string message = string.Format (InternationalizationManager.GetString ("message_game_center_user_changed"), newUserName);
             // The localized text names one service, which is replaced by the configured service
             // name.
-            str = str.Replace("Game Center", ConfigurationManager.GameServiceName);
+            message = message.Replace("Game Center", ConfigurationManager.GameServiceName);
 
-			MainMenu.Instance.MessageView.ShowInfo (str, null, MessageStyle.OK, SoundStyle.Default, null);
+			MainMenu.Instance.MessageView.ShowInfo (message, null, MessageStyle.OK, SoundStyle.Default, null);
 		}
 
         // Game times are kept in hundredths of a second; the platform expects thousandths of a second.

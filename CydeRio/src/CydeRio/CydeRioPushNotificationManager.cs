@@ -73,14 +73,14 @@ namespace CydeRio
 				return false;
 			}
 
-			string getString = InternationalizationManager.GetString("push_sign_up_request");
+			string question = InternationalizationManager.GetString("push_sign_up_request");
 
 			if(HardwareHelper.IsAndroid)
 			{
-				getString = InternationalizationManager.GetString("push_sign_up_request_android");
+				question = InternationalizationManager.GetString("push_sign_up_request_android");
 			}
 
-			MainMenu.Instance.MessageView.AskQuestion(MessageStyle.YesNo, getString, delegate
+			MainMenu.Instance.MessageView.AskQuestion(MessageStyle.YesNo, question, delegate
 			{
 				Activate();
 				AnalyticsManager.LogEvent("Asked for Push Notification", new string[]
@@ -175,9 +175,9 @@ namespace CydeRio
 				return;
 			}
 
-			float num = Time.time - registrationTime;
+			float waitedTime = Time.time - registrationTime;
 
-			if(num > 5f)
+			if(waitedTime > 5f)
 			{
 				waitingForRegistration = false;
 				MainMenu.Instance.LoadingIndicatorView.SetVisible(false);
@@ -278,11 +278,11 @@ namespace CydeRio
 			}
 
 			_lastPushMessage = text;
-			string getString = InternationalizationManager.GetString("push_message_header");
+			string header = InternationalizationManager.GetString("push_message_header");
 
 			if(string.IsNullOrEmpty(url))
 			{
-				MainMenu.Instance.MessageView.ShowInfo(text, null, MessageStyle.OK, SoundStyle.Default, getString);
+				MainMenu.Instance.MessageView.ShowInfo(text, null, MessageStyle.OK, SoundStyle.Default, header);
 			}
 			else
 			{
@@ -291,7 +291,7 @@ namespace CydeRio
 				MainMenu.Instance.MessageView.AskQuestion(MessageStyle.PushNotificationMessageLink, text, delegate
 				{
 					Application.OpenURL(url);
-				}, null, null, SoundStyle.Default, getString);
+				}, null, null, SoundStyle.Default, header);
 			}
 			MainMenu.Instance.UpdateCombinedData(5L);
 		}
