@@ -328,13 +328,13 @@ namespace CydeRio
         public void Show(ThumbnailItemView thumbnail, PuzzleContainer puzzleContainer, TutorialCommand command)
         {
             _thumbnail = thumbnail;
-            var t = _thumbnail.transform;
+            var thumbnailTransform = _thumbnail.transform;
             // Input stays blocked until the open animation in ShowBoxAnimation completes.
             InteractionSpacer.Block = true;
             MainMenu.Instance.BlurredCachedCamera.EnableBlur();
             // The thumbnail position is where the box starts its fly-in animation and where Close
             // sends it back.
-            _destinationPosition = t.position;
+            _destinationPosition = thumbnailTransform.position;
             Show(puzzleContainer, true, "Click", command);
         }
 
@@ -693,8 +693,7 @@ namespace CydeRio
                     percent =>
                     {
                         // Progress starts at 0.05; for example 50 percent gives 0.55.
-                        var thresholdA = 0.05f + percent / 100f;
-                        SetProgress(thresholdA);
+                        SetProgress(0.05f + percent / 100f);
                     },
                     (error, puzzleContainer, texture) =>
                     {
@@ -755,7 +754,7 @@ namespace CydeRio
 
             // These textures are captured now so the load callback can release them after the
             // scene changes.
-            var renderTextures = MainMenu.Instance.BlurredCachedCamera.CachedTexture;
+            var renderTexture = MainMenu.Instance.BlurredCachedCamera.CachedTexture;
             var previewTexture = MotifImage.texture;
 
             TexturePoolManager.Instance.Purge();
@@ -764,9 +763,9 @@ namespace CydeRio
 
             SceneLoader.LoadScene(NextScene.Puzzle, () =>
             {
-                if (renderTextures != null)
+                if (renderTexture != null)
                 {
-                    RenderTexture.ReleaseTemporary(renderTextures);
+                    RenderTexture.ReleaseTemporary(renderTexture);
                 }
 
                 if (previewTexture != null)
@@ -778,12 +777,12 @@ namespace CydeRio
             });
         }
 
-        public void SetProgress(float a)
+        public void SetProgress(float progress)
         {
             // The two thresholds sit 0.005 apart around the value; for example 0.5 gives 0.495 and
             // 0.505.
-            MotifImage.material.SetFloat("_ThresholdA", a - 0.005f);
-            MotifImage.material.SetFloat("_ThresholdB", a + 0.005f);
+            MotifImage.material.SetFloat("_ThresholdA", progress - 0.005f);
+            MotifImage.material.SetFloat("_ThresholdB", progress + 0.005f);
         }
 
         private void OnTappedCloseButton()
