@@ -384,9 +384,9 @@ namespace CydeRio
                             SetAnchorPositionToTopMiddle(topMessageRedImage.rectTransform, -40, 0);
                             topMessageRedImage.rectTransform.localRotation = Quaternion.Euler(0, 0, 5);
 
-                            Text v = UIHelper.CreateText(topMessageRedImage, "TopMessage", 36);
-                            v.text = topMessage;
-                            v.rectTransform.sizeDelta = topMessageRedImage.rectTransform.sizeDelta;
+                            Text topMessageText = UIHelper.CreateText(topMessageRedImage, "TopMessage", 36);
+                            topMessageText.text = topMessage;
+                            topMessageText.rectTransform.sizeDelta = topMessageRedImage.rectTransform.sizeDelta;
                         }
                     }
 
