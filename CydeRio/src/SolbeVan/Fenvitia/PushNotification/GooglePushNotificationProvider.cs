@@ -64,9 +64,9 @@ namespace SolbeVan.Fenvitia.PushNotification
         {
             // Hands back the pending error once and clears it, so a second call returns null until
             // another registration failure arrives.
-            string tmp = _registrationError;
+            string error = _registrationError;
             _registrationError = null;
-            return tmp;
+            return error;
         }
 
         public override string GetDeviceToken()
