@@ -31,10 +31,10 @@ namespace SolbeVan.Fenvitia.Helpa.Helpers
 		}
 		public static void EnableRenderer<T>(GameObject go, bool enabled) where T : Renderer
 		{
-			Renderer behaviour = go.GetComponent<T>();
-			if(behaviour != null)
+			Renderer renderer = go.GetComponent<T>();
+			if(renderer != null)
 			{
-				behaviour.enabled = enabled;
+				renderer.enabled = enabled;
 			}
 		}
 		public static T GetInactiveComponentInChildren<T>(GameObject gameObject) where T : Component
