@@ -95,8 +95,7 @@ namespace SolbeVan.Fenvitia.Helpa.Helpers
 		protected DateTime? GetDateTimeFromPlayerPrefs(string key)
 		{
 			string text = PlayerPrefs.GetString(key);
-			DateTime? result = this.DateTimeFromString(text);
-			return result;
+			return this.DateTimeFromString(text);
 		}
 
 		protected string DateTimeToString(DateTime date)
