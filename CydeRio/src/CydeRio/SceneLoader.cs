@@ -26,7 +26,7 @@ namespace CydeRio
 			yield return new WaitForEndOfFrame();
 			DestroyScreenshot();
 			Screenshot = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
-			Screenshot.ReadPixels(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height), 0, 0);
+			Screenshot.ReadPixels(new Rect(0f, 0f, Screen.width, Screen.height), 0, 0);
 			Screenshot.Apply();
 			yield break;
 		}
