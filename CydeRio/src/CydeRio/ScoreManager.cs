@@ -15,8 +15,8 @@ namespace CydeRio
 		public static string GetPuzzleSessionProgress(PuzzleSession session)
 		{
 			// Truncates rather than rounds. Example: 0.999 gives "99%".
-			int num = (int)(session.progress * 100f);
-			return string.Empty + num + "%";
+			int percent = (int)(session.progress * 100f);
+			return string.Empty + percent + "%";
 		}
 
 		/// <summary>
@@ -49,11 +49,11 @@ namespace CydeRio
 			return text;
 		}
 
-		public static string GetTimeDescriptionFromSeconds(double seconds, string suffix)
+		public static string GetTimeDescriptionFromSeconds(double seconds, string suffixKey)
 		{
-			string text = " (" + InternationalizationManager.GetString(suffix) + ")";
+			string suffix = " (" + InternationalizationManager.GetString(suffixKey) + ")";
 			var timeSpan = TimeSpan.FromSeconds(seconds);
-			return ConvertTimeSpanToStringWithMilliseconds(string.Empty, timeSpan, text);
+			return ConvertTimeSpanToStringWithMilliseconds(string.Empty, timeSpan, suffix);
 		}
 
 		/// <summary>
@@ -61,7 +61,7 @@ namespace CydeRio
 		/// </summary>
 		public static string ConvertTimeSpanToString(string prefix, TimeSpan time, string suffix)
 		{
-			string text = string.Format("{0}{1:D2}:{2:D2}:{3:D2}{4}", new object[]
+			return string.Format("{0}{1:D2}:{2:D2}:{3:D2}{4}", new object[]
 			{
 				prefix,
 				time.Hours,
@@ -69,7 +69,6 @@ namespace CydeRio
 				time.Seconds,
 				suffix
 			});
-			return text;
 		}
 
 		/// <summary>
@@ -77,7 +76,7 @@ namespace CydeRio
 		/// </summary>
 		public static string ConvertTimeSpanToStringWithMilliseconds(string prefix, TimeSpan time, string suffix)
 		{
-			string text = string.Format("{0}{1:D2}:{2:D2}:{3:D2},{4:D3}{5}", new object[]
+			return string.Format("{0}{1:D2}:{2:D2}:{3:D2},{4:D3}{5}", new object[]
 			{
 				prefix,
 				time.Hours,
@@ -86,7 +85,6 @@ namespace CydeRio
 				time.Milliseconds,
 				suffix
 			});
-			return text;
 		}
 	}
 }
