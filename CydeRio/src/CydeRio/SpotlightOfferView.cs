@@ -160,9 +160,9 @@ namespace CydeRio {
 
 				var spotlight = _puzzle.TrackingID;
 				var price = _puzzle.Price.ToString();
-				var currency = _puzzle.Price;
+				var sum = _puzzle.Price;
 				// The price is logged both as the event sum and as a string parameter.
-				AnalyticsManager.LogEventWithSum("Bought Spotlight", (float) currency, "Spotlight", spotlight, "Coins", price);
+				AnalyticsManager.LogEventWithSum("Bought Spotlight", sum, "Spotlight", spotlight, "Coins", price);
 			} else {
 				MainMenu.Instance.MessageView.ShowError(message);
 			}
