@@ -79,25 +79,25 @@ namespace CydeRio {
 					}
 
 					if("TEXT".Equals(paragraph.type)) {
-						var t = UIHelper.CreateText (ScrollView.content, "ParagraphText", (int) height);
-						t.color = textColor;
-						t.rectTransform.sizeDelta = new Vector2 (width, height);
-						t.text = text;
-						t.alignment = alignment;
+						var paragraphText = UIHelper.CreateText (ScrollView.content, "ParagraphText", (int) height);
+						paragraphText.color = textColor;
+						paragraphText.rectTransform.sizeDelta = new Vector2 (width, height);
+						paragraphText.text = text;
+						paragraphText.alignment = alignment;
 						if(isBold) {
-							t.font = MainMenu.Instance.SerializedAssets.BoldFont;
+							paragraphText.font = MainMenu.Instance.SerializedAssets.BoldFont;
 						}
 
 						// Height rounded up to whole units; y adds it plus 20 spacing to track
 						// total content height.
-						float h = Mathf.Ceil(t.preferredHeight);
+						float h = Mathf.Ceil(paragraphText.preferredHeight);
 
-						SetLayoutElementSize(t.gameObject, width, h);
+						SetLayoutElementSize(paragraphText.gameObject, width, h);
 
 						y += h;
 						y += 20f;
 
-						_paragraphGameObjects.Add(t.gameObject);
+						_paragraphGameObjects.Add(paragraphText.gameObject);
 					}
 					var linkRestrictedItem = MarketingBoxManager.GetItem(paragraph.linkPool);
 					// A paragraph with no link data ends here, so a BUTTON paragraph without a URL
@@ -112,19 +112,19 @@ namespace CydeRio {
 						var button = UIHelper.CreateImage(ScrollView.content, "ParagraphButton");
 						button.type = Image.Type.Tiled;
 						button.sprite = MainMenu.Instance.SerializedAssets.GetSprite("button_innner_transparent");
-						var t = UIHelper.CreateText (button, "ParagraphButtonText", (int) height);
-						t.color = textColor;
-						t.rectTransform.sizeDelta = new Vector2 (width - 20, height);
-						t.text = text;
+						var buttonText = UIHelper.CreateText (button, "ParagraphButtonText", (int) height);
+						buttonText.color = textColor;
+						buttonText.rectTransform.sizeDelta = new Vector2 (width - 20, height);
+						buttonText.text = text;
 
-						float h = Mathf.Ceil(t.preferredHeight);
+						float h = Mathf.Ceil(buttonText.preferredHeight);
 						// Button text width is capped at width minus 20 and kept at least 60, e.g.
 						// preferred 30 becomes 60.
-						float w = Mathf.Min(width - 20, t.preferredWidth);
+						float w = Mathf.Min(width - 20, buttonText.preferredWidth);
 						
 						float accurateHeight = h;
 						float accurateWidth = Mathf.Max(60f, w);
-						t.rectTransform.sizeDelta = new Vector2(accurateWidth, accurateHeight);
+						buttonText.rectTransform.sizeDelta = new Vector2(accurateWidth, accurateHeight);
 						
 						// 40 is added on each axis for padding inside the button background.
 						SetLayoutElementSize(button.gameObject, accurateWidth + 40, accurateHeight + 40);
@@ -161,19 +161,19 @@ namespace CydeRio {
 		}
 
 		private void SetLayoutElementSize(GameObject go, float width, float height) {
-			var le = go.AddComponent<LayoutElement>();
-			le.minWidth = width;
-			le.minHeight = height;
-			le.preferredWidth = width;
-			le.preferredHeight = height;
+			var layoutElement = go.AddComponent<LayoutElement>();
+			layoutElement.minWidth = width;
+			layoutElement.minHeight = height;
+			layoutElement.preferredWidth = width;
+			layoutElement.preferredHeight = height;
 		}
 		
 		public void SetBackgroundColor(Color color, bool animated) {
 			// Cancels any running color tween so two fades never fight over the background.
 			LeanTween.cancel(BackgroundImage.gameObject);
 			if(animated) {
-				var t = LeanTween.value(BackgroundImage.gameObject, BackgroundImage.color, color, 0.3f);
-				t.setOnUpdateColor(UpdateBackgroundImageColor);
+				var tween = LeanTween.value(BackgroundImage.gameObject, BackgroundImage.color, color, 0.3f);
+				tween.setOnUpdateColor(UpdateBackgroundImageColor);
 			} else {
 				UpdateBackgroundImageColor(color);
 			}
