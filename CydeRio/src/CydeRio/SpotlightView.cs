@@ -370,10 +370,10 @@ namespace CydeRio {
                     TweenCanvasGroup(ThumbnailView.CanvasGroup, 0);
 
                     // Farben sofort umschalten
-                    var toView = GetSpotlightAtIndex(_promoIndex - direction);
+                    var toSpotlight = GetSpotlightAtIndex(_promoIndex - direction);
 
-                    if (toView != null) {
-                        SetBackgroundColor(toView);
+                    if (toSpotlight != null) {
+                        SetBackgroundColor(toSpotlight);
                     }
                 }
             }
@@ -420,10 +420,10 @@ namespace CydeRio {
                     TweenCanvasGroup(OfferView.CanvasGroup, 1);
                     TweenCanvasGroup(ThumbnailView.CanvasGroup, 1);
 
-                    var toView = GetSpotlightAtIndex(_promoIndex);
+                    var toSpotlight = GetSpotlightAtIndex(_promoIndex);
 
-                    if (toView != null) {
-                        ShowSpotlight(toView, true, "Browse");
+                    if (toSpotlight != null) {
+                        ShowSpotlight(toSpotlight, true, "Browse");
                     }
                 }
             }
