@@ -303,9 +303,7 @@ namespace CydeRio {
                     index += _promos.Count;
                 }
 
-                int actualIndex = index % _promos.Count;
-
-                return actualIndex;
+                return index % _promos.Count;
             }
 
             return -1;
