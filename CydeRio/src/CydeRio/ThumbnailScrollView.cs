@@ -319,13 +319,13 @@ namespace CydeRio
 
 			Image expandContractImage = _expandContractButton.GetComponent<Image>();
 
-			string closeButtonSpriteID = "button_expand";
+			string expandContractSpriteID = "button_expand";
 			if (maximize)
 			{
-				closeButtonSpriteID = "button_contract";
+				expandContractSpriteID = "button_contract";
 			}
 
-			expandContractImage.sprite = MainMenu.Instance.SerializedAssets.GetSprite(closeButtonSpriteID);
+			expandContractImage.sprite = MainMenu.Instance.SerializedAssets.GetSprite(expandContractSpriteID);
 
 			LeanTween.alphaCanvas(_canvasGroupScrollRect, 1, 0.3f).setOnComplete(() =>
 			{
@@ -431,13 +431,13 @@ namespace CydeRio
 				_currentMiddlePageIndex = currentPageIndex;
 				for (int i = -1; i <= 1; i++)
 				{
-					int pageIndexForFormula = _currentMiddlePageIndex + i;
+					int pageIndex = _currentMiddlePageIndex + i;
 					// Page n always uses view n % 3, so a view that already shows the right page
 					// keeps it. For example, middle 4 puts pages 3, 4 and 5 into views 0, 1 and 2.
 					int index = (_currentMiddlePageIndex + i)%3;
 					ThumbnailPageView pageView = _pages[index];
-					pageView.RectTransform.anchoredPosition = new Vector2(pageIndexForFormula*_pageWidth, 0);
-					pageView.LoadThumbnails(pageIndexForFormula);
+					pageView.RectTransform.anchoredPosition = new Vector2(pageIndex*_pageWidth, 0);
+					pageView.LoadThumbnails(pageIndex);
 				}
 			}
 			EnableKenBurns(middlePageIndex);
