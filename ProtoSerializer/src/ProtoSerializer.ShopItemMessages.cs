@@ -21,8 +21,7 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                     break;
                 case 1: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.StoreProductIdsMessage(), source);
-                    global::ProtoDataModel.StoreProductIdsMessage __this = value;
-                    var tmp = __this.productIds;
+                    var tmp = value.productIds;
                     var oldVal = tmp;
                     if (tmp == null)
                     {
@@ -33,12 +32,11 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                     {
                         tmp.Add(source.ReadString());
                     } while (source.TryReadFieldHeader(fieldNumber));
-                    if ((object)oldVal != (object)tmp) __this.productIds = tmp;
+                    if (oldVal != tmp) value.productIds = tmp;
                     break;
                 }
                 case 2: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.StoreProductIdsMessage(), source);
-                    global::ProtoDataModel.StoreProductIdsMessage __this = value;
                     int enumVal = source.ReadInt32();
                     switch (enumVal)
                     {
@@ -55,7 +53,7 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                             source.ThrowEnumException(typeof(global::ProtoDataModel.StoreType), enumVal);
                             break;
                     }
-                    __this.storeType = _storeType;
+                    value.storeType = _storeType;
                     break;
                 }
             }
@@ -92,8 +90,7 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                     break;
                 case 1: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PurchasedPuzzlesMessage(), source);
-                    global::ProtoDataModel.PurchasedPuzzlesMessage __this = value;
-                    var tmp = __this.puzzles;
+                    var tmp = value.puzzles;
                     var oldVal = tmp;
                     if (tmp == null)
                     {
@@ -108,13 +105,12 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                         ProtoBuf.ProtoReader.EndSubItem(token, source);
                         obj.Add(tmpItem);
                     } while (source.TryReadFieldHeader(fieldNumber));
-                    if ((object)oldVal != (object)tmp) __this.puzzles = tmp;
+                    if (oldVal != tmp) value.puzzles = tmp;
                     break;
                 }
                 case 2: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PurchasedPuzzlesMessage(), source);
-                    global::ProtoDataModel.PurchasedPuzzlesMessage __this = value;
-                    __this.newCoinsBalance = source.ReadInt32();
+                    value.newCoinsBalance = source.ReadInt32();
                     break;
                 }
             }
@@ -194,22 +190,19 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                     break;
                 case 1: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
-                    global::ProtoDataModel.PromoItemMessage __this = value;
                     var tmpItem = source.ReadString();
                     if (tmpItem != null)
-                        __this.id = tmpItem;
+                        value.id = tmpItem;
                     break;
                 }
                 case 2: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
-                    global::ProtoDataModel.PromoItemMessage __this = value;
-                    __this.price = source.ReadInt32();
+                    value.price = source.ReadInt32();
                     break;
                 }
                 case 3: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
-                    global::ProtoDataModel.PromoItemMessage __this = value;
-                    var tmp = __this.descriptions;
+                    var tmp = value.descriptions;
                     var oldVal = tmp;
                     if (tmp == null)
                     {
@@ -224,21 +217,19 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                         ProtoBuf.ProtoReader.EndSubItem(token, source);
                         obj.Add(tmpItem);
                     } while (source.TryReadFieldHeader(fieldNumber));
-                    if ((object)oldVal != (object)tmp) __this.descriptions = tmp;
+                    if (oldVal != tmp) value.descriptions = tmp;
                     break;
                 }
                 case 4: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
-                    global::ProtoDataModel.PromoItemMessage __this = value;
                     var tmpItem0 = source.ReadString();
                     if (tmpItem0 != null)
-                        __this.promoImage = tmpItem0;
+                        value.promoImage = tmpItem0;
                     break;
                 }
                 case 5: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
-                    global::ProtoDataModel.PromoItemMessage __this = value;
-                    var tmp = __this.puzzles;
+                    var tmp = value.puzzles;
                     var oldVal = tmp;
                     if (tmp == null)
                     {
@@ -249,39 +240,34 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                     {
                         tmp.Add(source.ReadString());
                     } while (source.TryReadFieldHeader(fieldNumber));
-                    if ((object)oldVal != (object)tmp) __this.puzzles = tmp;
+                    if (oldVal != tmp) value.puzzles = tmp;
                     break;
                 }
                 case 6: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
-                    global::ProtoDataModel.PromoItemMessage __this = value;
-                    __this.accumulatedPrice = source.ReadInt32();
+                    value.accumulatedPrice = source.ReadInt32();
                     break;
                 }
                 case 7: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
-                    global::ProtoDataModel.PromoItemMessage __this = value;
-                    __this.savings = source.ReadInt32();
+                    value.savings = source.ReadInt32();
                     break;
                 }
                 case 8: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
-                    global::ProtoDataModel.PromoItemMessage __this = value;
-                    __this.discount = source.ReadInt32();
+                    value.discount = source.ReadInt32();
                     break;
                 }
                 case 9: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
-                    global::ProtoDataModel.PromoItemMessage __this = value;
                     var tmpItem1 = source.ReadString();
                     if (tmpItem1 != null)
-                        __this.startDate = tmpItem1;
+                        value.startDate = tmpItem1;
                     break;
                 }
                 case 10: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
-                    global::ProtoDataModel.PromoItemMessage __this = value;
-                    var tmp = __this.subdescriptions;
+                    var tmp = value.subdescriptions;
                     var oldVal = tmp;
                     if (tmp == null)
                     {
@@ -296,7 +282,7 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                         ProtoBuf.ProtoReader.EndSubItem(token, source);
                         obj.Add(tmpItem);
                     } while (source.TryReadFieldHeader(fieldNumber));
-                    if ((object)oldVal != (object)tmp) __this.subdescriptions = tmp;
+                    if (oldVal != tmp) value.subdescriptions = tmp;
                     break;
                 }
             }
@@ -336,16 +322,14 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                     break;
                 case 1: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.CategoryMessage(), source);
-                    global::ProtoDataModel.CategoryMessage __this = value;
                     var tmpItem = source.ReadString();
                     if (tmpItem != null)
-                        __this.id = tmpItem;
+                        value.id = tmpItem;
                     break;
                 }
                 case 2: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.CategoryMessage(), source);
-                    global::ProtoDataModel.CategoryMessage __this = value;
-                    var tmp = __this.names;
+                    var tmp = value.names;
                     var oldVal = tmp;
                     if (tmp == null)
                     {
@@ -360,7 +344,7 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                         ProtoBuf.ProtoReader.EndSubItem(token, source);
                         obj.Add(tmpItem);
                     } while (source.TryReadFieldHeader(fieldNumber));
-                    if ((object)oldVal != (object)tmp) __this.names = tmp;
+                    if (oldVal != tmp) value.names = tmp;
                     break;
                 }
             }
@@ -397,18 +381,16 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                     break;
                 case 1: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.KeyValueMessage(), source);
-                    global::ProtoDataModel.KeyValueMessage __this = value;
                     var tmpItem = source.ReadString();
                     if (tmpItem != null)
-                        __this.key = tmpItem;
+                        value.key = tmpItem;
                     break;
                 }
                 case 2: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.KeyValueMessage(), source);
-                    global::ProtoDataModel.KeyValueMessage __this = value;
                     var tmp = source.ReadString();
                     if (tmp != null)
-                        __this.value = tmp;
+                        value.value = tmp;
                     break;
                 }
             }
@@ -448,16 +430,14 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                     break;
                 case 1: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.WrappedKeyValueMessage(), source);
-                    global::ProtoDataModel.WrappedKeyValueMessage __this = value;
                     var tmpItem = source.ReadString();
                     if (tmpItem != null)
-                        __this.key = tmpItem;
+                        value.key = tmpItem;
                     break;
                 }
                 case 2: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.WrappedKeyValueMessage(), source);
-                    global::ProtoDataModel.WrappedKeyValueMessage __this = value;
-                    var tmp = __this.value;
+                    var tmp = value.value;
                     var oldVal = tmp;
                     if (tmp == null)
                     {
@@ -472,7 +452,7 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                         ProtoBuf.ProtoReader.EndSubItem(token, source);
                         obj.Add(tmpItem);
                     } while (source.TryReadFieldHeader(fieldNumber));
-                    if ((object)oldVal != (object)tmp) __this.value = tmp;
+                    if (oldVal != tmp) value.value = tmp;
                     break;
                 }
             }
@@ -515,7 +495,6 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                     break;
                 case 1: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.StoreProductContentMessage(), source);
-                    global::ProtoDataModel.StoreProductContentMessage __this = value;
                     int enumVal = source.ReadInt32();
                     switch (enumVal)
                     {
@@ -529,13 +508,12 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                             source.ThrowEnumException(typeof(global::ProtoDataModel.StoreProductContentType), enumVal);
                             break;
                     }
-                    __this.type = _type;
+                    value.type = _type;
                     break;
                 }
                 case 2: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.StoreProductContentMessage(), source);
-                    global::ProtoDataModel.StoreProductContentMessage __this = value;
-                    __this.quantity = source.ReadInt32();
+                    value.quantity = source.ReadInt32();
                     break;
                 }
             }
