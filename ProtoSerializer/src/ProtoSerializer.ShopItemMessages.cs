@@ -10,10 +10,10 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
     private static global::ProtoDataModel.StoreProductIdsMessage Read(global::ProtoDataModel.StoreProductIdsMessage value, global::ProtoBuf.ProtoReader source)
     {
         global::ProtoDataModel.StoreType _storeType = default(global::ProtoDataModel.StoreType);
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = source.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 default:
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.StoreProductIdsMessage(), source);
@@ -21,18 +21,18 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                     break;
                 case 1: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.StoreProductIdsMessage(), source);
-                    var tmp = value.productIds;
-                    var oldVal = tmp;
-                    if (tmp == null)
+                    var list = value.productIds;
+                    var original = list;
+                    if (list == null)
                     {
-                        tmp = new global::System.Collections.Generic.List<global::System.String>();
+                        list = new global::System.Collections.Generic.List<global::System.String>();
                     }
                     var fieldNumber = source.FieldNumber;
                     do
                     {
-                        tmp.Add(source.ReadString());
+                        list.Add(source.ReadString());
                     } while (source.TryReadFieldHeader(fieldNumber));
-                    if (oldVal != tmp) value.productIds = tmp;
+                    if (original != list) value.productIds = list;
                     break;
                 }
                 case 2: {
@@ -79,10 +79,10 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
     }
     private static global::ProtoDataModel.PurchasedPuzzlesMessage Read(global::ProtoDataModel.PurchasedPuzzlesMessage value, global::ProtoBuf.ProtoReader source)
     {
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = source.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 default:
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PurchasedPuzzlesMessage(), source);
@@ -90,22 +90,21 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                     break;
                 case 1: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PurchasedPuzzlesMessage(), source);
-                    var tmp = value.puzzles;
-                    var oldVal = tmp;
-                    if (tmp == null)
+                    var list = value.puzzles;
+                    var original = list;
+                    if (list == null)
                     {
-                        tmp = new global::System.Collections.Generic.List<global::ProtoDataModel.PuzzleMessage>();
+                        list = new global::System.Collections.Generic.List<global::ProtoDataModel.PuzzleMessage>();
                     }
                     var fieldNumber = source.FieldNumber;
                     do
                     {
-                        var obj = tmp;
                         ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(source);
-                        var tmpItem = Read(default(global::ProtoDataModel.PuzzleMessage), source);
+                        var item = Read(default(global::ProtoDataModel.PuzzleMessage), source);
                         ProtoBuf.ProtoReader.EndSubItem(token, source);
-                        obj.Add(tmpItem);
+                        list.Add(item);
                     } while (source.TryReadFieldHeader(fieldNumber));
-                    if (oldVal != tmp) value.puzzles = tmp;
+                    if (original != list) value.puzzles = list;
                     break;
                 }
                 case 2: {
@@ -179,10 +178,10 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
     }
     private static global::ProtoDataModel.PromoItemMessage Read(global::ProtoDataModel.PromoItemMessage value, global::ProtoBuf.ProtoReader source)
     {
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = source.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 default:
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
@@ -190,9 +189,9 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                     break;
                 case 1: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
-                    var tmpItem = source.ReadString();
-                    if (tmpItem != null)
-                        value.id = tmpItem;
+                    var text = source.ReadString();
+                    if (text != null)
+                        value.id = text;
                     break;
                 }
                 case 2: {
@@ -202,45 +201,44 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                 }
                 case 3: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
-                    var tmp = value.descriptions;
-                    var oldVal = tmp;
-                    if (tmp == null)
+                    var list = value.descriptions;
+                    var original = list;
+                    if (list == null)
                     {
-                        tmp = new global::System.Collections.Generic.List<global::ProtoDataModel.KeyValueMessage>();
+                        list = new global::System.Collections.Generic.List<global::ProtoDataModel.KeyValueMessage>();
                     }
                     var fieldNumber = source.FieldNumber;
                     do
                     {
-                        var obj = tmp;
                         ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(source);
-                        var tmpItem = Read(default(global::ProtoDataModel.KeyValueMessage), source);
+                        var item = Read(default(global::ProtoDataModel.KeyValueMessage), source);
                         ProtoBuf.ProtoReader.EndSubItem(token, source);
-                        obj.Add(tmpItem);
+                        list.Add(item);
                     } while (source.TryReadFieldHeader(fieldNumber));
-                    if (oldVal != tmp) value.descriptions = tmp;
+                    if (original != list) value.descriptions = list;
                     break;
                 }
                 case 4: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
-                    var tmpItem0 = source.ReadString();
-                    if (tmpItem0 != null)
-                        value.promoImage = tmpItem0;
+                    var text = source.ReadString();
+                    if (text != null)
+                        value.promoImage = text;
                     break;
                 }
                 case 5: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
-                    var tmp = value.puzzles;
-                    var oldVal = tmp;
-                    if (tmp == null)
+                    var list = value.puzzles;
+                    var original = list;
+                    if (list == null)
                     {
-                        tmp = new global::System.Collections.Generic.List<global::System.String>();
+                        list = new global::System.Collections.Generic.List<global::System.String>();
                     }
                     var fieldNumber = source.FieldNumber;
                     do
                     {
-                        tmp.Add(source.ReadString());
+                        list.Add(source.ReadString());
                     } while (source.TryReadFieldHeader(fieldNumber));
-                    if (oldVal != tmp) value.puzzles = tmp;
+                    if (original != list) value.puzzles = list;
                     break;
                 }
                 case 6: {
@@ -260,29 +258,28 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                 }
                 case 9: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
-                    var tmpItem1 = source.ReadString();
-                    if (tmpItem1 != null)
-                        value.startDate = tmpItem1;
+                    var text = source.ReadString();
+                    if (text != null)
+                        value.startDate = text;
                     break;
                 }
                 case 10: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.PromoItemMessage(), source);
-                    var tmp = value.subdescriptions;
-                    var oldVal = tmp;
-                    if (tmp == null)
+                    var list = value.subdescriptions;
+                    var original = list;
+                    if (list == null)
                     {
-                        tmp = new global::System.Collections.Generic.List<global::ProtoDataModel.KeyValueMessage>();
+                        list = new global::System.Collections.Generic.List<global::ProtoDataModel.KeyValueMessage>();
                     }
                     var fieldNumber = source.FieldNumber;
                     do
                     {
-                        var obj = tmp;
                         ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(source);
-                        var tmpItem = Read(default(global::ProtoDataModel.KeyValueMessage), source);
+                        var item = Read(default(global::ProtoDataModel.KeyValueMessage), source);
                         ProtoBuf.ProtoReader.EndSubItem(token, source);
-                        obj.Add(tmpItem);
+                        list.Add(item);
                     } while (source.TryReadFieldHeader(fieldNumber));
-                    if (oldVal != tmp) value.subdescriptions = tmp;
+                    if (original != list) value.subdescriptions = list;
                     break;
                 }
             }
@@ -311,10 +308,10 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
     }
     private static global::ProtoDataModel.CategoryMessage Read(global::ProtoDataModel.CategoryMessage value, global::ProtoBuf.ProtoReader source)
     {
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = source.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 default:
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.CategoryMessage(), source);
@@ -322,29 +319,28 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                     break;
                 case 1: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.CategoryMessage(), source);
-                    var tmpItem = source.ReadString();
-                    if (tmpItem != null)
-                        value.id = tmpItem;
+                    var text = source.ReadString();
+                    if (text != null)
+                        value.id = text;
                     break;
                 }
                 case 2: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.CategoryMessage(), source);
-                    var tmp = value.names;
-                    var oldVal = tmp;
-                    if (tmp == null)
+                    var list = value.names;
+                    var original = list;
+                    if (list == null)
                     {
-                        tmp = new global::System.Collections.Generic.List<global::ProtoDataModel.KeyValueMessage>();
+                        list = new global::System.Collections.Generic.List<global::ProtoDataModel.KeyValueMessage>();
                     }
                     var fieldNumber = source.FieldNumber;
                     do
                     {
-                        var obj = tmp;
                         ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(source);
-                        var tmpItem = Read(default(global::ProtoDataModel.KeyValueMessage), source);
+                        var item = Read(default(global::ProtoDataModel.KeyValueMessage), source);
                         ProtoBuf.ProtoReader.EndSubItem(token, source);
-                        obj.Add(tmpItem);
+                        list.Add(item);
                     } while (source.TryReadFieldHeader(fieldNumber));
-                    if (oldVal != tmp) value.names = tmp;
+                    if (original != list) value.names = list;
                     break;
                 }
             }
@@ -370,10 +366,10 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
     }
     private static global::ProtoDataModel.KeyValueMessage Read(global::ProtoDataModel.KeyValueMessage value, global::ProtoBuf.ProtoReader source)
     {
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = source.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 default:
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.KeyValueMessage(), source);
@@ -381,16 +377,16 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                     break;
                 case 1: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.KeyValueMessage(), source);
-                    var tmpItem = source.ReadString();
-                    if (tmpItem != null)
-                        value.key = tmpItem;
+                    var text = source.ReadString();
+                    if (text != null)
+                        value.key = text;
                     break;
                 }
                 case 2: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.KeyValueMessage(), source);
-                    var tmp = source.ReadString();
-                    if (tmp != null)
-                        value.value = tmp;
+                    var text = source.ReadString();
+                    if (text != null)
+                        value.value = text;
                     break;
                 }
             }
@@ -419,10 +415,10 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
     }
     private static global::ProtoDataModel.WrappedKeyValueMessage Read(global::ProtoDataModel.WrappedKeyValueMessage value, global::ProtoBuf.ProtoReader source)
     {
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = source.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 default:
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.WrappedKeyValueMessage(), source);
@@ -430,29 +426,28 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                     break;
                 case 1: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.WrappedKeyValueMessage(), source);
-                    var tmpItem = source.ReadString();
-                    if (tmpItem != null)
-                        value.key = tmpItem;
+                    var text = source.ReadString();
+                    if (text != null)
+                        value.key = text;
                     break;
                 }
                 case 2: {
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.WrappedKeyValueMessage(), source);
-                    var tmp = value.value;
-                    var oldVal = tmp;
-                    if (tmp == null)
+                    var list = value.value;
+                    var original = list;
+                    if (list == null)
                     {
-                        tmp = new global::System.Collections.Generic.List<global::ProtoDataModel.KeyValueMessage>();
+                        list = new global::System.Collections.Generic.List<global::ProtoDataModel.KeyValueMessage>();
                     }
                     var fieldNumber = source.FieldNumber;
                     do
                     {
-                        var obj = tmp;
                         ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(source);
-                        var tmpItem = Read(default(global::ProtoDataModel.KeyValueMessage), source);
+                        var item = Read(default(global::ProtoDataModel.KeyValueMessage), source);
                         ProtoBuf.ProtoReader.EndSubItem(token, source);
-                        obj.Add(tmpItem);
+                        list.Add(item);
                     } while (source.TryReadFieldHeader(fieldNumber));
-                    if (oldVal != tmp) value.value = tmp;
+                    if (original != list) value.value = list;
                     break;
                 }
             }
@@ -484,10 +479,10 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
     private static global::ProtoDataModel.StoreProductContentMessage Read(global::ProtoDataModel.StoreProductContentMessage value, global::ProtoBuf.ProtoReader source)
     {
         global::ProtoDataModel.StoreProductContentType _type = default(global::ProtoDataModel.StoreProductContentType);
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = source.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 default:
                     if (value == null) ProtoBuf.ProtoReader.NoteObject(value = new global::ProtoDataModel.StoreProductContentMessage(), source);
