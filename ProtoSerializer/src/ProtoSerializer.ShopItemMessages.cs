@@ -9,7 +9,7 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
 {
     private static global::ProtoDataModel.StoreProductIdsMessage Read(global::ProtoDataModel.StoreProductIdsMessage value, global::ProtoBuf.ProtoReader source)
     {
-        global::ProtoDataModel.StoreType _storeType = default(global::ProtoDataModel.StoreType);
+        global::ProtoDataModel.StoreType storeType = default(global::ProtoDataModel.StoreType);
         int field;
         while ((field = source.ReadFieldHeader()) > 0)
         {
@@ -40,20 +40,20 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                     int enumVal = source.ReadInt32();
                     switch (enumVal)
                     {
-                        case ((int)0):
-                            _storeType = ((global::ProtoDataModel.StoreType)0);
+                        case 0:
+                            storeType = global::ProtoDataModel.StoreType.APPSTORE;
                             break;
-                        case ((int)1):
-                            _storeType = ((global::ProtoDataModel.StoreType)1);
+                        case 1:
+                            storeType = global::ProtoDataModel.StoreType.PLAYSTORE;
                             break;
-                        case ((int)2):
-                            _storeType = ((global::ProtoDataModel.StoreType)2);
+                        case 2:
+                            storeType = global::ProtoDataModel.StoreType.AMAZONSTORE;
                             break;
                         default:
                             source.ThrowEnumException(typeof(global::ProtoDataModel.StoreType), enumVal);
                             break;
                     }
-                    value.storeType = _storeType;
+                    value.storeType = storeType;
                     break;
                 }
             }
@@ -458,18 +458,18 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
     private static void Write(global::ProtoDataModel.StoreProductContentMessage value, global::ProtoBuf.ProtoWriter dest)
     {
         if (value.GetType()!=typeof(global::ProtoDataModel.StoreProductContentMessage)) TypeModel.ThrowUnexpectedSubtype(typeof(global::ProtoDataModel.StoreProductContentMessage), value.GetType());
-        var tmp = value.type;
+        var type = value.type;
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
-        switch (tmp)
+        switch (type)
         {
-            case ((global::ProtoDataModel.StoreProductContentType)0):
+            case global::ProtoDataModel.StoreProductContentType.COINS:
                 ProtoBuf.ProtoWriter.WriteInt32(0, dest);
                 break;
-            case ((global::ProtoDataModel.StoreProductContentType)1):
+            case global::ProtoDataModel.StoreProductContentType.SILVER_COINS:
                 ProtoBuf.ProtoWriter.WriteInt32(1, dest);
                 break;
             default:
-                ProtoBuf.ProtoWriter.ThrowEnumException(dest, tmp);
+                ProtoBuf.ProtoWriter.ThrowEnumException(dest, type);
                 break;
         }
         int tmp0 = value.quantity;
@@ -478,7 +478,7 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
     }
     private static global::ProtoDataModel.StoreProductContentMessage Read(global::ProtoDataModel.StoreProductContentMessage value, global::ProtoBuf.ProtoReader source)
     {
-        global::ProtoDataModel.StoreProductContentType _type = default(global::ProtoDataModel.StoreProductContentType);
+        global::ProtoDataModel.StoreProductContentType type = default(global::ProtoDataModel.StoreProductContentType);
         int field;
         while ((field = source.ReadFieldHeader()) > 0)
         {
@@ -493,17 +493,17 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                     int enumVal = source.ReadInt32();
                     switch (enumVal)
                     {
-                        case ((int)0):
-                            _type = ((global::ProtoDataModel.StoreProductContentType)0);
+                        case 0:
+                            type = global::ProtoDataModel.StoreProductContentType.COINS;
                             break;
-                        case ((int)1):
-                            _type = ((global::ProtoDataModel.StoreProductContentType)1);
+                        case 1:
+                            type = global::ProtoDataModel.StoreProductContentType.SILVER_COINS;
                             break;
                         default:
                             source.ThrowEnumException(typeof(global::ProtoDataModel.StoreProductContentType), enumVal);
                             break;
                     }
-                    value.type = _type;
+                    value.type = type;
                     break;
                 }
                 case 2: {
