@@ -64,18 +64,18 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
     private static void Write(global::ProtoDataModel.PurchasedPuzzlesMessage value, global::ProtoBuf.ProtoWriter dest)
     {
         if (value.GetType()!=typeof(global::ProtoDataModel.PurchasedPuzzlesMessage)) TypeModel.ThrowUnexpectedSubtype(typeof(global::ProtoDataModel.PurchasedPuzzlesMessage), value.GetType());
-        var tmpItems = value.puzzles;
-        if (tmpItems != null)
-            foreach (var tmpItem in tmpItems)
+        var puzzles = value.puzzles;
+        if (puzzles != null)
+            foreach (var puzzle in puzzles)
             {
                 ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
-                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(tmpItem, dest);
-                Write(tmpItem, dest);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(puzzle, dest);
+                Write(puzzle, dest);
                 ProtoBuf.ProtoWriter.EndSubItem(token, dest);
             }
-        int tmp = value.newCoinsBalance;
+        int newCoinsBalance = value.newCoinsBalance;
         ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, dest);
-        ProtoBuf.ProtoWriter.WriteInt32(tmp, dest);
+        ProtoBuf.ProtoWriter.WriteInt32(newCoinsBalance, dest);
     }
     private static global::ProtoDataModel.PurchasedPuzzlesMessage Read(global::ProtoDataModel.PurchasedPuzzlesMessage value, global::ProtoBuf.ProtoReader source)
     {
@@ -120,59 +120,59 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
     private static void Write(global::ProtoDataModel.PromoItemMessage value, global::ProtoBuf.ProtoWriter dest)
     {
         if (value.GetType()!=typeof(global::ProtoDataModel.PromoItemMessage)) TypeModel.ThrowUnexpectedSubtype(typeof(global::ProtoDataModel.PromoItemMessage), value.GetType());
-        var tmpItem = value.id;
-        if (tmpItem != null)
+        var id = value.id;
+        if (id != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString(tmpItem, dest);
+            ProtoBuf.ProtoWriter.WriteString(id, dest);
         }
-        int tmpItem0 = value.price;
+        int price = value.price;
         ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, dest);
-        ProtoBuf.ProtoWriter.WriteInt32(tmpItem0, dest);
-        var tmpItems = value.descriptions;
-        if (tmpItems != null)
-            foreach (var tmpItem1 in tmpItems)
+        ProtoBuf.ProtoWriter.WriteInt32(price, dest);
+        var descriptions = value.descriptions;
+        if (descriptions != null)
+            foreach (var description in descriptions)
             {
                 ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.String, dest);
-                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(tmpItem1, dest);
-                Write(tmpItem1, dest);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(description, dest);
+                Write(description, dest);
                 ProtoBuf.ProtoWriter.EndSubItem(token, dest);
             }
-        var tmpItem2 = value.promoImage;
-        if (tmpItem2 != null)
+        var promoImage = value.promoImage;
+        if (promoImage != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString(tmpItem2, dest);
+            ProtoBuf.ProtoWriter.WriteString(promoImage, dest);
         }
-        var tmpItems0 = value.puzzles;
-        if (tmpItems0 != null)
-            foreach (var tmpItem3 in tmpItems0)
+        var puzzles = value.puzzles;
+        if (puzzles != null)
+            foreach (var puzzle in puzzles)
             {
                 ProtoBuf.ProtoWriter.WriteFieldHeader(5, ProtoBuf.WireType.String, dest);
-                ProtoBuf.ProtoWriter.WriteString(tmpItem3, dest);
+                ProtoBuf.ProtoWriter.WriteString(puzzle, dest);
             }
-        int tmpItem4 = value.accumulatedPrice;
+        int accumulatedPrice = value.accumulatedPrice;
         ProtoBuf.ProtoWriter.WriteFieldHeader(6, ProtoBuf.WireType.Variant, dest);
-        ProtoBuf.ProtoWriter.WriteInt32(tmpItem4, dest);
-        int tmpItem5 = value.savings;
+        ProtoBuf.ProtoWriter.WriteInt32(accumulatedPrice, dest);
+        int savings = value.savings;
         ProtoBuf.ProtoWriter.WriteFieldHeader(7, ProtoBuf.WireType.Variant, dest);
-        ProtoBuf.ProtoWriter.WriteInt32(tmpItem5, dest);
-        int tmpItem6 = value.discount;
+        ProtoBuf.ProtoWriter.WriteInt32(savings, dest);
+        int discount = value.discount;
         ProtoBuf.ProtoWriter.WriteFieldHeader(8, ProtoBuf.WireType.Variant, dest);
-        ProtoBuf.ProtoWriter.WriteInt32(tmpItem6, dest);
-        var tmpItem7 = value.startDate;
-        if (tmpItem7 != null)
+        ProtoBuf.ProtoWriter.WriteInt32(discount, dest);
+        var startDate = value.startDate;
+        if (startDate != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(9, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString(tmpItem7, dest);
+            ProtoBuf.ProtoWriter.WriteString(startDate, dest);
         }
-        var tmpItems1 = value.subdescriptions;
-        if (tmpItems1 != null)
-            foreach (var tmpItem8 in tmpItems1)
+        var subdescriptions = value.subdescriptions;
+        if (subdescriptions != null)
+            foreach (var subdescription in subdescriptions)
             {
                 ProtoBuf.ProtoWriter.WriteFieldHeader(10, ProtoBuf.WireType.String, dest);
-                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(tmpItem8, dest);
-                Write(tmpItem8, dest);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(subdescription, dest);
+                Write(subdescription, dest);
                 ProtoBuf.ProtoWriter.EndSubItem(token, dest);
             }
     }
@@ -290,19 +290,19 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
     private static void Write(global::ProtoDataModel.CategoryMessage value, global::ProtoBuf.ProtoWriter dest)
     {
         if (value.GetType()!=typeof(global::ProtoDataModel.CategoryMessage)) TypeModel.ThrowUnexpectedSubtype(typeof(global::ProtoDataModel.CategoryMessage), value.GetType());
-        var tmpItem = value.id;
-        if (tmpItem != null)
+        var id = value.id;
+        if (id != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString(tmpItem, dest);
+            ProtoBuf.ProtoWriter.WriteString(id, dest);
         }
-        var tmpItems = value.names;
-        if (tmpItems != null)
-            foreach (var tmpItem0 in tmpItems)
+        var names = value.names;
+        if (names != null)
+            foreach (var name in names)
             {
                 ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, dest);
-                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(tmpItem0, dest);
-                Write(tmpItem0, dest);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(name, dest);
+                Write(name, dest);
                 ProtoBuf.ProtoWriter.EndSubItem(token, dest);
             }
     }
@@ -351,17 +351,17 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
     private static void Write(global::ProtoDataModel.KeyValueMessage value, global::ProtoBuf.ProtoWriter dest)
     {
         if (value.GetType()!=typeof(global::ProtoDataModel.KeyValueMessage)) TypeModel.ThrowUnexpectedSubtype(typeof(global::ProtoDataModel.KeyValueMessage), value.GetType());
-        var tmpItem = value.key;
-        if (tmpItem != null)
+        var key = value.key;
+        if (key != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString(tmpItem, dest);
+            ProtoBuf.ProtoWriter.WriteString(key, dest);
         }
-        var tmp = value.value;
-        if (tmp != null)
+        var text = value.value;
+        if (text != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString(tmp, dest);
+            ProtoBuf.ProtoWriter.WriteString(text, dest);
         }
     }
     private static global::ProtoDataModel.KeyValueMessage Read(global::ProtoDataModel.KeyValueMessage value, global::ProtoBuf.ProtoReader source)
@@ -397,19 +397,19 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
     private static void Write(global::ProtoDataModel.WrappedKeyValueMessage value, global::ProtoBuf.ProtoWriter dest)
     {
         if (value.GetType()!=typeof(global::ProtoDataModel.WrappedKeyValueMessage)) TypeModel.ThrowUnexpectedSubtype(typeof(global::ProtoDataModel.WrappedKeyValueMessage), value.GetType());
-        var tmpItem = value.key;
-        if (tmpItem != null)
+        var key = value.key;
+        if (key != null)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
-            ProtoBuf.ProtoWriter.WriteString(tmpItem, dest);
+            ProtoBuf.ProtoWriter.WriteString(key, dest);
         }
-        var tmpItems = value.value;
-        if (tmpItems != null)
-            foreach (var tmpItem0 in tmpItems)
+        var values = value.value;
+        if (values != null)
+            foreach (var item in values)
             {
                 ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, dest);
-                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(tmpItem0, dest);
-                Write(tmpItem0, dest);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(item, dest);
+                Write(item, dest);
                 ProtoBuf.ProtoWriter.EndSubItem(token, dest);
             }
     }
@@ -472,9 +472,9 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                 ProtoBuf.ProtoWriter.ThrowEnumException(dest, type);
                 break;
         }
-        int tmp0 = value.quantity;
+        int quantity = value.quantity;
         ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, dest);
-        ProtoBuf.ProtoWriter.WriteInt32(tmp0, dest);
+        ProtoBuf.ProtoWriter.WriteInt32(quantity, dest);
     }
     private static global::ProtoDataModel.StoreProductContentMessage Read(global::ProtoDataModel.StoreProductContentMessage value, global::ProtoBuf.ProtoReader source)
     {
