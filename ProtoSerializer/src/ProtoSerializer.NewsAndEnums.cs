@@ -134,10 +134,9 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
                     global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); // startDate
                     obj = tmp;
                 }
-                var tmp5 = obj; // startDate
                 string val = reader.ReadString();
                 // A null guard, so that a missing value never clears a field that was already set.
-                if (val != null) tmp5.startDate = val;
+                if (val != null) obj.startDate = val;
                 break;
             }
             case 2: // restrictedToLanguages
@@ -147,23 +146,21 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
                     global::ProtoBuf.ProtoReader.NoteObject(tmp6, reader); // restrictedToLanguages
                     obj = tmp6;
                 }
-                var tmp11 = obj; // restrictedToLanguages
                 // The loop appends to an existing list rather than replacing it. Reading into an
                 // object that already holds items merges with them; it does not overwrite them.
-                List<string> oldVal = tmp11.restrictedToLanguages, newVal = oldVal;
+                List<string> oldVal = obj.restrictedToLanguages, newVal = oldVal;
                 if(newVal == null) newVal = new List<string>();
-                int num;
                 // The first element's header was already consumed by ReadFieldHeader, hence
                 // do/while. TryReadFieldHeader consumes the next header only when it has the same
                 // field number. That keeps runs of one field in this loop and leaves any other
                 // header for the outer switch.
                 do {
                     newVal.Add(reader.ReadString());
-                } while (reader.TryReadFieldHeader(num = reader.FieldNumber));
+                } while (reader.TryReadFieldHeader(reader.FieldNumber));
                 // The property is assigned only when a new list was created. When the list already
                 // existed it was filled in place. If the same field reappears after another field,
                 // this case runs again and appends to that same list.
-                if(!ReferenceEquals(oldVal, newVal)) tmp11.restrictedToLanguages = newVal;
+                if(!ReferenceEquals(oldVal, newVal)) obj.restrictedToLanguages = newVal;
                 break;
             }
             case 3: // restrictedToCountries
@@ -173,14 +170,12 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
                     global::ProtoBuf.ProtoReader.NoteObject(tmp12, reader); // restrictedToCountries
                     obj = tmp12;
                 }
-                var tmp17 = obj; // restrictedToCountries
-                List<string> oldVal = tmp17.restrictedToCountries, newVal = oldVal;
+                List<string> oldVal = obj.restrictedToCountries, newVal = oldVal;
                 if(newVal == null) newVal = new List<string>();
-                int num;
                 do {
                     newVal.Add(reader.ReadString());
-                } while (reader.TryReadFieldHeader(num = reader.FieldNumber));
-                if(!ReferenceEquals(oldVal, newVal)) tmp17.restrictedToCountries = newVal;
+                } while (reader.TryReadFieldHeader(reader.FieldNumber));
+                if(!ReferenceEquals(oldVal, newVal)) obj.restrictedToCountries = newVal;
                 break;
             }
             case 4: // titles
@@ -190,20 +185,17 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
                     global::ProtoBuf.ProtoReader.NoteObject(tmp18, reader); // titles
                     obj = tmp18;
                 }
-                var tmp24 = obj; // titles
-                List<global::ProtoDataModel.KeyValueMessage> oldVal = tmp24.titles, newVal = oldVal;
+                List<global::ProtoDataModel.KeyValueMessage> oldVal = obj.titles, newVal = oldVal;
                 if(newVal == null) newVal = new List<global::ProtoDataModel.KeyValueMessage>();
-                int num;
                 do {
-                    var tmp25 = newVal;
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
                     // default is passed so that each nested message becomes a fresh instance,
                     // created by its own Read, and no previous element is reused.
                     var tmp30 = Read(default(global::ProtoDataModel.KeyValueMessage), reader);
                     global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    tmp25.Add(tmp30);
-                } while (reader.TryReadFieldHeader(num = reader.FieldNumber));
-                if(!ReferenceEquals(oldVal, newVal)) tmp24.titles = newVal;
+                    newVal.Add(tmp30);
+                } while (reader.TryReadFieldHeader(reader.FieldNumber));
+                if(!ReferenceEquals(oldVal, newVal)) obj.titles = newVal;
                 break;
             }
             case 5: // subtitles
@@ -213,18 +205,15 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
                     global::ProtoBuf.ProtoReader.NoteObject(tmp31, reader); // subtitles
                     obj = tmp31;
                 }
-                var tmp36 = obj; // subtitles
-                List<global::ProtoDataModel.KeyValueMessage> oldVal = tmp36.subtitles, newVal = oldVal;
+                List<global::ProtoDataModel.KeyValueMessage> oldVal = obj.subtitles, newVal = oldVal;
                 if(newVal == null) newVal = new List<global::ProtoDataModel.KeyValueMessage>();
-                int num;
                 do {
-                    var tmp37 = newVal;
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
                     var tmp42 = Read(default(global::ProtoDataModel.KeyValueMessage), reader);
                     global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    tmp37.Add(tmp42);
-                } while (reader.TryReadFieldHeader(num = reader.FieldNumber));
-                if(!ReferenceEquals(oldVal, newVal)) tmp36.subtitles = newVal;
+                    newVal.Add(tmp42);
+                } while (reader.TryReadFieldHeader(reader.FieldNumber));
+                if(!ReferenceEquals(oldVal, newVal)) obj.subtitles = newVal;
                 break;
             }
             case 6: // newsImage
@@ -234,9 +223,8 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
                     global::ProtoBuf.ProtoReader.NoteObject(tmp43, reader); // newsImage
                     obj = tmp43;
                 }
-                var tmp47 = obj; // newsImage
                 string val = reader.ReadString();
-                if (val != null) tmp47.newsImage = val;
+                if (val != null) obj.newsImage = val;
                 break;
             }
             case 7: // headerParagraphs
@@ -246,18 +234,15 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
                     global::ProtoBuf.ProtoReader.NoteObject(tmp48, reader); // headerParagraphs
                     obj = tmp48;
                 }
-                var tmp53 = obj; // headerParagraphs
-                List<global::ProtoDataModel.NewsItemParagraph> oldVal = tmp53.headerParagraphs, newVal = oldVal;
+                List<global::ProtoDataModel.NewsItemParagraph> oldVal = obj.headerParagraphs, newVal = oldVal;
                 if(newVal == null) newVal = new List<global::ProtoDataModel.NewsItemParagraph>();
-                int num;
                 do {
-                    var tmp54 = newVal;
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
                     var tmp59 = Read(default(global::ProtoDataModel.NewsItemParagraph), reader);
                     global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    tmp54.Add(tmp59);
-                } while (reader.TryReadFieldHeader(num = reader.FieldNumber));
-                if(!ReferenceEquals(oldVal, newVal)) tmp53.headerParagraphs = newVal;
+                    newVal.Add(tmp59);
+                } while (reader.TryReadFieldHeader(reader.FieldNumber));
+                if(!ReferenceEquals(oldVal, newVal)) obj.headerParagraphs = newVal;
                 break;
             }
             case 8: // bodyParagraphs
@@ -267,18 +252,15 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
                     global::ProtoBuf.ProtoReader.NoteObject(tmp60, reader); // bodyParagraphs
                     obj = tmp60;
                 }
-                var tmp65 = obj; // bodyParagraphs
-                List<global::ProtoDataModel.NewsItemParagraph> oldVal = tmp65.bodyParagraphs, newVal = oldVal;
+                List<global::ProtoDataModel.NewsItemParagraph> oldVal = obj.bodyParagraphs, newVal = oldVal;
                 if(newVal == null) newVal = new List<global::ProtoDataModel.NewsItemParagraph>();
-                int num;
                 do {
-                    var tmp66 = newVal;
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
                     var tmp71 = Read(default(global::ProtoDataModel.NewsItemParagraph), reader);
                     global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    tmp66.Add(tmp71);
-                } while (reader.TryReadFieldHeader(num = reader.FieldNumber));
-                if(!ReferenceEquals(oldVal, newVal)) tmp65.bodyParagraphs = newVal;
+                    newVal.Add(tmp71);
+                } while (reader.TryReadFieldHeader(reader.FieldNumber));
+                if(!ReferenceEquals(oldVal, newVal)) obj.bodyParagraphs = newVal;
                 break;
             }
             case 9: // backgroundColor
@@ -288,9 +270,8 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
                     global::ProtoBuf.ProtoReader.NoteObject(tmp72, reader); // backgroundColor
                     obj = tmp72;
                 }
-                var tmp76 = obj; // backgroundColor
                 string val = reader.ReadString();
-                if (val != null) tmp76.backgroundColor = val;
+                if (val != null) obj.backgroundColor = val;
                 break;
             }
             case 10: // textColor
@@ -300,9 +281,8 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
                     global::ProtoBuf.ProtoReader.NoteObject(tmp77, reader); // textColor
                     obj = tmp77;
                 }
-                var tmp81 = obj; // textColor
                 string val = reader.ReadString();
-                if (val != null) tmp81.textColor = val;
+                if (val != null) obj.textColor = val;
                 break;
             }
             // Unknown field numbers are skipped so that data from a sender with extra fields still
@@ -388,20 +368,17 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
                     global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); // textPool
                     obj = tmp;
                 }
-                var tmp5 = obj; // textPool
                 // As above, items are appended to an existing textPool, and a new list is assigned
                 // only when there was none.
-                List<global::ProtoDataModel.RestrictedItemMessage> oldVal = tmp5.textPool, newVal = oldVal;
+                List<global::ProtoDataModel.RestrictedItemMessage> oldVal = obj.textPool, newVal = oldVal;
                 if(newVal == null) newVal = new List<global::ProtoDataModel.RestrictedItemMessage>();
-                int num;
                 do {
-                    var tmp6 = newVal;
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
                     var tmp11 = Read(default(global::ProtoDataModel.RestrictedItemMessage), reader);
                     global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    tmp6.Add(tmp11);
-                } while (reader.TryReadFieldHeader(num = reader.FieldNumber));
-                if(!ReferenceEquals(oldVal, newVal)) tmp5.textPool = newVal;
+                    newVal.Add(tmp11);
+                } while (reader.TryReadFieldHeader(reader.FieldNumber));
+                if(!ReferenceEquals(oldVal, newVal)) obj.textPool = newVal;
                 break;
             }
             case 2: // type
@@ -411,9 +388,8 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
                     global::ProtoBuf.ProtoReader.NoteObject(tmp12, reader); // type
                     obj = tmp12;
                 }
-                var tmp16 = obj; // type
                 string val = reader.ReadString();
-                if (val != null) tmp16.type = val;
+                if (val != null) obj.type = val;
                 break;
             }
             case 3: // styles
@@ -423,14 +399,12 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
                     global::ProtoBuf.ProtoReader.NoteObject(tmp17, reader); // styles
                     obj = tmp17;
                 }
-                var tmp22 = obj; // styles
-                List<string> oldVal = tmp22.styles, newVal = oldVal;
+                List<string> oldVal = obj.styles, newVal = oldVal;
                 if(newVal == null) newVal = new List<string>();
-                int num;
                 do {
                     newVal.Add(reader.ReadString());
-                } while (reader.TryReadFieldHeader(num = reader.FieldNumber));
-                if(!ReferenceEquals(oldVal, newVal)) tmp22.styles = newVal;
+                } while (reader.TryReadFieldHeader(reader.FieldNumber));
+                if(!ReferenceEquals(oldVal, newVal)) obj.styles = newVal;
                 break;
             }
             case 4: // linkPool
@@ -440,18 +414,15 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
                     global::ProtoBuf.ProtoReader.NoteObject(tmp23, reader); // linkPool
                     obj = tmp23;
                 }
-                var tmp28 = obj; // linkPool
-                List<global::ProtoDataModel.RestrictedItemMessage> oldVal = tmp28.linkPool, newVal = oldVal;
+                List<global::ProtoDataModel.RestrictedItemMessage> oldVal = obj.linkPool, newVal = oldVal;
                 if(newVal == null) newVal = new List<global::ProtoDataModel.RestrictedItemMessage>();
-                int num;
                 do {
-                    var tmp29 = newVal;
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
                     var tmp34 = Read(default(global::ProtoDataModel.RestrictedItemMessage), reader);
                     global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    tmp29.Add(tmp34);
-                } while (reader.TryReadFieldHeader(num = reader.FieldNumber));
-                if(!ReferenceEquals(oldVal, newVal)) tmp28.linkPool = newVal;
+                    newVal.Add(tmp34);
+                } while (reader.TryReadFieldHeader(reader.FieldNumber));
+                if(!ReferenceEquals(oldVal, newVal)) obj.linkPool = newVal;
                 break;
             }
             default:
