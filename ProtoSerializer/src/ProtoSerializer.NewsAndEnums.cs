@@ -128,170 +128,170 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
                 // The instance is created lazily on the first field seen. Every case repeats this
                 // so that whichever field comes first can create it.
                 if (obj == null) { // startDate
-                    var tmp = new global::ProtoDataModel.NewsItemMessage();
+                    var created = new global::ProtoDataModel.NewsItemMessage();
                     // The new instance is registered with the reader before its fields are filled,
                     // as the library requires for objects it creates.
-                    global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); // startDate
-                    obj = tmp;
+                    global::ProtoBuf.ProtoReader.NoteObject(created, reader); // startDate
+                    obj = created;
                 }
-                string val = reader.ReadString();
+                string text = reader.ReadString();
                 // A null guard, so that a missing value never clears a field that was already set.
-                if (val != null) obj.startDate = val;
+                if (text != null) obj.startDate = text;
                 break;
             }
             case 2: // restrictedToLanguages
             {
                 if (obj == null) { // restrictedToLanguages
-                    var tmp6 = new global::ProtoDataModel.NewsItemMessage();
-                    global::ProtoBuf.ProtoReader.NoteObject(tmp6, reader); // restrictedToLanguages
-                    obj = tmp6;
+                    var created = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(created, reader); // restrictedToLanguages
+                    obj = created;
                 }
                 // The loop appends to an existing list rather than replacing it. Reading into an
                 // object that already holds items merges with them; it does not overwrite them.
-                List<string> oldVal = obj.restrictedToLanguages, newVal = oldVal;
-                if(newVal == null) newVal = new List<string>();
+                List<string> original = obj.restrictedToLanguages, list = original;
+                if(list == null) list = new List<string>();
                 // The first element's header was already consumed by ReadFieldHeader, hence
                 // do/while. TryReadFieldHeader consumes the next header only when it has the same
                 // field number. That keeps runs of one field in this loop and leaves any other
                 // header for the outer switch.
                 do {
-                    newVal.Add(reader.ReadString());
+                    list.Add(reader.ReadString());
                 } while (reader.TryReadFieldHeader(reader.FieldNumber));
                 // The property is assigned only when a new list was created. When the list already
                 // existed it was filled in place. If the same field reappears after another field,
                 // this case runs again and appends to that same list.
-                if(!ReferenceEquals(oldVal, newVal)) obj.restrictedToLanguages = newVal;
+                if(!ReferenceEquals(original, list)) obj.restrictedToLanguages = list;
                 break;
             }
             case 3: // restrictedToCountries
             {
                 if (obj == null) { // restrictedToCountries
-                    var tmp12 = new global::ProtoDataModel.NewsItemMessage();
-                    global::ProtoBuf.ProtoReader.NoteObject(tmp12, reader); // restrictedToCountries
-                    obj = tmp12;
+                    var created = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(created, reader); // restrictedToCountries
+                    obj = created;
                 }
-                List<string> oldVal = obj.restrictedToCountries, newVal = oldVal;
-                if(newVal == null) newVal = new List<string>();
+                List<string> original = obj.restrictedToCountries, list = original;
+                if(list == null) list = new List<string>();
                 do {
-                    newVal.Add(reader.ReadString());
+                    list.Add(reader.ReadString());
                 } while (reader.TryReadFieldHeader(reader.FieldNumber));
-                if(!ReferenceEquals(oldVal, newVal)) obj.restrictedToCountries = newVal;
+                if(!ReferenceEquals(original, list)) obj.restrictedToCountries = list;
                 break;
             }
             case 4: // titles
             {
                 if (obj == null) { // titles
-                    var tmp18 = new global::ProtoDataModel.NewsItemMessage();
-                    global::ProtoBuf.ProtoReader.NoteObject(tmp18, reader); // titles
-                    obj = tmp18;
+                    var created = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(created, reader); // titles
+                    obj = created;
                 }
-                List<global::ProtoDataModel.KeyValueMessage> oldVal = obj.titles, newVal = oldVal;
-                if(newVal == null) newVal = new List<global::ProtoDataModel.KeyValueMessage>();
+                List<global::ProtoDataModel.KeyValueMessage> original = obj.titles, list = original;
+                if(list == null) list = new List<global::ProtoDataModel.KeyValueMessage>();
                 do {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
                     // default is passed so that each nested message becomes a fresh instance,
                     // created by its own Read, and no previous element is reused.
-                    var tmp30 = Read(default(global::ProtoDataModel.KeyValueMessage), reader);
+                    var item = Read(default(global::ProtoDataModel.KeyValueMessage), reader);
                     global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    newVal.Add(tmp30);
+                    list.Add(item);
                 } while (reader.TryReadFieldHeader(reader.FieldNumber));
-                if(!ReferenceEquals(oldVal, newVal)) obj.titles = newVal;
+                if(!ReferenceEquals(original, list)) obj.titles = list;
                 break;
             }
             case 5: // subtitles
             {
                 if (obj == null) { // subtitles
-                    var tmp31 = new global::ProtoDataModel.NewsItemMessage();
-                    global::ProtoBuf.ProtoReader.NoteObject(tmp31, reader); // subtitles
-                    obj = tmp31;
+                    var created = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(created, reader); // subtitles
+                    obj = created;
                 }
-                List<global::ProtoDataModel.KeyValueMessage> oldVal = obj.subtitles, newVal = oldVal;
-                if(newVal == null) newVal = new List<global::ProtoDataModel.KeyValueMessage>();
+                List<global::ProtoDataModel.KeyValueMessage> original = obj.subtitles, list = original;
+                if(list == null) list = new List<global::ProtoDataModel.KeyValueMessage>();
                 do {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                    var tmp42 = Read(default(global::ProtoDataModel.KeyValueMessage), reader);
+                    var item = Read(default(global::ProtoDataModel.KeyValueMessage), reader);
                     global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    newVal.Add(tmp42);
+                    list.Add(item);
                 } while (reader.TryReadFieldHeader(reader.FieldNumber));
-                if(!ReferenceEquals(oldVal, newVal)) obj.subtitles = newVal;
+                if(!ReferenceEquals(original, list)) obj.subtitles = list;
                 break;
             }
             case 6: // newsImage
             {
                 if (obj == null) { // newsImage
-                    var tmp43 = new global::ProtoDataModel.NewsItemMessage();
-                    global::ProtoBuf.ProtoReader.NoteObject(tmp43, reader); // newsImage
-                    obj = tmp43;
+                    var created = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(created, reader); // newsImage
+                    obj = created;
                 }
-                string val = reader.ReadString();
-                if (val != null) obj.newsImage = val;
+                string text = reader.ReadString();
+                if (text != null) obj.newsImage = text;
                 break;
             }
             case 7: // headerParagraphs
             {
                 if (obj == null) { // headerParagraphs
-                    var tmp48 = new global::ProtoDataModel.NewsItemMessage();
-                    global::ProtoBuf.ProtoReader.NoteObject(tmp48, reader); // headerParagraphs
-                    obj = tmp48;
+                    var created = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(created, reader); // headerParagraphs
+                    obj = created;
                 }
-                List<global::ProtoDataModel.NewsItemParagraph> oldVal = obj.headerParagraphs, newVal = oldVal;
-                if(newVal == null) newVal = new List<global::ProtoDataModel.NewsItemParagraph>();
+                List<global::ProtoDataModel.NewsItemParagraph> original = obj.headerParagraphs, list = original;
+                if(list == null) list = new List<global::ProtoDataModel.NewsItemParagraph>();
                 do {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                    var tmp59 = Read(default(global::ProtoDataModel.NewsItemParagraph), reader);
+                    var item = Read(default(global::ProtoDataModel.NewsItemParagraph), reader);
                     global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    newVal.Add(tmp59);
+                    list.Add(item);
                 } while (reader.TryReadFieldHeader(reader.FieldNumber));
-                if(!ReferenceEquals(oldVal, newVal)) obj.headerParagraphs = newVal;
+                if(!ReferenceEquals(original, list)) obj.headerParagraphs = list;
                 break;
             }
             case 8: // bodyParagraphs
             {
                 if (obj == null) { // bodyParagraphs
-                    var tmp60 = new global::ProtoDataModel.NewsItemMessage();
-                    global::ProtoBuf.ProtoReader.NoteObject(tmp60, reader); // bodyParagraphs
-                    obj = tmp60;
+                    var created = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(created, reader); // bodyParagraphs
+                    obj = created;
                 }
-                List<global::ProtoDataModel.NewsItemParagraph> oldVal = obj.bodyParagraphs, newVal = oldVal;
-                if(newVal == null) newVal = new List<global::ProtoDataModel.NewsItemParagraph>();
+                List<global::ProtoDataModel.NewsItemParagraph> original = obj.bodyParagraphs, list = original;
+                if(list == null) list = new List<global::ProtoDataModel.NewsItemParagraph>();
                 do {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                    var tmp71 = Read(default(global::ProtoDataModel.NewsItemParagraph), reader);
+                    var item = Read(default(global::ProtoDataModel.NewsItemParagraph), reader);
                     global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    newVal.Add(tmp71);
+                    list.Add(item);
                 } while (reader.TryReadFieldHeader(reader.FieldNumber));
-                if(!ReferenceEquals(oldVal, newVal)) obj.bodyParagraphs = newVal;
+                if(!ReferenceEquals(original, list)) obj.bodyParagraphs = list;
                 break;
             }
             case 9: // backgroundColor
             {
                 if (obj == null) { // backgroundColor
-                    var tmp72 = new global::ProtoDataModel.NewsItemMessage();
-                    global::ProtoBuf.ProtoReader.NoteObject(tmp72, reader); // backgroundColor
-                    obj = tmp72;
+                    var created = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(created, reader); // backgroundColor
+                    obj = created;
                 }
-                string val = reader.ReadString();
-                if (val != null) obj.backgroundColor = val;
+                string text = reader.ReadString();
+                if (text != null) obj.backgroundColor = text;
                 break;
             }
             case 10: // textColor
             {
                 if (obj == null) { // textColor
-                    var tmp77 = new global::ProtoDataModel.NewsItemMessage();
-                    global::ProtoBuf.ProtoReader.NoteObject(tmp77, reader); // textColor
-                    obj = tmp77;
+                    var created = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(created, reader); // textColor
+                    obj = created;
                 }
-                string val = reader.ReadString();
-                if (val != null) obj.textColor = val;
+                string text = reader.ReadString();
+                if (text != null) obj.textColor = text;
                 break;
             }
             // Unknown field numbers are skipped so that data from a sender with extra fields still
             // loads. Those fields are lost if the object is written again.
             default:
                 if(obj == null) { // (nil)
-                    var tmp82 = new global::ProtoDataModel.NewsItemMessage();
-                    global::ProtoBuf.ProtoReader.NoteObject(tmp82, reader); // (nil)
-                    obj = tmp82;
+                    var created = new global::ProtoDataModel.NewsItemMessage();
+                    global::ProtoBuf.ProtoReader.NoteObject(created, reader); // (nil)
+                    obj = created;
                 }
                 reader.SkipField();
                 break;
@@ -299,9 +299,9 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
         // A zero-length message reads no fields, so an empty instance is still created here. This
         // method therefore never returns null.
         if(obj == null) { // (nil)
-            var tmp83 = new global::ProtoDataModel.NewsItemMessage();
-            global::ProtoBuf.ProtoReader.NoteObject(tmp83, reader); // (nil)
-            obj = tmp83;
+            var created = new global::ProtoDataModel.NewsItemMessage();
+            global::ProtoBuf.ProtoReader.NoteObject(created, reader); // (nil)
+            obj = created;
         }
         return obj;
     }
@@ -364,80 +364,80 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
             case 1: // textPool
             {
                 if (obj == null) { // textPool
-                    var tmp = new global::ProtoDataModel.NewsItemParagraph();
-                    global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); // textPool
-                    obj = tmp;
+                    var created = new global::ProtoDataModel.NewsItemParagraph();
+                    global::ProtoBuf.ProtoReader.NoteObject(created, reader); // textPool
+                    obj = created;
                 }
                 // As above, items are appended to an existing textPool, and a new list is assigned
                 // only when there was none.
-                List<global::ProtoDataModel.RestrictedItemMessage> oldVal = obj.textPool, newVal = oldVal;
-                if(newVal == null) newVal = new List<global::ProtoDataModel.RestrictedItemMessage>();
+                List<global::ProtoDataModel.RestrictedItemMessage> original = obj.textPool, list = original;
+                if(list == null) list = new List<global::ProtoDataModel.RestrictedItemMessage>();
                 do {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                    var tmp11 = Read(default(global::ProtoDataModel.RestrictedItemMessage), reader);
+                    var item = Read(default(global::ProtoDataModel.RestrictedItemMessage), reader);
                     global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    newVal.Add(tmp11);
+                    list.Add(item);
                 } while (reader.TryReadFieldHeader(reader.FieldNumber));
-                if(!ReferenceEquals(oldVal, newVal)) obj.textPool = newVal;
+                if(!ReferenceEquals(original, list)) obj.textPool = list;
                 break;
             }
             case 2: // type
             {
                 if (obj == null) { // type
-                    var tmp12 = new global::ProtoDataModel.NewsItemParagraph();
-                    global::ProtoBuf.ProtoReader.NoteObject(tmp12, reader); // type
-                    obj = tmp12;
+                    var created = new global::ProtoDataModel.NewsItemParagraph();
+                    global::ProtoBuf.ProtoReader.NoteObject(created, reader); // type
+                    obj = created;
                 }
-                string val = reader.ReadString();
-                if (val != null) obj.type = val;
+                string text = reader.ReadString();
+                if (text != null) obj.type = text;
                 break;
             }
             case 3: // styles
             {
                 if (obj == null) { // styles
-                    var tmp17 = new global::ProtoDataModel.NewsItemParagraph();
-                    global::ProtoBuf.ProtoReader.NoteObject(tmp17, reader); // styles
-                    obj = tmp17;
+                    var created = new global::ProtoDataModel.NewsItemParagraph();
+                    global::ProtoBuf.ProtoReader.NoteObject(created, reader); // styles
+                    obj = created;
                 }
-                List<string> oldVal = obj.styles, newVal = oldVal;
-                if(newVal == null) newVal = new List<string>();
+                List<string> original = obj.styles, list = original;
+                if(list == null) list = new List<string>();
                 do {
-                    newVal.Add(reader.ReadString());
+                    list.Add(reader.ReadString());
                 } while (reader.TryReadFieldHeader(reader.FieldNumber));
-                if(!ReferenceEquals(oldVal, newVal)) obj.styles = newVal;
+                if(!ReferenceEquals(original, list)) obj.styles = list;
                 break;
             }
             case 4: // linkPool
             {
                 if (obj == null) { // linkPool
-                    var tmp23 = new global::ProtoDataModel.NewsItemParagraph();
-                    global::ProtoBuf.ProtoReader.NoteObject(tmp23, reader); // linkPool
-                    obj = tmp23;
+                    var created = new global::ProtoDataModel.NewsItemParagraph();
+                    global::ProtoBuf.ProtoReader.NoteObject(created, reader); // linkPool
+                    obj = created;
                 }
-                List<global::ProtoDataModel.RestrictedItemMessage> oldVal = obj.linkPool, newVal = oldVal;
-                if(newVal == null) newVal = new List<global::ProtoDataModel.RestrictedItemMessage>();
+                List<global::ProtoDataModel.RestrictedItemMessage> original = obj.linkPool, list = original;
+                if(list == null) list = new List<global::ProtoDataModel.RestrictedItemMessage>();
                 do {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                    var tmp34 = Read(default(global::ProtoDataModel.RestrictedItemMessage), reader);
+                    var item = Read(default(global::ProtoDataModel.RestrictedItemMessage), reader);
                     global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    newVal.Add(tmp34);
+                    list.Add(item);
                 } while (reader.TryReadFieldHeader(reader.FieldNumber));
-                if(!ReferenceEquals(oldVal, newVal)) obj.linkPool = newVal;
+                if(!ReferenceEquals(original, list)) obj.linkPool = list;
                 break;
             }
             default:
                 if(obj == null) { // (nil)
-                    var tmp35 = new global::ProtoDataModel.NewsItemParagraph();
-                    global::ProtoBuf.ProtoReader.NoteObject(tmp35, reader); // (nil)
-                    obj = tmp35;
+                    var created = new global::ProtoDataModel.NewsItemParagraph();
+                    global::ProtoBuf.ProtoReader.NoteObject(created, reader); // (nil)
+                    obj = created;
                 }
                 reader.SkipField();
                 break;
         }
         if(obj == null) { // (nil)
-            var tmp36 = new global::ProtoDataModel.NewsItemParagraph();
-            global::ProtoBuf.ProtoReader.NoteObject(tmp36, reader); // (nil)
-            obj = tmp36;
+            var created = new global::ProtoDataModel.NewsItemParagraph();
+            global::ProtoBuf.ProtoReader.NoteObject(created, reader); // (nil)
+            obj = created;
         }
         return obj;
     }
