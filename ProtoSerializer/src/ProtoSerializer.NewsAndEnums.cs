@@ -453,13 +453,13 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, writer);
         switch(obj) {
             case global::ProtoDataModel.StoreType.APPSTORE:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(0, writer);
                 break;
             case global::ProtoDataModel.StoreType.PLAYSTORE:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(1, writer);
                 break;
             case global::ProtoDataModel.StoreType.AMAZONSTORE:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)2, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(2, writer);
                 break;
             // A value outside the listed members, for example an integer cast to the enum, throws
             // instead of being written as a raw number.
@@ -476,9 +476,9 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
         // A negative or out-of-range number is not clamped to a default member.
         int value = reader.ReadInt32();
         switch(value) {
-            case (int)0: obj = global::ProtoDataModel.StoreType.APPSTORE; break;
-            case (int)1: obj = global::ProtoDataModel.StoreType.PLAYSTORE; break;
-            case (int)2: obj = global::ProtoDataModel.StoreType.AMAZONSTORE; break;
+            case 0: obj = global::ProtoDataModel.StoreType.APPSTORE; break;
+            case 1: obj = global::ProtoDataModel.StoreType.PLAYSTORE; break;
+            case 2: obj = global::ProtoDataModel.StoreType.AMAZONSTORE; break;
             // An unknown number throws. If the other side adds a new StoreType value, this reader
             // fails on it until that value is added here too.
             default:
@@ -496,10 +496,10 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, writer);
         switch(obj) {
             case global::ProtoDataModel.Tag.NEW:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(0, writer);
                 break;
             case global::ProtoDataModel.Tag.SALE:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(1, writer);
                 break;
             default:
                 global::ProtoBuf.ProtoWriter.ThrowEnumException(writer, obj);
@@ -513,8 +513,8 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
     {
         int value = reader.ReadInt32();
         switch(value) {
-            case (int)0: obj = global::ProtoDataModel.Tag.NEW; break;
-            case (int)1: obj = global::ProtoDataModel.Tag.SALE; break;
+            case 0: obj = global::ProtoDataModel.Tag.NEW; break;
+            case 1: obj = global::ProtoDataModel.Tag.SALE; break;
             default:
                 reader.ThrowEnumException(typeof(global::ProtoDataModel.Tag), value);
                 break;
@@ -532,40 +532,40 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
         // wire means.
         switch(obj) {
             case global::ProtoDataModel.ErrorType.RECEIPT_INVALID:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(0, writer);
                 break;
             case global::ProtoDataModel.ErrorType.INSUFFICIENT_FUNDS:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(1, writer);
                 break;
             case global::ProtoDataModel.ErrorType.NOT_AUTHORIZED:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)2, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(2, writer);
                 break;
             case global::ProtoDataModel.ErrorType.INTERNAL_SERVER_ERROR:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)3, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(3, writer);
                 break;
             case global::ProtoDataModel.ErrorType.RECEIPT_ALREADY_REDEEMED:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)4, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(4, writer);
                 break;
             case global::ProtoDataModel.ErrorType.OFFER_EXPIRED:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)5, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(5, writer);
                 break;
             case global::ProtoDataModel.ErrorType.ENTITY_ALREADY_OWNED:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)6, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(6, writer);
                 break;
             case global::ProtoDataModel.ErrorType.ENTITY_NOT_FOUND:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)7, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(7, writer);
                 break;
             case global::ProtoDataModel.ErrorType.UPDATE_REQUIRED:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)8, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(8, writer);
                 break;
             case global::ProtoDataModel.ErrorType.USER_MOVED:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)9, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(9, writer);
                 break;
             case global::ProtoDataModel.ErrorType.USER_DEACTIVATED:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)10, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(10, writer);
                 break;
             case global::ProtoDataModel.ErrorType.EXTERNAL_SERVICE_UNAVAILABLE:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)11, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(11, writer);
                 break;
             default:
                 global::ProtoBuf.ProtoWriter.ThrowEnumException(writer, obj);
@@ -580,18 +580,18 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
     {
         int value = reader.ReadInt32();
         switch(value) {
-            case (int)0: obj = global::ProtoDataModel.ErrorType.RECEIPT_INVALID; break;
-            case (int)1: obj = global::ProtoDataModel.ErrorType.INSUFFICIENT_FUNDS; break;
-            case (int)2: obj = global::ProtoDataModel.ErrorType.NOT_AUTHORIZED; break;
-            case (int)3: obj = global::ProtoDataModel.ErrorType.INTERNAL_SERVER_ERROR; break;
-            case (int)4: obj = global::ProtoDataModel.ErrorType.RECEIPT_ALREADY_REDEEMED; break;
-            case (int)5: obj = global::ProtoDataModel.ErrorType.OFFER_EXPIRED; break;
-            case (int)6: obj = global::ProtoDataModel.ErrorType.ENTITY_ALREADY_OWNED; break;
-            case (int)7: obj = global::ProtoDataModel.ErrorType.ENTITY_NOT_FOUND; break;
-            case (int)8: obj = global::ProtoDataModel.ErrorType.UPDATE_REQUIRED; break;
-            case (int)9: obj = global::ProtoDataModel.ErrorType.USER_MOVED; break;
-            case (int)10: obj = global::ProtoDataModel.ErrorType.USER_DEACTIVATED; break;
-            case (int)11: obj = global::ProtoDataModel.ErrorType.EXTERNAL_SERVICE_UNAVAILABLE; break;
+            case 0: obj = global::ProtoDataModel.ErrorType.RECEIPT_INVALID; break;
+            case 1: obj = global::ProtoDataModel.ErrorType.INSUFFICIENT_FUNDS; break;
+            case 2: obj = global::ProtoDataModel.ErrorType.NOT_AUTHORIZED; break;
+            case 3: obj = global::ProtoDataModel.ErrorType.INTERNAL_SERVER_ERROR; break;
+            case 4: obj = global::ProtoDataModel.ErrorType.RECEIPT_ALREADY_REDEEMED; break;
+            case 5: obj = global::ProtoDataModel.ErrorType.OFFER_EXPIRED; break;
+            case 6: obj = global::ProtoDataModel.ErrorType.ENTITY_ALREADY_OWNED; break;
+            case 7: obj = global::ProtoDataModel.ErrorType.ENTITY_NOT_FOUND; break;
+            case 8: obj = global::ProtoDataModel.ErrorType.UPDATE_REQUIRED; break;
+            case 9: obj = global::ProtoDataModel.ErrorType.USER_MOVED; break;
+            case 10: obj = global::ProtoDataModel.ErrorType.USER_DEACTIVATED; break;
+            case 11: obj = global::ProtoDataModel.ErrorType.EXTERNAL_SERVICE_UNAVAILABLE; break;
             default:
                 reader.ThrowEnumException(typeof(global::ProtoDataModel.ErrorType), value);
                 break;
@@ -606,16 +606,16 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, writer);
         switch(obj) {
             case global::ProtoDataModel.AuthIdType.TEMP:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(0, writer);
                 break;
             case global::ProtoDataModel.AuthIdType.GAMECENTER:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(1, writer);
                 break;
             case global::ProtoDataModel.AuthIdType.GOOGLE:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)2, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(2, writer);
                 break;
             case global::ProtoDataModel.AuthIdType.AMAZON:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)3, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(3, writer);
                 break;
             default:
                 global::ProtoBuf.ProtoWriter.ThrowEnumException(writer, obj);
@@ -629,10 +629,10 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
     {
         int value = reader.ReadInt32();
         switch(value) {
-            case (int)0: obj = global::ProtoDataModel.AuthIdType.TEMP; break;
-            case (int)1: obj = global::ProtoDataModel.AuthIdType.GAMECENTER; break;
-            case (int)2: obj = global::ProtoDataModel.AuthIdType.GOOGLE; break;
-            case (int)3: obj = global::ProtoDataModel.AuthIdType.AMAZON; break;
+            case 0: obj = global::ProtoDataModel.AuthIdType.TEMP; break;
+            case 1: obj = global::ProtoDataModel.AuthIdType.GAMECENTER; break;
+            case 2: obj = global::ProtoDataModel.AuthIdType.GOOGLE; break;
+            case 3: obj = global::ProtoDataModel.AuthIdType.AMAZON; break;
             default:
                 reader.ThrowEnumException(typeof(global::ProtoDataModel.AuthIdType), value);
                 break;
@@ -648,10 +648,10 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, writer);
         switch(obj) {
             case global::ProtoDataModel.StoreProductContentType.COINS:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(0, writer);
                 break;
             case global::ProtoDataModel.StoreProductContentType.SILVER_COINS:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(1, writer);
                 break;
             default:
                 global::ProtoBuf.ProtoWriter.ThrowEnumException(writer, obj);
@@ -662,8 +662,8 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
     {
         int value = reader.ReadInt32();
         switch(value) {
-            case (int)0: obj = global::ProtoDataModel.StoreProductContentType.COINS; break;
-            case (int)1: obj = global::ProtoDataModel.StoreProductContentType.SILVER_COINS; break;
+            case 0: obj = global::ProtoDataModel.StoreProductContentType.COINS; break;
+            case 1: obj = global::ProtoDataModel.StoreProductContentType.SILVER_COINS; break;
             default:
                 reader.ThrowEnumException(typeof(global::ProtoDataModel.StoreProductContentType), value);
                 break;
@@ -680,16 +680,16 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, writer);
         switch(obj) {
             case global::ProtoDataModel.StoreProductDescriptionType.TOP_MESSAGE:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(0, writer);
                 break;
             case global::ProtoDataModel.StoreProductDescriptionType.REWARD_BASE:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(1, writer);
                 break;
             case global::ProtoDataModel.StoreProductDescriptionType.REWARD_BONUS:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)2, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(2, writer);
                 break;
             case global::ProtoDataModel.StoreProductDescriptionType.REWARD_TOTAL:
-                global::ProtoBuf.ProtoWriter.WriteInt32((int)3, writer);
+                global::ProtoBuf.ProtoWriter.WriteInt32(3, writer);
                 break;
             default:
                 global::ProtoBuf.ProtoWriter.ThrowEnumException(writer, obj);
@@ -703,10 +703,10 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
     {
         int value = reader.ReadInt32();
         switch(value) {
-            case (int)0: obj = global::ProtoDataModel.StoreProductDescriptionType.TOP_MESSAGE; break;
-            case (int)1: obj = global::ProtoDataModel.StoreProductDescriptionType.REWARD_BASE; break;
-            case (int)2: obj = global::ProtoDataModel.StoreProductDescriptionType.REWARD_BONUS; break;
-            case (int)3: obj = global::ProtoDataModel.StoreProductDescriptionType.REWARD_TOTAL; break;
+            case 0: obj = global::ProtoDataModel.StoreProductDescriptionType.TOP_MESSAGE; break;
+            case 1: obj = global::ProtoDataModel.StoreProductDescriptionType.REWARD_BASE; break;
+            case 2: obj = global::ProtoDataModel.StoreProductDescriptionType.REWARD_BONUS; break;
+            case 3: obj = global::ProtoDataModel.StoreProductDescriptionType.REWARD_TOTAL; break;
             default:
                 reader.ThrowEnumException(typeof(global::ProtoDataModel.StoreProductDescriptionType), value);
                 break;
