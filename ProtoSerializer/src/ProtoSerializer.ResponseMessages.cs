@@ -136,7 +136,7 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                         // merging into a populated object adds to its list rather than replacing
                         // it.
                         List<KeyValueMessage> keyValueMessageList = obj.data;
-                        List<KeyValueMessage> keyValueMessageList1 = keyValueMessageList;
+                        List<KeyValueMessage> original = keyValueMessageList;
                         if (keyValueMessageList == null)
                             keyValueMessageList = new List<KeyValueMessage>();
                         // Remembers the number of the field just read so TryReadFieldHeader below
@@ -147,21 +147,20 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                         // to the same list.
                         do
                         {
-                            List<KeyValueMessage> keyValueMessageList2 = keyValueMessageList;
                             SubItemToken token = ProtoReader.StartSubItem(source);
                             // Passing null makes the nested Read create a fresh KeyValueMessage
                             // for each entry.
                             KeyValueMessage keyValueMessage = ProtoSerializer.Read((KeyValueMessage)null, source);
                             ProtoReader.EndSubItem(token, source);
-                            keyValueMessageList2.Add(keyValueMessage);
+                            keyValueMessageList.Add(keyValueMessage);
                         }
                         while (source.TryReadFieldHeader(fieldNumber));
                         // The property is only assigned when a new list had to be created; when
                         // obj.data already existed it was filled in place, so the assignment is
                         // unnecessary.
-                        List<KeyValueMessage> keyValueMessageList3 = keyValueMessageList1 == keyValueMessageList ? null : keyValueMessageList;
-                        if (keyValueMessageList3 != null)
-                            obj.data = keyValueMessageList3;
+                        List<KeyValueMessage> result = original == keyValueMessageList ? null : keyValueMessageList;
+                        if (result != null)
+                            obj.data = result;
                     }
                 }
                 else
@@ -363,7 +362,7 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                                     // already on obj and the property is only set when a new list
                                     // was created here.
                                     List<NewsItemMessage> newsItemMessageList = obj.news;
-                                    List<NewsItemMessage> newsItemMessageList1 = newsItemMessageList;
+                                    List<NewsItemMessage> original = newsItemMessageList;
                                     if (newsItemMessageList == null)
                                         newsItemMessageList = new List<NewsItemMessage>();
                                     // TryReadFieldHeader below continues only while the next
@@ -372,18 +371,17 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                                     fieldNumber = source.FieldNumber;
                                     do
                                     {
-                                        List<NewsItemMessage> newsItemMessageList2 = newsItemMessageList;
                                         SubItemToken token = ProtoReader.StartSubItem(source);
                                         // Each element is read into a new NewsItemMessage because
                                         // null is passed as the target.
                                         NewsItemMessage newsItemMessage = ProtoSerializer.Read((NewsItemMessage)null, source);
                                         ProtoReader.EndSubItem(token, source);
-                                        newsItemMessageList2.Add(newsItemMessage);
+                                        newsItemMessageList.Add(newsItemMessage);
                                     }
                                     while (source.TryReadFieldHeader(fieldNumber));
-                                    List<NewsItemMessage> newsItemMessageList3 = newsItemMessageList1 == newsItemMessageList ? null : newsItemMessageList;
-                                    if (newsItemMessageList3 != null)
-                                        obj.news = newsItemMessageList3;
+                                    List<NewsItemMessage> result = original == newsItemMessageList ? null : newsItemMessageList;
+                                    if (result != null)
+                                        obj.news = result;
                                 }
                             }
                             else
@@ -395,22 +393,21 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                                     obj = shopInfoMessage;
                                 }
                                 List<LinkViewMessage> linkViewMessageList = obj.reusableViews;
-                                List<LinkViewMessage> linkViewMessageList1 = linkViewMessageList;
+                                List<LinkViewMessage> original = linkViewMessageList;
                                 if (linkViewMessageList == null)
                                     linkViewMessageList = new List<LinkViewMessage>();
                                 fieldNumber = source.FieldNumber;
                                 do
                                 {
-                                    List<LinkViewMessage> linkViewMessageList2 = linkViewMessageList;
                                     SubItemToken token = ProtoReader.StartSubItem(source);
                                     LinkViewMessage linkViewMessage = ProtoSerializer.Read((LinkViewMessage)null, source);
                                     ProtoReader.EndSubItem(token, source);
-                                    linkViewMessageList2.Add(linkViewMessage);
+                                    linkViewMessageList.Add(linkViewMessage);
                                 }
                                 while (source.TryReadFieldHeader(fieldNumber));
-                                List<LinkViewMessage> linkViewMessageList3 = linkViewMessageList1 == linkViewMessageList ? null : linkViewMessageList;
-                                if (linkViewMessageList3 != null)
-                                    obj.reusableViews = linkViewMessageList3;
+                                List<LinkViewMessage> result = original == linkViewMessageList ? null : linkViewMessageList;
+                                if (result != null)
+                                    obj.reusableViews = result;
                             }
                         }
                         else
@@ -422,22 +419,21 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                                 obj = shopInfoMessage;
                             }
                             List<MarketingBoxMessage> marketingBoxMessageList = obj.marketingBoxes;
-                            List<MarketingBoxMessage> marketingBoxMessageList1 = marketingBoxMessageList;
+                            List<MarketingBoxMessage> original = marketingBoxMessageList;
                             if (marketingBoxMessageList == null)
                                 marketingBoxMessageList = new List<MarketingBoxMessage>();
                             fieldNumber = source.FieldNumber;
                             do
                             {
-                                List<MarketingBoxMessage> marketingBoxMessageList2 = marketingBoxMessageList;
                                 SubItemToken token = ProtoReader.StartSubItem(source);
                                 MarketingBoxMessage marketingBoxMessage = ProtoSerializer.Read((MarketingBoxMessage)null, source);
                                 ProtoReader.EndSubItem(token, source);
-                                marketingBoxMessageList2.Add(marketingBoxMessage);
+                                marketingBoxMessageList.Add(marketingBoxMessage);
                             }
                             while (source.TryReadFieldHeader(fieldNumber));
-                            List<MarketingBoxMessage> marketingBoxMessageList3 = marketingBoxMessageList1 == marketingBoxMessageList ? null : marketingBoxMessageList;
-                            if (marketingBoxMessageList3 != null)
-                                obj.marketingBoxes = marketingBoxMessageList3;
+                            List<MarketingBoxMessage> result = original == marketingBoxMessageList ? null : marketingBoxMessageList;
+                            if (result != null)
+                                obj.marketingBoxes = result;
                         }
                     }
                     else
@@ -449,22 +445,21 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                             obj = shopInfoMessage;
                         }
                         List<CategoryMessage> categoryMessageList = obj.categories;
-                        List<CategoryMessage> categoryMessageList1 = categoryMessageList;
+                        List<CategoryMessage> original = categoryMessageList;
                         if (categoryMessageList == null)
                             categoryMessageList = new List<CategoryMessage>();
                         fieldNumber = source.FieldNumber;
                         do
                         {
-                            List<CategoryMessage> categoryMessageList2 = categoryMessageList;
                             SubItemToken token = ProtoReader.StartSubItem(source);
                             CategoryMessage categoryMessage = ProtoSerializer.Read((CategoryMessage)null, source);
                             ProtoReader.EndSubItem(token, source);
-                            categoryMessageList2.Add(categoryMessage);
+                            categoryMessageList.Add(categoryMessage);
                         }
                         while (source.TryReadFieldHeader(fieldNumber));
-                        List<CategoryMessage> categoryMessageList3 = categoryMessageList1 == categoryMessageList ? null : categoryMessageList;
-                        if (categoryMessageList3 != null)
-                            obj.categories = categoryMessageList3;
+                        List<CategoryMessage> result = original == categoryMessageList ? null : categoryMessageList;
+                        if (result != null)
+                            obj.categories = result;
                     }
                 }
                 else
@@ -476,22 +471,21 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                         obj = shopInfoMessage;
                     }
                     List<PromoItemMessage> promoItemMessageList = obj.promos;
-                    List<PromoItemMessage> promoItemMessageList1 = promoItemMessageList;
+                    List<PromoItemMessage> original = promoItemMessageList;
                     if (promoItemMessageList == null)
                         promoItemMessageList = new List<PromoItemMessage>();
                     fieldNumber = source.FieldNumber;
                     do
                     {
-                        List<PromoItemMessage> promoItemMessageList2 = promoItemMessageList;
                         SubItemToken token = ProtoReader.StartSubItem(source);
                         PromoItemMessage promoItemMessage = ProtoSerializer.Read((PromoItemMessage)null, source);
                         ProtoReader.EndSubItem(token, source);
-                        promoItemMessageList2.Add(promoItemMessage);
+                        promoItemMessageList.Add(promoItemMessage);
                     }
                     while (source.TryReadFieldHeader(fieldNumber));
-                    List<PromoItemMessage> promoItemMessageList3 = promoItemMessageList1 == promoItemMessageList ? null : promoItemMessageList;
-                    if (promoItemMessageList3 != null)
-                        obj.promos = promoItemMessageList3;
+                    List<PromoItemMessage> result = original == promoItemMessageList ? null : promoItemMessageList;
+                    if (result != null)
+                        obj.promos = result;
                 }
             }
             else
@@ -505,22 +499,21 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                 List<PuzzleMessage> puzzleMessageList = obj.puzzles;
                 // The original reference is kept to tell an existing list, filled in place, from
                 // one created here.
-                List<PuzzleMessage> puzzleMessageList1 = puzzleMessageList;
+                List<PuzzleMessage> original = puzzleMessageList;
                 if (puzzleMessageList == null)
                     puzzleMessageList = new List<PuzzleMessage>();
                 fieldNumber = source.FieldNumber;
                 do
                 {
-                    List<PuzzleMessage> puzzleMessageList2 = puzzleMessageList;
                     SubItemToken token = ProtoReader.StartSubItem(source);
                     PuzzleMessage puzzleMessage = ProtoSerializer.Read((PuzzleMessage)null, source);
                     ProtoReader.EndSubItem(token, source);
-                    puzzleMessageList2.Add(puzzleMessage);
+                    puzzleMessageList.Add(puzzleMessage);
                 }
                 while (source.TryReadFieldHeader(fieldNumber));
-                List<PuzzleMessage> puzzleMessageList3 = puzzleMessageList1 == puzzleMessageList ? null : puzzleMessageList;
-                if (puzzleMessageList3 != null)
-                    obj.puzzles = puzzleMessageList3;
+                List<PuzzleMessage> result = original == puzzleMessageList ? null : puzzleMessageList;
+                if (result != null)
+                    obj.puzzles = result;
             }
         }
         // Covers a ShopInfoMessage with no fields on the wire; all six lists then stay as the
@@ -592,22 +585,21 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
                         obj = userInfoMessage;
                     }
                     List<PuzzleMessage> puzzleMessageList = obj.puzzles;
-                    List<PuzzleMessage> puzzleMessageList1 = puzzleMessageList;
+                    List<PuzzleMessage> original = puzzleMessageList;
                     if (puzzleMessageList == null)
                         puzzleMessageList = new List<PuzzleMessage>();
                     fieldNumber = source.FieldNumber;
                     do
                     {
-                        List<PuzzleMessage> puzzleMessageList2 = puzzleMessageList;
                         SubItemToken token = ProtoReader.StartSubItem(source);
                         PuzzleMessage puzzleMessage = ProtoSerializer.Read((PuzzleMessage)null, source);
                         ProtoReader.EndSubItem(token, source);
-                        puzzleMessageList2.Add(puzzleMessage);
+                        puzzleMessageList.Add(puzzleMessage);
                     }
                     while (source.TryReadFieldHeader(fieldNumber));
-                    List<PuzzleMessage> puzzleMessageList3 = puzzleMessageList1 == puzzleMessageList ? null : puzzleMessageList;
-                    if (puzzleMessageList3 != null)
-                        obj.puzzles = puzzleMessageList3;
+                    List<PuzzleMessage> result = original == puzzleMessageList ? null : puzzleMessageList;
+                    if (result != null)
+                        obj.puzzles = result;
                 }
             }
             else
