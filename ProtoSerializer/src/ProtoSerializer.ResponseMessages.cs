@@ -537,9 +537,9 @@ public sealed partial class ProtoSerializer : ProtoBuf.Meta.TypeModel
 
         // Coins is written as a signed varint; a negative value therefore takes the full ten bytes
         // on the wire.
-        int num = obj.coins;
+        int coins = obj.coins;
         ProtoWriter.WriteFieldHeader(1, WireType.Variant, dest);
-        ProtoWriter.WriteInt32(num, dest);
+        ProtoWriter.WriteInt32(coins, dest);
         // With no puzzle list the message ends after coins; a null list and an empty list both
         // produce no field 2.
         if (obj.puzzles == null)
