@@ -23,9 +23,9 @@ public sealed partial class ProtoSerializer : TypeModel
 
     private static StoreProductMessage Read(StoreProductMessage value, ProtoReader source)
     {
-        return ReadFields(value, source, (v, num) =>
+        return ReadFields(value, source, (v, field) =>
         {
-            switch (num)
+            switch (field)
             {
                 case 1: v.names = ReadSubs(v.names, Read, source); break;
                 case 2: v.appleProductId = source.ReadString(); break;
@@ -46,9 +46,9 @@ public sealed partial class ProtoSerializer : TypeModel
 
     private static StoreProductsMessage Read(StoreProductsMessage value, ProtoReader source)
     {
-        return ReadFields(value, source, (v, num) =>
+        return ReadFields(value, source, (v, field) =>
         {
-            switch (num)
+            switch (field)
             {
                 case 1: v.products = ReadSubs(v.products, Read, source); break;
                 default: source.SkipField(); break;
@@ -66,9 +66,9 @@ public sealed partial class ProtoSerializer : TypeModel
 
     private static StoreProductDescriptionMessage Read(StoreProductDescriptionMessage value, ProtoReader source)
     {
-        return ReadFields(value, source, (v, num) =>
+        return ReadFields(value, source, (v, field) =>
         {
-            switch (num)
+            switch (field)
             {
                 case 1: v.type = Read(v.type, source); break;
                 case 2: v.descriptions = ReadSubs(v.descriptions, Read, source); break;
@@ -87,9 +87,9 @@ public sealed partial class ProtoSerializer : TypeModel
 
     private static CombinedInfoMessage Read(CombinedInfoMessage value, ProtoReader source)
     {
-        return ReadFields(value, source, (v, num) =>
+        return ReadFields(value, source, (v, field) =>
         {
-            switch (num)
+            switch (field)
             {
                 case 1: v.shopInfo = ReadSub(v.shopInfo, Read, source); break;
                 case 2: v.userInfo = ReadSub(v.userInfo, Read, source); break;
@@ -107,9 +107,9 @@ public sealed partial class ProtoSerializer : TypeModel
 
     private static BugReportMessage Read(BugReportMessage value, ProtoReader source)
     {
-        return ReadFields(value, source, (v, num) =>
+        return ReadFields(value, source, (v, field) =>
         {
-            switch (num)
+            switch (field)
             {
                 case 1: v.message = source.ReadString(); break;
                 default: source.SkipField(); break;
@@ -135,9 +135,9 @@ public sealed partial class ProtoSerializer : TypeModel
 
     private static PuzzleSession Read(PuzzleSession value, ProtoReader source)
     {
-        return ReadFields(value, source, (v, num) =>
+        return ReadFields(value, source, (v, field) =>
         {
-            switch (num)
+            switch (field)
             {
                 case 1: v.puzzle = ReadSub(v.puzzle, Read, source); break;
                 case 2: v.refCard = ReadSub(v.refCard, Read, source); break;
@@ -172,9 +172,9 @@ public sealed partial class ProtoSerializer : TypeModel
 
     private static PuzzleSessionInteractions Read(PuzzleSessionInteractions value, ProtoReader source)
     {
-        return ReadFields(value, source, (v, num) =>
+        return ReadFields(value, source, (v, field) =>
         {
-            switch (num)
+            switch (field)
             {
                 case 1: v.DropBarPiece = source.ReadInt64(); break;
                 case 2: v.DropBarChunk = source.ReadInt64(); break;
@@ -201,9 +201,9 @@ public sealed partial class ProtoSerializer : TypeModel
 
     private static PuzzleSave Read(PuzzleSave value, ProtoReader source)
     {
-        return ReadFields(value, source, (v, num) =>
+        return ReadFields(value, source, (v, field) =>
         {
-            switch (num)
+            switch (field)
             {
                 case 1: v.puzzleId = source.ReadString(); break;
                 case 2: v.punchId = source.ReadString(); break;
@@ -226,9 +226,9 @@ public sealed partial class ProtoSerializer : TypeModel
 
     private static PuzzlePieceSave Read(PuzzlePieceSave value, ProtoReader source)
     {
-        return ReadFields(value, source, (v, num) =>
+        return ReadFields(value, source, (v, field) =>
         {
-            switch (num)
+            switch (field)
             {
                 case 1: v.id = source.ReadInt32(); break;
                 case 2: v.pos = ReadSingles(v.pos, source); break;
@@ -253,9 +253,9 @@ public sealed partial class ProtoSerializer : TypeModel
 
     private static ReferenceCardSave Read(ReferenceCardSave value, ProtoReader source)
     {
-        return ReadFields(value, source, (v, num) =>
+        return ReadFields(value, source, (v, field) =>
         {
-            switch (num)
+            switch (field)
             {
                 case 1: v.state = source.ReadInt32(); break;
                 case 2: v.posTable = ReadSingles(v.posTable, source); break;
@@ -287,9 +287,9 @@ public sealed partial class ProtoSerializer : TypeModel
 
     private static PuzzlePunchRating Read(PuzzlePunchRating value, ProtoReader source)
     {
-        return ReadFields(value, source, (v, num) =>
+        return ReadFields(value, source, (v, field) =>
         {
-            switch (num)
+            switch (field)
             {
                 case 1: v.punch = source.ReadInt32(); break;
                 case 2: v.puzzleID = source.ReadString(); break;
@@ -308,9 +308,9 @@ public sealed partial class ProtoSerializer : TypeModel
 
     private static PuzzlePunchRatings Read(PuzzlePunchRatings value, ProtoReader source)
     {
-        return ReadFields(value, source, (v, num) =>
+        return ReadFields(value, source, (v, field) =>
         {
-            switch (num)
+            switch (field)
             {
                 case 1: v.Ratings = ReadSubs(v.Ratings, Read, source); break;
                 default: source.SkipField(); break;
@@ -326,9 +326,9 @@ public sealed partial class ProtoSerializer : TypeModel
 
     private static DeveloperPayloadMessage Read(DeveloperPayloadMessage value, ProtoReader source)
     {
-        return ReadFields(value, source, (v, num) =>
+        return ReadFields(value, source, (v, field) =>
         {
-            switch (num)
+            switch (field)
             {
                 case 1: v.payload = source.ReadString(); break;
                 default: source.SkipField(); break;
@@ -345,9 +345,9 @@ public sealed partial class ProtoSerializer : TypeModel
 
     private static MarketingBoxMessage Read(MarketingBoxMessage value, ProtoReader source)
     {
-        return ReadFields(value, source, (v, num) =>
+        return ReadFields(value, source, (v, field) =>
         {
-            switch (num)
+            switch (field)
             {
                 case 1: v.id = source.ReadString(); break;
                 case 2: v.linkBlocks = ReadSubs(v.linkBlocks, Read, source); break;
@@ -365,9 +365,9 @@ public sealed partial class ProtoSerializer : TypeModel
 
     private static LinkBlockMessage Read(LinkBlockMessage value, ProtoReader source)
     {
-        return ReadFields(value, source, (v, num) =>
+        return ReadFields(value, source, (v, field) =>
         {
-            switch (num)
+            switch (field)
             {
                 case 1: v.linkPool = ReadSubs(v.linkPool, Read, source); break;
                 case 2: v.viewIDs = ReadTexts(v.viewIDs, source); break;
@@ -386,9 +386,9 @@ public sealed partial class ProtoSerializer : TypeModel
 
     private static LinkViewMessage Read(LinkViewMessage value, ProtoReader source)
     {
-        return ReadFields(value, source, (v, num) =>
+        return ReadFields(value, source, (v, field) =>
         {
-            switch (num)
+            switch (field)
             {
                 case 1: v.id = source.ReadString(); break;
                 case 2: v.type = source.ReadString(); break;
@@ -408,9 +408,9 @@ public sealed partial class ProtoSerializer : TypeModel
 
     private static RestrictedItemMessage Read(RestrictedItemMessage value, ProtoReader source)
     {
-        return ReadFields(value, source, (v, num) =>
+        return ReadFields(value, source, (v, field) =>
         {
-            switch (num)
+            switch (field)
             {
                 case 1: v.language = source.ReadString(); break;
                 case 2: v.countries = ReadTexts(v.countries, source); break;
@@ -472,15 +472,15 @@ public sealed partial class ProtoSerializer : TypeModel
     }
 
     /// <summary>
-    /// Reads the fields of one message, creating it on first use; readField reads the field numbered num.
+    /// Reads the fields of one message, creating it on first use; readField reads the field numbered field.
     /// </summary>
     private static T ReadFields<T>(T value, ProtoReader source, Action<T, int> readField) where T : class, new()
     {
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = source.ReadFieldHeader()) > 0)
         {
             if (value == null) ProtoReader.NoteObject(value = new T(), source);
-            readField(value, num);
+            readField(value, field);
         }
         if (value == null) ProtoReader.NoteObject(value = new T(), source);
         return value;
