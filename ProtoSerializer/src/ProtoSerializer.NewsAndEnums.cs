@@ -13,12 +13,12 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
         // cannot encode, so it throws rather than silently dropping them.
         if (!ReferenceEquals(obj.GetType(), typeof(global::ProtoDataModel.NewsItemMessage))) ThrowUnexpectedSubtype(typeof(global::ProtoDataModel.NewsItemMessage), obj.GetType());
         { // startDate
-            string val = obj.startDate;
+            string text = obj.startDate;
             // A null string writes nothing at all. On reading, the property then keeps whatever
             // value the new instance already has, not an explicit null.
-            if (val != null) {
+            if (text != null) {
                 global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, writer);
-                global::ProtoBuf.ProtoWriter.WriteString(val, writer);
+                global::ProtoBuf.ProtoWriter.WriteString(text, writer);
             }
         }
         // Repeated fields are written unpacked, as one header and value per element. An empty list
@@ -28,31 +28,31 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
             { // restrictedToLanguages
                 // Element order is kept on the wire, and the reader appends in the same order.
                 // Duplicate entries are written as they are.
-                foreach(string val in list) {
+                foreach(string item in list) {
                     global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.String, writer);
-                    global::ProtoBuf.ProtoWriter.WriteString(val, writer);
+                    global::ProtoBuf.ProtoWriter.WriteString(item, writer);
                 }
             }
         }
         if(obj.restrictedToCountries != null) { // restrictedToCountries
             List<string> list = obj.restrictedToCountries;
             { // restrictedToCountries
-                foreach(string val in list) {
+                foreach(string item in list) {
                     global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, writer);
-                    global::ProtoBuf.ProtoWriter.WriteString(val, writer);
+                    global::ProtoBuf.ProtoWriter.WriteString(item, writer);
                 }
             }
         }
         if(obj.titles != null) { // titles
             List<global::ProtoDataModel.KeyValueMessage> list = obj.titles;
             { // titles
-                foreach(global::ProtoDataModel.KeyValueMessage val in list) {
+                foreach(global::ProtoDataModel.KeyValueMessage item in list) {
                     global::ProtoBuf.ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.String, writer);
                     // WireType.String marks the nested message as length-delimited. StartSubItem
                     // and EndSubItem must be paired around the nested Write so that the length
                     // prefix covers exactly its bytes.
-                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(val, writer);
-                    Write(val, writer);
+                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(item, writer);
+                    Write(item, writer);
                     global::ProtoBuf.ProtoWriter.EndSubItem(token, writer);
                 }
             }
@@ -60,28 +60,28 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
         if(obj.subtitles != null) { // subtitles
             List<global::ProtoDataModel.KeyValueMessage> list = obj.subtitles;
             { // subtitles
-                foreach(global::ProtoDataModel.KeyValueMessage val in list) {
+                foreach(global::ProtoDataModel.KeyValueMessage item in list) {
                     global::ProtoBuf.ProtoWriter.WriteFieldHeader(5, global::ProtoBuf.WireType.String, writer);
-                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(val, writer);
-                    Write(val, writer);
+                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(item, writer);
+                    Write(item, writer);
                     global::ProtoBuf.ProtoWriter.EndSubItem(token, writer);
                 }
             }
         }
         if(obj.newsImage != null) { // newsImage
-            string val = obj.newsImage;
-            if (val != null) {
+            string text = obj.newsImage;
+            if (text != null) {
                 global::ProtoBuf.ProtoWriter.WriteFieldHeader(6, global::ProtoBuf.WireType.String, writer);
-                global::ProtoBuf.ProtoWriter.WriteString(val, writer);
+                global::ProtoBuf.ProtoWriter.WriteString(text, writer);
             }
         }
         if(obj.headerParagraphs != null) { // headerParagraphs
             List<global::ProtoDataModel.NewsItemParagraph> list = obj.headerParagraphs;
             { // headerParagraphs
-                foreach(global::ProtoDataModel.NewsItemParagraph val in list) {
+                foreach(global::ProtoDataModel.NewsItemParagraph item in list) {
                     global::ProtoBuf.ProtoWriter.WriteFieldHeader(7, global::ProtoBuf.WireType.String, writer);
-                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(val, writer);
-                    Write(val, writer);
+                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(item, writer);
+                    Write(item, writer);
                     global::ProtoBuf.ProtoWriter.EndSubItem(token, writer);
                 }
             }
@@ -89,26 +89,26 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
         if(obj.bodyParagraphs != null) { // bodyParagraphs
             List<global::ProtoDataModel.NewsItemParagraph> list = obj.bodyParagraphs;
             { // bodyParagraphs
-                foreach(global::ProtoDataModel.NewsItemParagraph val in list) {
+                foreach(global::ProtoDataModel.NewsItemParagraph item in list) {
                     global::ProtoBuf.ProtoWriter.WriteFieldHeader(8, global::ProtoBuf.WireType.String, writer);
-                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(val, writer);
-                    Write(val, writer);
+                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(item, writer);
+                    Write(item, writer);
                     global::ProtoBuf.ProtoWriter.EndSubItem(token, writer);
                 }
             }
         }
         { // backgroundColor
-            string val = obj.backgroundColor;
-            if (val != null) {
+            string text = obj.backgroundColor;
+            if (text != null) {
                 global::ProtoBuf.ProtoWriter.WriteFieldHeader(9, global::ProtoBuf.WireType.String, writer);
-                global::ProtoBuf.ProtoWriter.WriteString(val, writer);
+                global::ProtoBuf.ProtoWriter.WriteString(text, writer);
             }
         }
         { // textColor
-            string val = obj.textColor;
-            if (val != null) {
+            string text = obj.textColor;
+            if (text != null) {
                 global::ProtoBuf.ProtoWriter.WriteFieldHeader(10, global::ProtoBuf.WireType.String, writer);
-                global::ProtoBuf.ProtoWriter.WriteString(val, writer);
+                global::ProtoBuf.ProtoWriter.WriteString(text, writer);
             }
         }
     }
@@ -317,37 +317,37 @@ public sealed partial class ProtoSerializer : global::ProtoBuf.Meta.TypeModel
         if(obj.textPool != null) { // textPool
             List<global::ProtoDataModel.RestrictedItemMessage> list = obj.textPool;
             { // textPool
-                foreach(global::ProtoDataModel.RestrictedItemMessage val in list) {
+                foreach(global::ProtoDataModel.RestrictedItemMessage item in list) {
                     global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, writer);
-                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(val, writer);
-                    Write(val, writer);
+                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(item, writer);
+                    Write(item, writer);
                     global::ProtoBuf.ProtoWriter.EndSubItem(token, writer);
                 }
             }
         }
         { // type
-            string val = obj.type;
-            if (val != null) {
+            string text = obj.type;
+            if (text != null) {
                 global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.String, writer);
-                global::ProtoBuf.ProtoWriter.WriteString(val, writer);
+                global::ProtoBuf.ProtoWriter.WriteString(text, writer);
             }
         }
         if(obj.styles != null) { // styles
             List<string> list = obj.styles;
             { // styles
-                foreach(string val in list) {
+                foreach(string item in list) {
                     global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, writer);
-                    global::ProtoBuf.ProtoWriter.WriteString(val, writer);
+                    global::ProtoBuf.ProtoWriter.WriteString(item, writer);
                 }
             }
         }
         if(obj.linkPool != null) { // linkPool
             List<global::ProtoDataModel.RestrictedItemMessage> list = obj.linkPool;
             { // linkPool
-                foreach(global::ProtoDataModel.RestrictedItemMessage val in list) {
+                foreach(global::ProtoDataModel.RestrictedItemMessage item in list) {
                     global::ProtoBuf.ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.String, writer);
-                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(val, writer);
-                    Write(val, writer);
+                    global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(item, writer);
+                    Write(item, writer);
                     global::ProtoBuf.ProtoWriter.EndSubItem(token, writer);
                 }
             }
