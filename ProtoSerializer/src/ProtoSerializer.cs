@@ -303,14 +303,13 @@ public sealed partial class ProtoSerializer : TypeModel
 									ProtoReader.NoteObject(created, reader);
 									message = created;
 								}
-								ReceiptMessage target = message;
 								string text = reader.ReadString();
 								// A null string leaves the current value in place, so reading into
 								// an existing message never clears a field that the stream did not
 								// set.
 								if (text != null)
 								{
-									target.productId = text;
+									message.productId = text;
 								}
 							}
 							else
@@ -321,11 +320,10 @@ public sealed partial class ProtoSerializer : TypeModel
 									ProtoReader.NoteObject(created, reader);
 									message = created;
 								}
-								ReceiptMessage target = message;
 								string text = reader.ReadString();
 								if (text != null)
 								{
-									target.version = text;
+									message.version = text;
 								}
 							}
 						}
@@ -337,11 +335,10 @@ public sealed partial class ProtoSerializer : TypeModel
 								ProtoReader.NoteObject(created, reader);
 								message = created;
 							}
-							ReceiptMessage target = message;
 							string text = reader.ReadString();
 							if (text != null)
 							{
-								target.platformUserId = text;
+								message.platformUserId = text;
 							}
 						}
 					}
@@ -353,7 +350,6 @@ public sealed partial class ProtoSerializer : TypeModel
 							ProtoReader.NoteObject(created, reader);
 							message = created;
 						}
-						ReceiptMessage target = message;
 						int raw = reader.ReadInt32();
 						// Raw value 0 maps to APPSTORE, 1 to PLAYSTORE and 2 to AMAZONSTORE, mirroring
 						// the write mapping; any other value throws rather than storing an
@@ -380,7 +376,7 @@ public sealed partial class ProtoSerializer : TypeModel
 						{
 							type = StoreType.APPSTORE;
 						}
-						target.type = type;
+						message.type = type;
 					}
 				}
 				else
@@ -391,11 +387,10 @@ public sealed partial class ProtoSerializer : TypeModel
 						ProtoReader.NoteObject(created, reader);
 						message = created;
 					}
-					ReceiptMessage target = message;
 					string text = reader.ReadString();
 					if (text != null)
 					{
-						target.signature = text;
+						message.signature = text;
 					}
 				}
 			}
@@ -407,11 +402,10 @@ public sealed partial class ProtoSerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					message = created;
 				}
-				ReceiptMessage target = message;
 				string text = reader.ReadString();
 				if (text != null)
 				{
-					target.data = text;
+					message.data = text;
 				}
 			}
 		}
@@ -472,7 +466,6 @@ public sealed partial class ProtoSerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					message = created;
 				}
-				RedemptionResponseMessage target = message;
 				StoreProductMessage existing = message.redeemedProduct;
 				SubItemToken token = ProtoReader.StartSubItem(reader);
 				// The existing redeemedProduct is passed in so a repeated field 1 merges into the
@@ -482,7 +475,7 @@ public sealed partial class ProtoSerializer : TypeModel
 				ProtoReader.EndSubItem(token, reader);
 				if (product != null)
 				{
-					target.redeemedProduct = product;
+					message.redeemedProduct = product;
 				}
 				break;
 			}
@@ -503,7 +496,6 @@ public sealed partial class ProtoSerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					message = created;
 				}
-				RedemptionResponseMessage target = message;
 				// Passing the current product list lets a repeated field 3 merge into it rather
 				// than discard what was already read.
 				StoreProductsMessage existing = message.newStoreProducts;
@@ -512,7 +504,7 @@ public sealed partial class ProtoSerializer : TypeModel
 				ProtoReader.EndSubItem(token, reader);
 				if (products != null)
 				{
-					target.newStoreProducts = products;
+					message.newStoreProducts = products;
 				}
 				break;
 			}
@@ -656,11 +648,10 @@ public sealed partial class ProtoSerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					message = created;
 				}
-				PuzzleMessage target = message;
 				string text = reader.ReadString();
 				if (text != null)
 				{
-					target.id = text;
+					message.id = text;
 				}
 				break;
 			}
@@ -681,11 +672,10 @@ public sealed partial class ProtoSerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					message = created;
 				}
-				PuzzleMessage target = message;
 				string text = reader.ReadString();
 				if (text != null)
 				{
-					target.thumbnailImage = text;
+					message.thumbnailImage = text;
 				}
 				break;
 			}
@@ -697,11 +687,10 @@ public sealed partial class ProtoSerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					message = created;
 				}
-				PuzzleMessage target = message;
 				string text = reader.ReadString();
 				if (text != null)
 				{
-					target.previewImage = text;
+					message.previewImage = text;
 				}
 				break;
 			}
@@ -713,11 +702,10 @@ public sealed partial class ProtoSerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					message = created;
 				}
-				PuzzleMessage target = message;
 				string text = reader.ReadString();
 				if (text != null)
 				{
-					target.fullImage = text;
+					message.fullImage = text;
 				}
 				break;
 			}
@@ -729,8 +717,7 @@ public sealed partial class ProtoSerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					message = created;
 				}
-				PuzzleMessage target = message;
-				List<string> categories = target.categories;
+				List<string> categories = message.categories;
 				List<string> original = categories;
 				if (categories == null)
 				{
@@ -751,7 +738,7 @@ public sealed partial class ProtoSerializer : TypeModel
 				List<string> result = (original == categories) ? null : categories;
 				if (result != null)
 				{
-					target.categories = result;
+					message.categories = result;
 				}
 				break;
 			}
@@ -763,11 +750,10 @@ public sealed partial class ProtoSerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					message = created;
 				}
-				PuzzleMessage target = message;
 				string text = reader.ReadString();
 				if (text != null)
 				{
-					target.releaseDate = text;
+					message.releaseDate = text;
 				}
 				break;
 			}
@@ -788,11 +774,10 @@ public sealed partial class ProtoSerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					message = created;
 				}
-				PuzzleMessage target = message;
 				string text = reader.ReadString();
 				if (text != null)
 				{
-					target.copyright = text;
+					message.copyright = text;
 				}
 				break;
 			}
@@ -813,8 +798,7 @@ public sealed partial class ProtoSerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					message = created;
 				}
-				PuzzleMessage target = message;
-				List<KeyValueMessage> names = target.names;
+				List<KeyValueMessage> names = message.names;
 				List<KeyValueMessage> original = names;
 				if (names == null)
 				{
@@ -823,19 +807,18 @@ public sealed partial class ProtoSerializer : TypeModel
 				int fieldNumber = reader.FieldNumber;
 				do
 				{
-					List<KeyValueMessage> current = names;
 					SubItemToken token = ProtoReader.StartSubItem(reader);
 					// Each name entry is read into a fresh KeyValueMessage rather than merged into
 					// an existing one, so repeated field 11 entries always add new list items.
 					KeyValueMessage keyValueMessage = Read((KeyValueMessage)null, reader);
 					ProtoReader.EndSubItem(token, reader);
-					current.Add(keyValueMessage);
+					names.Add(keyValueMessage);
 				}
 				while (reader.TryReadFieldHeader(fieldNumber));
 				List<KeyValueMessage> result = (original == names) ? null : names;
 				if (result != null)
 				{
-					target.names = result;
+					message.names = result;
 				}
 				break;
 			}
@@ -847,8 +830,7 @@ public sealed partial class ProtoSerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					message = created;
 				}
-				PuzzleMessage target = message;
-				List<Tag> tags = target.tags;
+				List<Tag> tags = message.tags;
 				List<Tag> original = tags;
 				if (tags == null)
 				{
@@ -863,7 +845,6 @@ public sealed partial class ProtoSerializer : TypeModel
 					int fieldNumber = reader.FieldNumber;
 					do
 					{
-						List<Tag> current = tags;
 						int raw = reader.ReadInt32();
 						if (raw != 0)
 						{
@@ -880,7 +861,7 @@ public sealed partial class ProtoSerializer : TypeModel
 						{
 							tag = Tag.NEW;
 						}
-						current.Add(tag);
+						tags.Add(tag);
 					}
 					while (reader.TryReadFieldHeader(fieldNumber));
 				}
@@ -891,7 +872,6 @@ public sealed partial class ProtoSerializer : TypeModel
 					// EndSubItem then checks that the reader stopped exactly at the block's end.
 					while (ProtoReader.HasSubValue(WireType.Variant, reader))
 					{
-						List<Tag> current = tags;
 						packedRaw = reader.ReadInt32();
 						if (packedRaw != 0)
 						{
@@ -908,14 +888,14 @@ public sealed partial class ProtoSerializer : TypeModel
 						{
 							tag = Tag.NEW;
 						}
-						current.Add(tag);
+						tags.Add(tag);
 					}
 					ProtoReader.EndSubItem(token, reader);
 				}
 				List<Tag> result = (original == tags) ? null : tags;
 				if (result != null)
 				{
-					target.tags = result;
+					message.tags = result;
 				}
 				break;
 			}
@@ -936,11 +916,10 @@ public sealed partial class ProtoSerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					message = created;
 				}
-				PuzzleMessage target = message;
 				string text = reader.ReadString();
 				if (text != null)
 				{
-					target.marketingBoxID = text;
+					message.marketingBoxID = text;
 				}
 				break;
 			}
