@@ -301,7 +301,7 @@ public class PopUpOptions : MonoBehaviour
 
         foreach (TableData table in m_data.ListTables())
         {
-            GameObject go = (GameObject)GameObject.Instantiate(m_backgroundItem);
+            GameObject go = GameObject.Instantiate(m_backgroundItem);
             Transform trans = go.transform;
 
             trans.parent = root;

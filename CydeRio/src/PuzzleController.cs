@@ -358,7 +358,7 @@ public class PuzzleController : MonoBehaviour {
 
         var pieceTrans = m_lastPieceTarget.Trans;
         // Assumes the current punch maps to an index in m_lastPieceEffects.
-        m_lastPieceEffect = (GameObject)UnityEngine.Object.Instantiate(m_lastPieceEffects[GetEffectIndex()], pieceTrans.position, pieceTrans.rotation);
+        m_lastPieceEffect = UnityEngine.Object.Instantiate(m_lastPieceEffects[GetEffectIndex()], pieceTrans.position, pieceTrans.rotation);
         m_lastPieceEffectTrans = m_lastPieceEffect.transform;
         m_lastPieceEffectTrans.parent = pieceTrans;
         m_lastPieceEffectTrans.localPosition = Vector3.zero;
@@ -535,7 +535,7 @@ public class PuzzleController : MonoBehaviour {
         Destroy(goJoint);
 
         // GetEffectIndex returns -1 for an unknown punch, which fails this array lookup.
-        var effect = UnityEngine.Object.Instantiate(m_solvedEffect[GetEffectIndex()], junkTrans.position, Quaternion.identity) as GameObject;
+        var effect = UnityEngine.Object.Instantiate(m_solvedEffect[GetEffectIndex()], junkTrans.position, Quaternion.identity);
         var effectTrans = effect.transform;
         effectTrans.position = junkTrans.position;
         effectTrans.localRotation = Quaternion.Euler(270, 0, 0);

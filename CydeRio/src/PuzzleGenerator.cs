@@ -166,7 +166,7 @@ public class PuzzleGenerator : MonoBehaviour {
 		// scale is restored only when the coroutine runs to completion.
 		Time.timeScale = 0;
 		
-		GameObject punchObject = GameObject.Instantiate(m_punchPrefab) as GameObject;
+		GameObject punchObject = GameObject.Instantiate(m_punchPrefab);
 
 		PuzzlePunch punch = punchObject.GetComponent<PuzzlePunch>();
 

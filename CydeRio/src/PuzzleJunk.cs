@@ -169,7 +169,7 @@ public class PuzzleJunk : MonoBehaviour {
 			piece.PosLocked = m_firstPiece.PosLocked;
 			m_pieces.Add(piece.Id,piece);
 
-			m_body.mass = (float)m_pieces.Count;
+			m_body.mass = m_pieces.Count;
 
 			
 			
@@ -223,7 +223,7 @@ public class PuzzleJunk : MonoBehaviour {
 				
 			}
 
-			m_body.mass = (float)m_pieces.Count;
+			m_body.mass = m_pieces.Count;
 		}
 
 		MergeRenderer mr = GetComponent<MergeRenderer>();
@@ -274,7 +274,7 @@ public class PuzzleJunk : MonoBehaviour {
 		     
 		}
 
-		m_body.mass = (float)m_pieces.Count;
+		m_body.mass = m_pieces.Count;
 
 		if(Services.PuzzleController != null){
 			Services.PuzzleController.UnRegisterJunk(junk);
@@ -426,7 +426,7 @@ public class PuzzleJunk : MonoBehaviour {
 
         if (Services.PuzzleGenerator != null)
         {
-            obj = GameObject.Instantiate(Services.PuzzleGenerator.ProtoJunk, pos, rot) as GameObject;
+            obj = GameObject.Instantiate(Services.PuzzleGenerator.ProtoJunk, pos, rot);
         }
         else
         {

@@ -144,7 +144,7 @@ public class PuzzlePunch : MonoBehaviour
     }
 
     public GameObject CreateBox(Vector3 pos, Quaternion rot) {
-        GameObject b = Instantiate(m_box, pos, rot) as GameObject;
+        GameObject b = Instantiate(m_box, pos, rot);
         b.layer = PhysicsUtil.LayerPiece;
         return b;
     }

@@ -138,7 +138,7 @@ public class PuzzleTouchControler : MonoBehaviour
         // without one.
         enabled = m_cam != null && m_tableCam != null;
 
-        GameObject dragObj = Instantiate(m_dragProto) as GameObject;
+        GameObject dragObj = Instantiate(m_dragProto);
         m_dragControler = dragObj.GetComponent<PuzzleDragSystem>();
 
         m_dragSound = new SoundEvent("RotateSingle");
@@ -572,7 +572,7 @@ public class PuzzleTouchControler : MonoBehaviour
 
     private bool ProbePiece(UICamera.MouseOrTouch touch, out IPuzzleDraggable piece)
     {
-		Ray mouseRay = m_tableCam.ScreenPointToRay((Vector3)touch.pos);
+		Ray mouseRay = m_tableCam.ScreenPointToRay(touch.pos);
 
         RaycastHit hit;
 
