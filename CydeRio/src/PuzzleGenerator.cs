@@ -192,7 +192,7 @@ public class PuzzleGenerator : MonoBehaviour {
 		foreach(PuzzlePiece piece in pieces){
 			// Yields once every 30 pieces, starting before the first one, to spread the work over
 			// frames.
-			if(i % 30 == 0){
+			if(i % PuzzleController.ASYN_FRAM_OPS == 0){
 				yield return null;
 			}
 			i++;
