@@ -26,12 +26,12 @@ public class PuzzleNodeConnectionCache {
 	/// is the set of outside pieces that could join. Entries from earlier updates are never
 	/// cleared, and count must equal the number of nodes enumerated.
 	/// </summary>
-	public void UpdateCache(IEnumerable<PuzzleNode> iterNode,int count){
-		int[] congested = new int[count];
+	public void UpdateCache(IEnumerable<PuzzleNode> nodes,int count){
+		int[] memberIds = new int[count];
 
 		int i = 0;
-		foreach(PuzzleNode node in iterNode){
-			congested[i] = node.Id;
+		foreach(PuzzleNode node in nodes){
+			memberIds[i] = node.Id;
 			foreach(PuzzleLink link in node.ListLinks()){
 				int id = link.Id;
 				if(!m_connections.Contains(id)){
@@ -41,8 +41,8 @@ public class PuzzleNodeConnectionCache {
 			i++;
 		}
 
-		foreach(int conJest in congested){
-			m_connections.Remove(conJest);
+		foreach(int memberId in memberIds){
+			m_connections.Remove(memberId);
 		}
 	}
 
