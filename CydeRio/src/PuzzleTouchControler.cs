@@ -219,13 +219,13 @@ public class PuzzleTouchControler : MonoBehaviour
         UICamera.MouseOrTouch[] mTouch = GetTouch();
 
         // With no touch on this object, any ongoing action ends, which drops a held piece.
-        bool driodNoValidTouch = mTouch.Length <= 0;
+        bool noValidTouch = mTouch.Length <= 0;
         for(int i = 0; i < mTouch.Length; i++)
         {
             if(mTouch[i].hoveredObject == gameObject)
-                driodNoValidTouch = false;
+                noValidTouch = false;
         }
-        if(driodNoValidTouch)
+        if(noValidTouch)
         {
             m_touchTravel = 0;
             SetActiveAction(Action.None, mTouch);
@@ -319,9 +319,9 @@ public class PuzzleTouchControler : MonoBehaviour
 	                // Panning fades in over one more s_touchMinDist of travel so the view does not
 	                // jump when the threshold is crossed; e.g. min 10 and travel 15 give factor
 	                // 0.5.
-	                float tTFactor = Mathf.Clamp((touchTravel - s_touchMinDist) / s_touchMinDist, 0, 1);
-	                Vector2 lastPos = touch[0].delta * tTFactor;
-	                m_cam.Drag(touch[0].pos - lastPos, touch[0].pos);
+	                float travelFactor = Mathf.Clamp((touchTravel - s_touchMinDist) / s_touchMinDist, 0, 1);
+	                Vector2 scaledDelta = touch[0].delta * travelFactor;
+	                m_cam.Drag(touch[0].pos - scaledDelta, touch[0].pos);
 	            }
 			}
         }
@@ -468,8 +468,8 @@ public class PuzzleTouchControler : MonoBehaviour
     /// </summary>
     private bool IsTouchStatic()
     {
-        float timeF = Time.time - m_touchStartTime;
-		return (m_touchTravel < s_touchMinDist) && (timeF <= m_delayQuickRotate);
+        float touchDuration = Time.time - m_touchStartTime;
+		return (m_touchTravel < s_touchMinDist) && (touchDuration <= m_delayQuickRotate);
     }
 
     /// <summary>
