@@ -132,10 +132,10 @@ public class PuzzleSnapToPunch : MonoBehaviour
 
             bool checkRot     = PuzzlePiece.CheckAngles(m_checkRot, piece.Trans);
             float dist        = Vector3.Distance(pPos, checkPos);
-            bool checkPos1    = dist <= 0.1f *
+            bool checkDist    = dist <= 0.1f *
                                 Balancing.currentConfig.ReferenceCardSnapPrecision;
 
-            if(checkRot && checkPos1) // position and rotation ok
+            if(checkRot && checkDist) // position and rotation ok
             {
                 if(piece.HasJunk)
                 {
