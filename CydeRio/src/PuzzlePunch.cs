@@ -36,7 +36,7 @@ public class PuzzlePunch : MonoBehaviour
     public void FillNodes()
     {
         Vector3 pos = transform.position;
-        int offset = 0;
+        int nodeId = 0;
 
         foreach (MeshFilter mf in GetComponentsInChildren<MeshFilter>()) {
             PuzzleNode n = mf.GetComponent<PuzzleNode>();
@@ -46,8 +46,8 @@ public class PuzzlePunch : MonoBehaviour
             }
 
             // Ids follow child MeshFilter order, so reordering the children renumbers the nodes.
-            n.InitNode(offset, pos);
-            offset++;
+            n.InitNode(nodeId, pos);
+            nodeId++;
         }
 
         RefreshNodeList();
@@ -74,12 +74,12 @@ public class PuzzlePunch : MonoBehaviour
         // Distroys the sharedMesh (Frees up memeory) if we dont disable auto mesh unloading 
 
         if (meshRoot != null) {
-            foreach (MeshFilter mfROld in meshRoot.GetComponentsInChildren<MeshFilter>()) {
-                string iD = mfROld.sharedMesh.name;
-                if (!meshMap.ContainsKey(iD)) {
-                    meshMap.Add(iD, mfROld);
+            foreach (MeshFilter rootMf in meshRoot.GetComponentsInChildren<MeshFilter>()) {
+                string meshName = rootMf.sharedMesh.name;
+                if (!meshMap.ContainsKey(meshName)) {
+                    meshMap.Add(meshName, rootMf);
                 } else {
-                    Debug.Log("Duplicate mesh name " + iD);
+                    Debug.Log("Duplicate mesh name " + meshName);
                 }
             }
         }
