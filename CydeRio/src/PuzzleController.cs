@@ -410,10 +410,10 @@ public class PuzzleController : MonoBehaviour {
         }
     }
 
-    private IEnumerator DelayDestroyEffect(GameObject obj, float time)
+    private IEnumerator DelayDestroyEffect(GameObject effect, float time)
     {
         yield return new WaitForSeconds(time);
-        Destroy(obj);
+        Destroy(effect);
     }
 
     private IEnumerator HandleSolved() {
@@ -764,20 +764,20 @@ public class PuzzleController : MonoBehaviour {
         // After merging, several list entries can point to the same junk, so results are reduced
         // to distinct junks through each one's first piece.
         if(junks.Count > 1) {
-            var pieces2 = new List<PuzzlePiece>(junks.Count);
+            var firstPieces = new List<PuzzlePiece>(junks.Count);
             foreach(var junk in junks) {
-                if(!pieces2.Contains(junk.FirstPiece)) {
-                    pieces2.Add(junk.FirstPiece);
+                if(!firstPieces.Contains(junk.FirstPiece)) {
+                    firstPieces.Add(junk.FirstPiece);
                 }
             }
             
-            var junks2 = new List<PuzzleJunk>(pieces2.Count);
-            foreach(var piece in pieces2) {
-                if(!junks2.Contains(piece.Junk)) {
-                    junks2.Add(piece.Junk);
+            var distinctJunks = new List<PuzzleJunk>(firstPieces.Count);
+            foreach(var piece in firstPieces) {
+                if(!distinctJunks.Contains(piece.Junk)) {
+                    distinctJunks.Add(piece.Junk);
                 }
             }
-            return junks2;
+            return distinctJunks;
         }
         return junks;
     }
@@ -984,7 +984,7 @@ public class PuzzleController : MonoBehaviour {
         save.puzzleId = GameConfig.TargetMotiveId;
         save.punchId = GameConfig.TargetPunch;
 
-        var lstPSs = new List<PuzzlePieceSave>();
+        var pieceSaves = new List<PuzzlePieceSave>();
         foreach(var piece in m_pieces.Values) {
             var pieceSave = new PuzzlePieceSave();
             pieceSave.id = piece.Id;
@@ -1015,9 +1015,9 @@ public class PuzzleController : MonoBehaviour {
                 }
                 pieceSave.dropBarIndex = Services.DropBar.GetDropBarIndex(piece);
             }
-            lstPSs.Add(pieceSave);
+            pieceSaves.Add(pieceSave);
         }
-        save.pieces = lstPSs;
+        save.pieces = pieceSaves;
         return save;
     }
 
@@ -1289,9 +1289,9 @@ public class PuzzleController : MonoBehaviour {
         if(m_defaultMaterial != null) {
             Destroy(m_defaultMaterial);
         }
-        var obj = Resources.Load(m_defaultMaterialPath, typeof(Material)) as Material;
-        m_defaultMaterial = new Material(obj);
-        Resources.UnloadAsset(obj);
+        var asset = Resources.Load(m_defaultMaterialPath, typeof(Material)) as Material;
+        m_defaultMaterial = new Material(asset);
+        Resources.UnloadAsset(asset);
     }
 
     #endregion
