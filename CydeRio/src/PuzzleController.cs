@@ -1054,8 +1054,7 @@ public class PuzzleController : MonoBehaviour {
                 PuzzleSessionService.Delete(SessionId);    
             }
         } else if(m_sessionDirty) {
-            var ps = SaveSession();
-            PuzzleSessionService.Store(ps);
+            PuzzleSessionService.Store(SaveSession());
             m_sessionDirty = false;
         }
     }

@@ -43,8 +43,7 @@ public class PuzzleNode : MonoBehaviour {
 	public void InitNode(int id,Vector3 punshRootPos){
 		m_id = id;
 
-		Vector3 punchPos = transform.position - punshRootPos;
-		m_punchPos = punchPos;
+		m_punchPos = transform.position - punshRootPos;
 
 		name = "piece_"+id;
 	}
