@@ -189,12 +189,12 @@ public class PuzzlePiece : MonoBehaviour, IPuzzleDraggable
             return;
         }
 
-        PuzzlePiece lhs = col.collider.GetComponent<PuzzlePiece>();
-        if (lhs != null) {
+        PuzzlePiece otherPiece = col.collider.GetComponent<PuzzlePiece>();
+        if (otherPiece != null) {
             if(!LockSolveDissabled) {
-                if (lhs.PosLocked) {
+                if (otherPiece.PosLocked) {
                     if (!PosLocked) {
-                        if (lhs.m_trans.position.y > m_trans.position.y) {
+                        if (otherPiece.m_trans.position.y > m_trans.position.y) {
                             Vector3 dir = LOCK_INTERSECT_SOLVE_STEP * Time.fixedDeltaTime;
                             // The push moves the root body, so a whole junk rises together rather
                             // than tearing one piece out of it.
@@ -216,13 +216,13 @@ public class PuzzlePiece : MonoBehaviour, IPuzzleDraggable
           return;
         }
 
-        PuzzlePiece lhs = col.collider.GetComponent<PuzzlePiece>();
-        if (lhs != null) {
+        PuzzlePiece otherPiece = col.collider.GetComponent<PuzzlePiece>();
+        if (otherPiece != null) {
             // Joining happens only when neither piece is position-locked, so locked pieces never
             // get absorbed into a junk.
             if (!m_posLocked) {
-                if (!lhs.m_posLocked) {
-                    JoinResult res = TryJoin(lhs);
+                if (!otherPiece.m_posLocked) {
+                    JoinResult res = TryJoin(otherPiece);
                     if (res == JoinResult.Joined) {
                         PuzzleController.FuseTrack.TrackValue(1);
                         PuzzleController.PlayJoinSound();
@@ -427,12 +427,12 @@ public class PuzzlePiece : MonoBehaviour, IPuzzleDraggable
         Vector3 offset = Vector3.zero;
 
         if (HasJunk) {
-            Transform juT = RootTransfrom;
+            Transform junkTrans = RootTransfrom;
             Bounds b = m_junk.Bounds;
 
             float goalScale = PuzzleController.CalculateBoundsScale(space, b);
-            if (!Mathf.Approximately(juT.localScale.x, goalScale)) {
-                juT.localScale = new Vector3(goalScale, goalScale, goalScale);
+            if (!Mathf.Approximately(junkTrans.localScale.x, goalScale)) {
+                junkTrans.localScale = new Vector3(goalScale, goalScale, goalScale);
                 foreach (PuzzlePiece p in m_junk.Pieces)  {
                     p.m_trans.localScale = Vector3.one;
                 }
@@ -440,12 +440,12 @@ public class PuzzlePiece : MonoBehaviour, IPuzzleDraggable
 
             if (Services.PuzzleTouchControler.IsDraging) {
                 Vector3 goal = (m_junk.WorldCenter - m_trans.position);
-                Vector3 local = (m_junk.WorldCenter - juT.position);
+                Vector3 local = (m_junk.WorldCenter - junkTrans.position);
                 // While dragging, the offset is blended 35% toward the center relative to the junk
                 // pivot, starting from the center relative to the grabbed piece.
                 offset = Vector3.Lerp(goal, local, 0.35f);
             } else {
-                offset = m_junk.WorldCenter - juT.position;
+                offset = m_junk.WorldCenter - junkTrans.position;
             }
 
         } else {
