@@ -97,11 +97,11 @@ public class PuzzlePieceGroup : MonoBehaviour, IPuzzleDraggable
         Vector2 pt = m_pointGen.Current;
         Vector3 goalPos = new Vector3(pt.x, pt.y, 0.0f);
         goalPos = mat * goalPos;
-        Transform pT = piece.RootTransfrom;
-        pT.parent = m_trans;
-        pT.localScale = Vector3.one;
-        pT.localEulerAngles = goalAng;
-        pT.localPosition = goalPos;
+        Transform pieceTrans = piece.RootTransfrom;
+        pieceTrans.parent = m_trans;
+        pieceTrans.localScale = Vector3.one;
+        pieceTrans.localEulerAngles = goalAng;
+        pieceTrans.localPosition = goalPos;
     }
 
     public void RemovePiece(PuzzlePiece piece)
@@ -114,10 +114,10 @@ public class PuzzlePieceGroup : MonoBehaviour, IPuzzleDraggable
     }
 
     public static PuzzlePieceGroup CreateGroup() {
-        GameObject obj = new GameObject("PuzzlePieceGroup");
-        PuzzlePieceGroup group = obj.AddComponent<PuzzlePieceGroup>();
+        GameObject groupObject = new GameObject("PuzzlePieceGroup");
+        PuzzlePieceGroup group = groupObject.AddComponent<PuzzlePieceGroup>();
         group.Bind();
-        group.m_body = obj.AddComponent<Rigidbody>();
+        group.m_body = groupObject.AddComponent<Rigidbody>();
         group.m_body.useGravity = false;
         return group;
     }
