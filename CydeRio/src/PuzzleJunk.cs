@@ -407,9 +407,9 @@ public class PuzzleJunk : MonoBehaviour {
 		m_validBounds = true;
 	}
 
-	public bool ContainesPiece(PuzzlePiece Piece){
+	public bool ContainesPiece(PuzzlePiece piece){
 
-		return m_pieces.ContainsKey(Piece.Id);
+		return m_pieces.ContainsKey(piece.Id);
 	}
 
 	void OnDrawGizmosSelected(){
@@ -422,21 +422,21 @@ public class PuzzleJunk : MonoBehaviour {
     public static PuzzleJunk CreateJunk(Vector3 pos, Quaternion rot)
     {
 
-        GameObject obj = null;
+        GameObject junkObject = null;
 
         if (Services.PuzzleGenerator != null)
         {
-            obj = GameObject.Instantiate(Services.PuzzleGenerator.ProtoJunk, pos, rot);
+            junkObject = GameObject.Instantiate(Services.PuzzleGenerator.ProtoJunk, pos, rot);
         }
         else
         {
-            obj = new GameObject();
-            obj.AddComponent<PuzzleJunk>();
+            junkObject = new GameObject();
+            junkObject.AddComponent<PuzzleJunk>();
             
-            obj.AddComponent<Rigidbody>();
+            junkObject.AddComponent<Rigidbody>();
         }
 
-        PuzzleJunk junk = obj.GetComponent<PuzzleJunk>();
+        PuzzleJunk junk = junkObject.GetComponent<PuzzleJunk>();
 
         junk.Bind();
 
