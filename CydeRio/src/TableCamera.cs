@@ -313,10 +313,10 @@ public class TableCamera : MonoBehaviour
         Vector2 cmid = cp0 - cp1;
         Vector2 lmid = lp0 - lp1;
 
-        float l = cmid.magnitude;
-        float m = lmid.magnitude;
+        float curSpan = cmid.magnitude;
+        float lastSpan = lmid.magnitude;
 
-        zoom = l - m;
+        zoom = curSpan - lastSpan;
         origin = cp1 + cmid * 0.5f;
         angle = Vector2.Angle(lmid, cmid);
         // The sign of the cross product's Z gives the turn direction; zero counts as negative.
