@@ -41,8 +41,8 @@ public class PointGrid
 		{
 			// InverseLerp maps to 0..1 and rounding spreads it over 0..n-1, so edge cells cover
 			// half a step.
-			x	= Convert.ToInt32(Convert.ToSingle(m_grid.GetLength(0) - 1) * Mathf.InverseLerp(m_bounds.min.x, m_bounds.max.x, pos.x));
-			y	= Convert.ToInt32(Convert.ToSingle(m_grid.GetLength(1) - 1) * Mathf.InverseLerp(m_bounds.min.y, m_bounds.max.y, pos.y));
+			x	= Convert.ToInt32((m_grid.GetLength(0) - 1) * Mathf.InverseLerp(m_bounds.min.x, m_bounds.max.x, pos.x));
+			y	= Convert.ToInt32((m_grid.GetLength(1) - 1) * Mathf.InverseLerp(m_bounds.min.y, m_bounds.max.y, pos.y));
 			return true;
 		}
 

@@ -121,7 +121,7 @@ public class PuzzleDragSystem : MonoBehaviour, IPuzzleDragSystem {
 
 			// The release velocity scale shrinks with group size. One piece gives 1.0, four pieces
 			// give 0.25 * 0.8 + 0.2 = 0.4, and large groups approach 0.2.
-			m_joint.SacaleVelocity(1f/Convert.ToSingle(m_piece.PieceCount) * 0.8f + 0.2f);
+			m_joint.SacaleVelocity(1f/m_piece.PieceCount * 0.8f + 0.2f);
 			m_joint.TargetObject = null;
 
 			m_piece.RiggedbodyDrag = m_ouldDrag;
