@@ -395,8 +395,8 @@ public class PuzzleController : MonoBehaviour {
             ParticleSystem[] particles = m_lastPieceEffect.GetComponentsInChildren<ParticleSystem>();
             foreach (ParticleSystem particle in particles)
             {
-                ParticleSystem.EmissionModule pe = particle.emission;
-                pe.enabled = false;
+                ParticleSystem.EmissionModule emission = particle.emission;
+                emission.enabled = false;
             }
             // Emission is switched off first so live particles can finish for 3 seconds before the
             // object is destroyed.
