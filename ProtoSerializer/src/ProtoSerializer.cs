@@ -269,7 +269,7 @@ public sealed partial class ProtoSerializer : TypeModel
 	private static ReceiptMessage Read(ReceiptMessage message, ProtoReader reader)
 	{
 		// Holds the decoded enum between fields; it is only assigned to the message after a valid
-		// raw value, since any other value throws before line 360 is reached.
+		// raw value, since any other value throws before message.type is set.
 		StoreType type = default(StoreType);
 		int field;
 		while ((field = reader.ReadFieldHeader()) > 0)
