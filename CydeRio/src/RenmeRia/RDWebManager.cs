@@ -282,7 +282,7 @@ namespace RenmeRia {
 			if( impressionThreshold != null ) {
 				impressionAmount = GetPlayerPrefsInteger(0, new string[]{"usage","frequency","impressions" } );
 				// The count includes only popups opened while an impression threshold existed,
-				// because line 404 increments under the same condition.
+				// because the count is raised after an opened popup under the same condition.
 				if( impressionAmount >= (float) impressionThreshold ) {
 				    RDDataManager.Log("popup is not displayed because of frequency capping by impression (impressions=" + impressionAmount + ",impressionThreshold=" + impressionThreshold + ")" );
 				    return false;
