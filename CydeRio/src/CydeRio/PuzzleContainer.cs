@@ -221,7 +221,7 @@ namespace CydeRio
 		/// <summary>
 		/// The shop's ribbon: the server tagged the puzzle as new.
 		/// </summary>
-		public bool HasFreeTag
+		public bool HasNewTag
 		{
 			get { return PuzzleMessage != null && PuzzleMessage.tags != null && PuzzleMessage.tags.Contains(Tag.NEW); }
 		}

@@ -281,7 +281,7 @@ namespace CydeRio
 				}
 
 				_wrapFreeOrDiscount.Image.gameObject.SetActive(hasWrap);
-				_wrapNew.Image.gameObject.SetActive(puzzle.HasFreeTag);
+				_wrapNew.Image.gameObject.SetActive(puzzle.HasNewTag);
 			}
 			else if (_scrollView.Type == ThumbnailScrollViewType.MyPuzzles)
 			{
