@@ -71,10 +71,10 @@ namespace CydeRio {
 		}
 
 		private void ShowPromoItem(PromoItemMessage promoItem, List<PuzzleMessage> puzzles) {
-			bool ownsOnePuzzle;
+			bool containsNewPuzzles;
 			bool priceIsLower;
 			bool isOffer = false;
-			BackendHelper.AnalyzeSpotlight (promoItem, puzzles, out ownsOnePuzzle, out priceIsLower, out isOffer);
+			BackendHelper.AnalyzeSpotlight (promoItem, puzzles, out containsNewPuzzles, out priceIsLower, out isOffer);
 
 			// The puzzle count shows even when no branch below applies, leaving title and info
 			// empty.
@@ -90,7 +90,7 @@ namespace CydeRio {
 			if (isOffer) {
 				ShowOffer (promoItem);
 				title = InternationalizationManager.GetString("spotlight_content_title_offer");
-			} else if (!ownsOnePuzzle) {
+			} else if (!containsNewPuzzles) {
 				info = InternationalizationManager.GetString("spotlight_offer_ownspuzzles");
 				title = InternationalizationManager.GetString("spotlight_content_title_ownspuzzles");
 			} else if (priceIsLower) {
